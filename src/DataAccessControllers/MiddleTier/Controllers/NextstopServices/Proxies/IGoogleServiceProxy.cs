@@ -1,0 +1,7 @@
+namespace LordeVan.MiddleTier.NextstopServices.Proxies
+{
+    public interface IGoogleServiceProxy
+    {
+        bool DoCaptchaVerification(string token, string clientIP = null);
+    }
+}

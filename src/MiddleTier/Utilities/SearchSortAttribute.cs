@@ -1,0 +1,11 @@
+using System;
+
+namespace LordeVan.MiddleTier.Utilities
+{
+	[AttributeUsage(AttributeTargets.Property,Inherited = true)]
+	public class SearchSortAttribute: Attribute
+	{
+		public string propertyName;
+        public bool isExcluded;
+	}
+}

@@ -1,0 +1,28 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations;
+
+namespace LordeVan.MiddleTier.DataAccess.Models
+{
+	public class CreditCardTypes : SyradexList<CreditCardType>
+	{
+		public CreditCardTypes() : base()
+		{}
+
+		public CreditCardTypes(IEnumerable<CreditCardType> creditCardTypes) : base(creditCardTypes)
+		{}
+
+	}
+
+	public class CreditCardType : SyradexBase
+	{
+		public CreditCardType()
+		{}
+
+		public int id { get; set; }
+		[StringLength(50, ErrorMessage = "Description cannot exceed 50 characters.")]
+		public String description { get; set; }
+		public bool isDisabled { get; set; }
+		public byte[] rowVersion { get; set; }
+	}
+}
