@@ -5,7 +5,7 @@ using LordeVan.MiddleTier.Enums;
 using System;
 using System.Collections.Generic;
 
-namespace LordeVan.MiddleTier.NextstopServices
+namespace LordeVan.MiddleTier.NextstopServices.RatingServices
 {
     public interface ISalesTaxService
     {
