@@ -193,7 +193,7 @@ namespace LordeVan.MiddleTier.NextstopServices {
             // Get the 'before' Driver to check for orphaned DriverROSchedule records
             List<int> roIds = new List<int>();
             IDriverService service = new DriverService();
-            Driver before = service.Get(driverId, user);
+            DataAccess.Models.Driver before = service.Get(driverId, user);
 
             if (before.roScheduleIds != null) {
                 roIds = before.roScheduleIds;

@@ -6,7 +6,7 @@ using System.Linq;
 
 using LordeVan.MiddleTier.DataAccess.Cache;
 using LordeVan.MiddleTier.DataAccess.Models;
-using LordeVan.MiddleTier.Enums.ParcelEnums;
+using static LordeVan.MiddleTier.Enums.ParcelEnums;
 using LordeVan.MiddleTier.NextstopServices.PermissionChecks;
 using LordeVan.MiddleTier.Utilities;
 

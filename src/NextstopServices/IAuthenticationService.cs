@@ -41,7 +41,7 @@ namespace LordeVan.MiddleTier.NextstopServices
         /// </summary>
         /// <param name="driverId">The driver identifier.</param>
         /// <returns>Returns the driver if authenticated; otherwise exception will be raised.</returns>
-        Driver ValidateDriverAuth(int driverId);
+        DataAccess.Models.Driver ValidateDriverAuth(int driverId);
 
         #region Worker Auth
 

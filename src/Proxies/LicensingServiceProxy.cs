@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using LordeVan.Utilities;
 using LordeVan.Utilities.General.Extensions;
 using LordeVan.Utilities.Web;

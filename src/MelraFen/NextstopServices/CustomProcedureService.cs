@@ -14,8 +14,8 @@ using log4net;
 using LordeVan.Utilities.General.Interfaces;
 using LordeVan.MiddleTier.DataAccess.Cache;
 using LordeVan.MiddleTier.DataAccess.CompositeModels;
-using LordeVan.MiddleTier.Enums.CustomProcedureEnums;
-using LordeVan.MiddleTier.Enums.SqlEnums;
+using static LordeVan.MiddleTier.Enums.CustomProcedureEnums;
+using static LordeVan.MiddleTier.Enums.SqlEnums;
 
 namespace LordeVan.MiddleTier.NextstopServices
 {

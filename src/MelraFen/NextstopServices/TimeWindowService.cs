@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using log4net;
 using LordeVan.MiddleTier.BusinessLogic;
 using LordeVan.MiddleTier.DataAccess;

@@ -12,7 +12,7 @@ using System.Data;
 using System.Linq;
 using System.Data.SqlClient;
 using LordeVan.Utilities.Database;
-using LordeVan.MiddleTier.Enums.SqlEnums;
+using static LordeVan.MiddleTier.Enums.SqlEnums;
 using System.Web;
 using static System.Math;
 

@@ -6,7 +6,7 @@ using System.Linq;
 using LordeVan.MiddleTier.DataAccess.Models;
 using LordeVan.MiddleTier.Enums;
 using static LordeVan.MiddleTier.Enums.RouteStopEnums;
-using LordeVan.MiddleTier.Enums.SqlEnums;
+using static LordeVan.MiddleTier.Enums.SqlEnums;
 using LordeVan.MiddleTier.NextstopServices.PermissionChecks;
 using LordeVan.NextstopServices.Permissions;
 using LordeVan.Utilities.Database;

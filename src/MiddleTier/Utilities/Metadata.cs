@@ -19,6 +19,13 @@ namespace LordeVan.MiddleTier.Utilities
         public bool isNullable = false;
         public bool isExcluded;
 
+		public Metadata() { }
+		public Metadata(string tableName = null, string columnName = null, string fkTableName = null, string fkColumnName = null, Type enumType = null, bool isExcluded = false)
+		{
+			this.tableName = tableName; this.columnName = columnName; this.fkTableName = fkTableName;
+			this.fkColumnName = fkColumnName; this.enumType = enumType; this.isExcluded = isExcluded;
+		}
+
 		public bool isId
 		{
 			get { return !tableName.IsNullOrEmpty(); }

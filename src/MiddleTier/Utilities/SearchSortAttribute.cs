@@ -2,7 +2,7 @@ using System;
 
 namespace LordeVan.MiddleTier.Utilities
 {
-	[AttributeUsage(AttributeTargets.Property,Inherited = true)]
+	[AttributeUsage(AttributeTargets.Field | AttributeTargets.Property,Inherited = true)]
 	public class SearchSortAttribute: Attribute
 	{
 		public string propertyName;

@@ -31,7 +31,10 @@ namespace LordeVan.MiddleTier.Enums
             FIELDSCAN,        // 1 - Scanned in the field
             XDISPATCH,        // 2 - Cross dispatched assignment
             PAIRED,           // 3 - Assigned to a route stop
-            REQUIREDCOUNT    // 4 - a required parcel count (for counted orders)
+            REQUIREDCOUNT,   // 4 - a required parcel count (for counted orders)
+            BASIC_PARCEL_CREATION, // 5 - a parcel created with no other creation type
+            CLIENT_INITIATED, // 6 - created by a client (internet user or dispatcher)
+            DRIVER_INITIATED  // 7 - created by a driver
         }
 
         public enum PARCEL_ASSIGNMENT_TYPE

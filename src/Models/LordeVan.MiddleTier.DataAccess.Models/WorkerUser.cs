@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Concurrent;
 using LordeVan.MiddleTier.NextstopServices.Web.Route;
-using LordeVan.MiddleTier.Enums.RouteEnums;
+using static LordeVan.MiddleTier.Enums.RouteEnums;
 using LordeVan.MiddleTier.NextstopServices.Order;
-using LordeVan.MiddleTier.Enums.FileEnums;
+using static LordeVan.MiddleTier.Enums.FileEnums;
 using LordeVan.MiddleTier.NextstopServices;
 using LordeVan.MiddleTier.NextstopServices.LocationData;
 using LordeVan.MiddleTier.Enums;

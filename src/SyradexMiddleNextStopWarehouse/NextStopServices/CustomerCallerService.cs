@@ -9,9 +9,9 @@ using LordeVan.Utilities.General.Interfaces;
 using LordeVan.MiddleTier.BusinessLogic;
 using LordeVan.MiddleTier.DataAccess.Models;
 using LordeVan.MiddleTier.Enums;
-using LordeVan.MiddleTier.Enums.AddressEnums;
-using LordeVan.MiddleTier.Enums.CustomerCallerEnums;
-using LordeVan.MiddleTier.Enums.SqlEnums;
+using static LordeVan.MiddleTier.Enums.AddressEnums;
+using static LordeVan.MiddleTier.Enums.CustomerCallerEnums;
+using static LordeVan.MiddleTier.Enums.SqlEnums;
 using LordeVan.MiddleTier.Utilities;
 using LordeVan.Utilities.General.Exceptions;
 

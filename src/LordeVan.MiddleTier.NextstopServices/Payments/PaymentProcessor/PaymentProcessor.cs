@@ -17,7 +17,7 @@ namespace LordeVan.MiddleTier.NextstopServices.Payments
             ccSvc = new CreditCardService();
         }
 
-        public static CreditCardDTO PreAuthorize(OnDemandOrder order, CreditCard cc)
+        public static CreditCardDTO PreAuthorize(OnDemandOrder order, Proxies.Requests.CreditCard cc)
         {
             ValidationUtility.ValidateArgumentNonNull(order, nameof(order));
             ValidationUtility.ValidateCollectionPropertyNonNullNonEmpty(order.items, nameof(order.items));

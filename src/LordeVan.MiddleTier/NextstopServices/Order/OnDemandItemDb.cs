@@ -18,6 +18,7 @@ using LordeVan.Utilities.General.Interfaces;
 using LordeVan.MiddleTier.NextstopServices.Web;
 using LordeVan.MiddleTier.NextstopServices.RatingServices;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using PerformanceMonitoring;
 
 namespace LordeVan.MiddleTier.NextstopServices.Order

@@ -5,7 +5,7 @@ using LordeVan.Utilities.General.Interfaces;
 using LordeVan.Utilities.Database;
 using LordeVan.MiddleTier.BusinessLogic;
 using LordeVan.MiddleTier.DataAccess.Models;
-using LordeVan.MiddleTier.Enums.SqlEnums;
+using static LordeVan.MiddleTier.Enums.SqlEnums;
 using LordeVan.MiddleTier.Utilities;
 using LordeVan.MiddleTier.Utilities.Constants;
 using System;

@@ -20,6 +20,7 @@ using LordeVan.Utilities.General.Interfaces;
 using LordeVan.Utilities;
 using System.Text;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using LordeVan.MiddleTier.DataAccess.Cache;
 using LordeVan.MiddleTier.NextstopServices.PermissionChecks;
 using LordeVan.Utilities.General.Constants;

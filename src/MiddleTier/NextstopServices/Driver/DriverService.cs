@@ -13,9 +13,9 @@ using log4net;
 
 using LordeVan.MiddleTier.DataAccess.Cache;
 using LordeVan.MiddleTier.DataAccess.Models;
-using LordeVan.MiddleTier.Enums.AccessorialEnums;
-using LordeVan.MiddleTier.Enums.DriverEnums;
-using LordeVan.MiddleTier.Enums.RouteStopEnums;
+using static LordeVan.MiddleTier.Enums.AccessorialEnums;
+using static LordeVan.MiddleTier.Enums.DriverEnums;
+using static LordeVan.MiddleTier.Enums.RouteStopEnums;
 using LordeVan.MiddleTier.NextstopServices.Driver;
 using LordeVan.MiddleTier.NextstopServices.PermissionChecks;
 using LordeVan.MiddleTier.Utilities;
@@ -1322,7 +1322,7 @@ namespace LordeVan.MiddleTier.NextstopServices.Driver
             List<Guid> labelGuids = new List<Guid>();
 
             var parms = new List<SqlParameter>();
-            parms.Add(SqlParameterHelper.createSqlParameter("@SearchColumn", SqlDbType.VarChar, LABEL_SEARCH_COLUMN.DRIVER_ID));
+            parms.Add(SqlParameterHelper.createSqlParameter("@SearchColumn", SqlDbType.VarChar, Enums.DriverEnums.LABEL_SEARCH_COLUMN.DRIVER_ID));
             parms.Add(SqlParameterHelper.createSqlParameter("@DriverID", SqlDbType.Int, driverId));
 
             var dt = db.FetchSP(SP_GET_LABELS_FOR_DRIVER, parms).GetFirstTable();
@@ -1343,7 +1343,7 @@ namespace LordeVan.MiddleTier.NextstopServices.Driver
             List<int> driverIds = new List<int>();
 
             var parms = new List<SqlParameter>();
-            parms.Add(SqlParameterHelper.createSqlParameter("@SearchColumn", SqlDbType.VarChar, LABEL_SEARCH_COLUMN.LABEL_ID));
+            parms.Add(SqlParameterHelper.createSqlParameter("@SearchColumn", SqlDbType.VarChar, Enums.DriverEnums.LABEL_SEARCH_COLUMN.LABEL_ID));
             parms.Add(SqlParameterHelper.createSqlParameter("@LabelID", SqlDbType.UniqueIdentifier, labelId));
 
             var dt = db.FetchSP(SP_GET_LABELS_FOR_DRIVER, parms).GetFirstTable();

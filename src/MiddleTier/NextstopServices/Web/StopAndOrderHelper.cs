@@ -10,7 +10,7 @@ using LordeVan.Utilities.General.Interfaces;
 using LordeVan.MiddleTier.BusinessLogic;
 using LordeVan.MiddleTier.DataAccess.Models;
 using LordeVan.MiddleTier.Enums;
-using LordeVan.MiddleTier.Enums.OrderEnums;
+using static LordeVan.MiddleTier.Enums.OrderEnums;
 using LordeVan.MiddleTier.NextstopServices.Order;
 using LordeVan.MiddleTier.NextstopServices.PermissionChecks;
 using LordeVan.MiddleTier.NextstopServices.RatingServices;

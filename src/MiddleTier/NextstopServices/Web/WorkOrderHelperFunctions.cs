@@ -1,6 +1,6 @@
 using LordeVan.Utilities.General.Exceptions;
 using LordeVan.MiddleTier.DataAccess.Models;
-using LordeVan.MiddleTier.Enums.ParcelEnums;
+using static LordeVan.MiddleTier.Enums.ParcelEnums;
 using System;
 using System.Linq;
 

@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using LordeVan.MiddleTier.DataAccess.Models;
-using LordeVan.MiddleTier.Enums.OrderEnums;
+using static LordeVan.MiddleTier.Enums.OrderEnums;
 using LordeVan.Utilities.General.Exceptions;
 using LordeVan.Utilities.General.Extensions;
-using LordeVan.MiddleTier.Enums.PermissionEnums;
+using static LordeVan.MiddleTier.Enums.PermissionEnums;
 
 namespace LordeVan.MiddleTier.NextstopServices.PermissionChecks
 {

@@ -12,9 +12,9 @@ namespace LordeVan.MiddleTier.NextstopServices
     using LordeVan.MiddleTier.DataAccess.Models;
     using LordeVan.MiddleTier.Utilities;
     using LordeVan.MiddleTier.Enums;
-    using Enums.CacheEnums;
-    using Enums.TopLevelEnums;
-    using Enums.AddressEnums;
+    using static Enums.CacheEnums;
+    using static Enums.TopLevelEnums;
+    using static Enums.AddressEnums;
     using LordeVan.MiddleTier.DataAccess.Cache;
 
 

@@ -12,7 +12,6 @@ using static LordeVan.MiddleTier.Enums.SqlEnums;
 using LordeVan.MiddleTier.NextstopServices.Web.Route;
 using LordeVan.MiddleTier.NextstopServices.Sql;
 using LordeVan.MiddleTier.Enums.Sql;
-using LordeVan.MiddleTier.DataAccess.Models.WorkOrders;
 
 namespace LordeVan.MiddleTier.NextstopServices.Web.Route
 {

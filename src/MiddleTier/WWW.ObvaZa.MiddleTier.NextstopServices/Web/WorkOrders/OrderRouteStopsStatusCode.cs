@@ -5,7 +5,6 @@ using LordeVan.MiddleTier.DataAccess.Sql;
 using LordeVan.MiddleTier.Enums;
 using System.Collections.Generic;
 using static LordeVan.MiddleTier.Enums.StatusCodeEnums;
-using LordeVan.MiddleTier.DataAccess.Models.WorkOrders;
 
 namespace LordeVan.MiddleTier.NextstopServices.Web.Route
 {

@@ -307,7 +307,7 @@ namespace LordeVan.MiddleTier.NextstopServices
         /// <exception cref="ArgumentNullException">If the user is null or not logged in</exception>
         /// <exception cref="DataValidationException">when the data in the downloaded MF is incorrect</exception>
         /// <returns>formatted data for the user</returns>
-        public (string parsedText, string queryResult) PopulateMessageFormatForDisplay(int messageFormatId, decimal topLevelTypeId, User user)
+        public (string Description, string Format) PopulateMessageFormatForDisplay(int messageFormatId, decimal topLevelTypeId, User user)
         {            
             MessageFormat messageFormat = Get(messageFormatId, user);
             return MessageFormatForDisplay(topLevelTypeId, user, messageFormat);
@@ -322,7 +322,7 @@ namespace LordeVan.MiddleTier.NextstopServices
         /// <exception cref="ArgumentNullException">If the user is null or not logged in</exception>
         /// <exception cref="DataValidationException">when the data in the downloaded MF is incorrect</exception>
         /// <returns>Display Text for a Message Format</returns>
-        public (string parsedText, string queryResult) MessageFormatForDisplay(decimal topLevelTypeId, User user, MessageFormat msgFmt)
+        public (string Description, string Format) MessageFormatForDisplay(decimal topLevelTypeId, User user, MessageFormat msgFmt)
         {
             UserAccessChecks.UserCanReadMessageFormats(user);
             string messFormID = msgFmt.id == 0 ? PREVIEW : msgFmt.id.ToString();

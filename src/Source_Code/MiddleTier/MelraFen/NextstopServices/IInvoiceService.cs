@@ -12,7 +12,7 @@ namespace LordeVan.MiddleTier.NextstopServices
                                                       int pageNum = 0, int pageSize = 0);
         InvoiceDates GetInvoiceDates(string custId, User user);
         void EmailInvoice(EmailInvoice emailInvoice, User user);
-        (byte[], string fileName) GenerateInvoicePdf(int custId, int invoiceNumber, User user, DataRow dynamicFields = null);
+        (byte[] pdf, string fileName) GenerateInvoicePdf(int custId, int invoiceNumber, User user, DataRow dynamicFields = null);
 
 
     }

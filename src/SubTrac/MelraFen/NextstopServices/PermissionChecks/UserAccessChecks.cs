@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using LordeVan.Utilities.General.Exceptions;
 using LordeVan.Utilities.General.Extensions;
 using LordeVan.MiddleTier.DataAccess.Models;
-using LordeVan.MiddleTier.Enums.FindEnums;
-using LordeVan.MiddleTier.Enums.PermissionEnums;
+using static LordeVan.MiddleTier.Enums.FindEnums;
+using static LordeVan.MiddleTier.Enums.PermissionEnums;
 
 namespace LordeVan.MiddleTier.NextstopServices.PermissionChecks
 {

@@ -70,7 +70,7 @@ namespace LordeVan.MiddleTier.NextstopServices.Order
         OnDemandOrderStatus RetrieveOnDemandStatus(decimal? orderID, User user);
         void UpdateOnDemandStatus(OnDemandOrderStatus status, User user, bool clearConfirmed = false, bool clearRejected = false, bool skipRowVersionCheck = false);
         int DeleteOnDemandOrderStatus(decimal? orderID, User user);
-        void UpdateOnDemandOrderStatus(decimal? orderID, User user, STATUS_EVENT statusEvent, DateTime? timestamp);
+        void UpdateOnDemandOrderStatus(decimal? orderID, User user, OrderEnums.STATUS_EVENT statusEvent, DateTime? timestamp);
         bool ConfirmOrders(User user, List<decimal?> orderIDs, DateTime confirmedAt);
 
         OnDemandUserFields RetrieveOnDemandUserFields(decimal? OrderID, User user);

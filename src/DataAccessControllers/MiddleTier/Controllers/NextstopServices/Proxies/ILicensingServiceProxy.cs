@@ -2,6 +2,7 @@ using LordeVan.MiddleTier.DataAccess.Models;
 using LordeVan.MiddleTier.NextstopServices.Proxies.Requests;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 
 namespace LordeVan.MiddleTier.NextstopServices.Proxies
 {

@@ -4,8 +4,8 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using LordeVan.MiddleTier.Enums;
-using LordeVan.MiddleTier.Enums.HumanResourceEnums;
-using LordeVan.MiddleTier.Enums.TopLevelEnums;
+using static LordeVan.MiddleTier.Enums.HumanResourceEnums;
+using static LordeVan.MiddleTier.Enums.TopLevelEnums;
 
 namespace LordeVan.MiddleTier.DataAccess.Models
 {
