@@ -37,10 +37,21 @@ namespace LordeVan.Utilities.Database
             return row.GetFromDBIfExists<string>(column, null, null);
         }
 
+        public static string GetFromDBIfExists(this DataRow row, string column, string defaultIfMissing, string defaultIfNull)
+        {
+            return row.GetFromDBIfExists<string>(column, defaultIfMissing, defaultIfNull);
+        }
+
         /// <summary>The column's value; defaultValue when the column is missing or DBNull.</summary>
         public static T GetFromDBIfExists<T>(this DataRow row, string column, T defaultValue = default(T))
         {
             return row.GetFromDBIfExists(column, defaultValue, defaultValue);
+        }
+
+        /// <summary>The column's value; defaultValue (which may be null) when the column is missing or DBNull.</summary>
+        public static T? GetFromDBIfExists<T>(this DataRow row, string column, T? defaultValue) where T : struct
+        {
+            return row.ColumnExists(column) ? row.GetFromDB<T>(column) ?? defaultValue : defaultValue;
         }
 
         public static T GetFromDBIfExists<T>(this DataRow row, string column, T defaultIfMissing, T defaultIfNull)
