@@ -52,6 +52,7 @@ namespace LordeVan.MiddleTier.NextstopServices
         public const int DEFAULT_INET_SESSION_TIMEOUT = 60;
 
         public const int MIN_PASSWORD_LENGTH = 6;
+        private const string SCRYPT_HASH_PREFIX = "$s";
 
         public const string INVALID_CREDENTIALS = "The user ID or password is not valid";
         public const string USER_LOCKED_OUT_FMT = "User {0} is locked out after too many failed sign-in attempts; try again later";
@@ -387,28 +388,19 @@ namespace LordeVan.MiddleTier.NextstopServices
         }
 
         /// <summary>
-        /// Checks a password against its stored hash. Passwords still stored in clear (from before hashing) are
-        /// accepted when equal, and then, when asked, stored hashed.
+        /// Checks a password against its stored scrypt hash. A password still stored in clear (from before hashing)
+        /// is accepted when equal, and then, when asked, stored hashed.
         /// </summary>
         public bool IsPasswordValidWithOptionalUpdate(User user, string plaintextPassword, string hashedPassword, bool performUpdate = true)
         {
             ValidationUtility.ValidateArgumentNonNull(user, nameof(user));
             if (string.IsNullOrEmpty(plaintextPassword) || string.IsNullOrEmpty(hashedPassword)) return false;
 
-            bool isHashMatch;
-            try
-            {
-                isHashMatch = Crypto.ScryptCheck(plaintextPassword, hashedPassword);
-            }
-            catch (Exception e)
-            {
-                // Not a hash: a password stored before hashing was introduced
-                Log.Debug(e.Message, e);
-                isHashMatch = false;
-            }
+            // Hashed passwords are in the scrypt encoding ("$s2$N$r$p$salt$key"): never compared as text
+            if (hashedPassword.StartsWith(SCRYPT_HASH_PREFIX, StringComparison.Ordinal))
+                return Crypto.ScryptCheck(plaintextPassword, hashedPassword);
 
-            if (isHashMatch) return true;
-
+            // A password stored before hashing was introduced
             if (!string.Equals(plaintextPassword, hashedPassword, StringComparison.Ordinal)) return false;
 
             if (performUpdate) StoreHashedPassword(user, plaintextPassword, hashedPassword);
