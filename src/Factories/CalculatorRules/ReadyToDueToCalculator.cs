@@ -2,6 +2,7 @@ using LordeVan.MiddleTier.DataAccess.Models;
 using LordeVan.MiddleTier.Enums;
 using LordeVan.MiddleTier.Utilities;
 using LordeVan.Utilities.General;
+using DateTimeUtility = LordeVan.Utilities.General.DateTimeUtility;
 using LordeVan.Utilities.General.Exceptions;
 using LordeVan.Utilities.General.Extensions;
 using System;

@@ -10,7 +10,7 @@ using LordeVan.MiddleTier.Utilities;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
-using static LordeVan.Utilities.General.Exceptions;
+using LordeVan.Utilities.General.Exceptions;
 
 namespace LordeVan.MiddleTier.NextstopServices
 {

@@ -12,7 +12,7 @@ using LordeVan.MiddleTier.DataAccess.Models;
 using LordeVan.MiddleTier.NextstopServices.PermissionChecks;
 using LordeVan.MiddleTier.Services.Core;
 using LordeVan.MiddleTier.Utilities;
-using static LordeVan.Utilities.General.Exceptions;
+using LordeVan.Utilities.General.Exceptions;
 
 namespace LordeVan.MiddleTier.NextstopServices
 {

@@ -13,7 +13,7 @@ using LordeVan.MiddleTier.Enums;
 using LordeVan.MiddleTier.Utilities;
 using static LordeVan.MiddleTier.Enums.QueryGroupEnums;
 using static LordeVan.MiddleTier.Enums.SqlEnums;
-using static LordeVan.Utilities.General.Exceptions;
+using LordeVan.Utilities.General.Exceptions;
 
 namespace LordeVan.MiddleTier.NextstopServices
 {

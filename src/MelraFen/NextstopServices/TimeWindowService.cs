@@ -14,6 +14,7 @@ using LordeVan.MiddleTier.PerformanceMonitoring;
 using LordeVan.MiddleTier.Rules;
 using LordeVan.MiddleTier.Utilities;
 using LordeVan.Utilities.General;
+using DateTimeUtility = LordeVan.Utilities.General.DateTimeUtility;
 using LordeVan.Utilities.General.Exceptions;
 using LordeVan.Utilities.General.Extensions;
 using LordeVan.Utilities.General.Interfaces;

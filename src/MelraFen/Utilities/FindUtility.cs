@@ -271,7 +271,7 @@ namespace LordeVan.MiddleTier.Utilities
                 {
                     int? conjunction;
 
-                    if (cond.conjunction == CONJUNCTIONS.NO_CONJUNCTION || cond.priority == minimumPriority)
+                    if (cond.conjunction == CONJUNCTION.NO_OP || cond.priority == minimumPriority)
                         conjunction = null;
                     else
                         conjunction = (int?)cond.conjunction;

@@ -5,6 +5,8 @@ using LordeVan.MiddleTier.DataAccess.Models;
 using LordeVan.MiddleTier.Enums;
 using LordeVan.MiddleTier.Utilities;
 using LordeVan.Utilities.General;
+using LordeVan.Utilities.General.Extensions;
+using DateTimeUtility = LordeVan.Utilities.General.DateTimeUtility;
 using LordeVan.Utilities.General.Interfaces;
 using System;
 using System.Collections.Generic;

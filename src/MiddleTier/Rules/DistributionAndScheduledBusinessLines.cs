@@ -3,6 +3,7 @@ using LordeVan.MiddleTier.Enums;
 using LordeVan.MiddleTier.NextstopServices;
 using LordeVan.MiddleTier.NextstopServices.RatingServices;
 using LordeVan.Utilities.General;
+using DateTimeUtility = LordeVan.Utilities.General.DateTimeUtility;
 using LordeVan.Utilities.General.Exceptions;
 using LordeVan.Utilities.General.Extensions;
 using LordeVan.MiddleTier.Utilities;

@@ -143,7 +143,7 @@ namespace LordeVan.NextstopServices.Permissions
         private void IsInetUserAuthorizedToModifyRouteStops(User user)
         {
             string inetUserID = user.GetInetUserID();
-            InetUser user2 = new InetUserService(null).Get(inetUserID, user);
+            InetUser user2 = new InetUserService().Get(inetUserID, user);
             if (!user2.modifyRouteStops)
             {
                 throw new PermissionDeniedException(string.Format("User {0} is not authorized to modify route stops.", inetUserID));

@@ -296,7 +296,7 @@ namespace LordeVan.MiddleTier.NextstopServices
             UserAccessChecks.UserCanReadCustomer(emailInvoice.customerId, user);
 
             IMessageService messageService = new MessageService();
-            IInetUserService inetUserService = new InetUserService(null);
+            IInetUserService inetUserService = new InetUserService();
             ICustomerService customerService = new CustomerService();
 
             InetUser currentUser = inetUserService.Get(user.GetInetUserID(), user);

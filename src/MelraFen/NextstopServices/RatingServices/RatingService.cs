@@ -16,6 +16,8 @@ using LordeVan.MiddleTier.Utilities;
 using LordeVan.Utilities.General.Exceptions;
 using LordeVan.Utilities.General.Constants;
 using LordeVan.Utilities.General;
+using LordeVan.Utilities.General.Extensions;
+using DateTimeUtility = LordeVan.Utilities.General.DateTimeUtility;
 using LordeVan.Utilities.General.Interfaces;
 using LordeVan.Utilities;
 using System.Text;

@@ -39,7 +39,7 @@ namespace LordeVan.MiddleTier.BatchProcessing.Impls
                     IProfileService profileSvc = new ProfileService();
                     var globalProfile = profileSvc.GetGlobalProfile(true);
                     compId = globalProfile.syradexId;
-                    IInetUserService inetUserSvc = new InetUserService(null);
+                    IInetUserService inetUserSvc = new InetUserService();
                     var inetUser = inetUserSvc.GetBypassPermissionChecks(userId);
                     custId = inetUser.custId;
                 }

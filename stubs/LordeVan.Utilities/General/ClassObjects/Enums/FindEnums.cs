@@ -29,14 +29,6 @@ namespace LordeVan.Utilities.General.ClassObjects.Enums
             nullableStringExp
         }
 
-        /// <summary>Conjunctions between find conditions.</summary>
-        public enum CONJUNCTIONS
-        {
-            NO_CONJUNCTION,
-            AND,
-            OR
-        }
-
         public static readonly List<Tuple<string, string, DATA_TYPE>> driverColumnNameTranslationsToDisplay = new List<Tuple<string, string, DATA_TYPE>>
         {
             Tuple.Create("BUSINESS_UNIT_ID", "Business Unit", DATA_TYPE.nullableLongExpSize32),
