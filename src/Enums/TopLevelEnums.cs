@@ -62,7 +62,8 @@ namespace LordeVan.MiddleTier.Enums
         public enum TYPE_SELECTOR
         {
             ON_DEMAND = 0,
-            ROUTE_STOP = 1
+            ROUTE_STOP = 1,
+            ALL = 2
         }
     }
 }

@@ -253,8 +253,8 @@ namespace LordeVan.MiddleTier.NextstopServices
                     timeTo = result.time;
                     if (result.exit) return timeTo;        
                     break;
-                case OrderTypeEnums.BUSINESS_LINE.DISTRIBUTION:
-                case OrderTypeEnums.BUSINESS_LINE.SCHEDULED:
+                case OrderTypeEnums.BUSINESS_LINE.SYRADEX_DISTRIBUTION:
+                case OrderTypeEnums.BUSINESS_LINE.SYRADEX_SCHEDULED:
                     var distributionAndScheduledRule = rules.GetByKey("DistributionAndScheduledBusinessLines");
                     result = TimeWindowUtility.ProcessRuleCalculation(distributionAndScheduledRule, readyToDueTo, timeTo);
                     timeTo = result.time;

@@ -125,7 +125,7 @@ namespace LordeVan.MiddleTier.Rules
                 switch (deliverDays)
                 {
                     case OrderTypeEnums.DELIVER_OPTION.TODAY_NO_ROLLOVER:
-                    case OrderTypeEnums.DELIVER_OPTION.TODAY_ROLLOVER:
+                    case OrderTypeEnums.DELIVER_OPTION.TODAY_WITH_ROLLOVER:
                     case OrderTypeEnums.DELIVER_OPTION.NEXT_DAY:
                     {
                         var res = obj.isReadyTo && obj.orderType.isPickupWithinRestricted
@@ -140,9 +140,9 @@ namespace LordeVan.MiddleTier.Rules
                             return res;
                         break;
                     }
-                    case OrderTypeEnums.DELIVER_OPTION.NEXT_ONE_TO_THREE_DAYS:
-                    case OrderTypeEnums.DELIVER_OPTION.NEXT_TWO_TO_THREE_DAYS:
-                    case OrderTypeEnums.DELIVER_OPTION.NEXT_THREE_TO_THREE_DAYS:
+                    case OrderTypeEnums.DELIVER_OPTION.NEXT_WEEKDAY:
+                    case OrderTypeEnums.DELIVER_OPTION.TWO_WEEKDAYS:
+                    case OrderTypeEnums.DELIVER_OPTION.THREE_WEEKDAYS:
                     {
                         var res = obj.isReadyTo && obj.orderType.isPickupWithinRestricted
                             ? TimeWindowUtility.ProcessRuleCalculation(

@@ -12,7 +12,8 @@ namespace LordeVan.MiddleTier.Enums
         public enum ORDER_LEG_ACTION_TYPE
         {
             PICKUP,
-            DELIVERY
+            DELIVERY,
+            STOP_DELIVERY
         }
         public enum ORDER_STATUS
         {

@@ -31,7 +31,10 @@ namespace LordeVan.MiddleTier.Enums
             FIELDSCAN,        // 1 - Scanned in the field
             XDISPATCH,        // 2 - Cross dispatched assignment
             PAIRED,           // 3 - Assigned to a route stop
-            REQUIREDCOUNT    // 4 - a required parcel count (for counted orders)
+            REQUIREDCOUNT,    // 4 - a required parcel count (for counted orders)
+            CLIENT_INITIATED,       // 5 - created by an internet or dispatcher user
+            DRIVER_INITIATED,       // 6 - created by a driver
+            BASIC_PARCEL_CREATION   // 7 - created with a work order parcel, no assignment source given
         }
 
         public enum PARCEL_ASSIGNMENT_TYPE

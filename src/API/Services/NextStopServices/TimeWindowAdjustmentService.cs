@@ -12,7 +12,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
-using static LordeVan.MiddleTier.NextstopServices.TimeWindowAdjustmentEnums;
+using static LordeVan.MiddleTier.Enums.TimeWindowAdjustmentEnums;
 
 namespace LordeVan.MiddleTier.NextstopServices
 {

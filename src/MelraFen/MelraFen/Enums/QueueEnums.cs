@@ -38,6 +38,8 @@ namespace LordeVan.MiddleTier.Enums
             ROUTE_STOP_STATUS_CODE_UPDATED = 31,
             ORDER_STATUS_CODE_UPDATED = 32,
             ROUTE_STOP_UNASSIGNED_FROM_DRIVER = 33,
+            DRIVER_ENROUTE_TO_PICKUP = 34,
+            DRIVER_ENROUTE_TO_DELIVER = 35,
 
             /// <summary>The action type for orders placed off-hours.</summary>
             /// <remarks>Placed in this namespace because some projects do not have an explicit dependency on the DataAccess project.</remarks>

@@ -92,7 +92,9 @@ namespace LordeVan.MiddleTier.Enums
             GOOGLE,
             CDYNE,
             UNKNOWN,
-            NOT_SUPPORTED
+            NOT_SUPPORTED,
+            MANUAL,
+            VALIDATED
         }
 
         public enum ADDRESS_VALIDATION

@@ -39,7 +39,9 @@ namespace LordeVan.MiddleTier.Enums
             SHIPPING_LABEL = 5,
             ORDER_REPORT = 6,
             XD_SHIPPING_LABEL = 7,
-            DISPATCH_TICKET = 2
+            DISPATCH_TICKET = 2,
+            ExpressUserShippingLabel = 8,
+            CloudExpressUserShippingLabel = 9
         }
 
         public enum SHIPMENT_TYPE

@@ -82,8 +82,8 @@ namespace LordeVan.MiddleTier.NextstopServices.Web
                                                                 string searchText = "")
         {
             GeofenceDetails geofenceDetails = new GeofenceDetails();
-            GeofenceEnums.GEOFENCING_SEARCH_TYPE sortColumn = sortCol ?? GeofenceEnums.GEOFENCING_SEARCH_TYPE.Type;
-            SqlEnums.SORT_ORDER sortDirection = sortDir ?? SqlEnums.SORT_ORDER.ASC;
+            GeofenceEnums.GEOFENCING_SEARCH_TYPE sortColumn = sortCol ?? GeofenceEnums.GEOFENCING_SEARCH_TYPE.TYPE;
+            SqlEnums.SORT_ORDER sortDirection = sortDir ?? SqlEnums.SORT_ORDER.ASCENDING;
             GeofenceEnums.GEOFENCING_SEARCH_TYPE searchColumn = searchCol.GetValueOrDefault();
 
             SqlParameter totalCount = SqlParameterHelper.createSqlParameter("TotalCount", SqlDbType.Int, ParameterDirection.Output);

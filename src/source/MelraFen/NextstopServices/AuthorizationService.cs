@@ -30,7 +30,7 @@ namespace LordeVan.MiddleTier.NextstopServices
             if (type == AuthenticationEnums.AUTHENTICATION_TYPES.DISPATCHER)
                 throw new DataValidationException(XD_USER_NO_EMAIL_ERROR);
 
-            var userType = type == AuthenticationEnums.AUTHENTICATION_TYPES.INTERNET ? "InternetUser" : type.ToString();
+            var userType = type == AuthenticationEnums.AUTHENTICATION_TYPES.INTERNET_USER ? "InternetUser" : type.ToString();
             var existingEmailAddress = false;
 
             if (emailAddress == null)

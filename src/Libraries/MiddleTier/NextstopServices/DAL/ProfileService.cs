@@ -196,9 +196,9 @@ namespace LordeVan.MiddleTier.NextstopServices
             var profile = GetGlobalProfile(true);
             switch (type)
             {
-                case TYPE_SELECTOR.ONDEMAND:
+                case TYPE_SELECTOR.ON_DEMAND:
                     return profile.pcsWghtCalcMethodForOnDemandScan;
-                case TYPE_SELECTOR.ROUTESTOP:
+                case TYPE_SELECTOR.ROUTE_STOP:
                 default:
                     return profile.pcsWghtCalcMethodForRoutedScan;
             }

@@ -14,6 +14,7 @@ namespace LordeVan.MiddleTier.Enums
             EAST,//+
             SOUTH,//-
             WEST,//-
+            USER_ENTERED,
         }
 
         /// <summary>
@@ -70,6 +71,7 @@ namespace LordeVan.MiddleTier.Enums
             BING_MAP_POINT_WS,
             BING_REST,
             GOOGLE,
+            UNKNOWN,
         }
     }
 }
