@@ -17,6 +17,8 @@ using LordeVan.MiddleTier.BusinessLogic;
 using LordeVan.Utilities.General.Interfaces;
 using LordeVan.Utilities.General.Extensions;
 using LordeVan.MiddleTier.DataAccess;
+using ParcelType = LordeVan.MiddleTier.DataAccess.Models.ParcelType;
+using ParcelTypeTranslation = LordeVan.MiddleTier.DataAccess.Models.ParcelTypeTranslation;
 
 namespace LordeVan.MiddleTier.NextstopServices
 {

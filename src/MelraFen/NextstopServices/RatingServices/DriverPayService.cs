@@ -1,6 +1,7 @@
 using LordeVan.MiddleTier.BusinessLogic;
 using LordeVan.MiddleTier.DataAccess;
 using LordeVan.MiddleTier.DataAccess.Models;
+using Customer = LordeVan.MiddleTier.DataAccess.Models.Customer;
 using LordeVan.MiddleTier.NextstopServices.Catalog;
 using LordeVan.MiddleTier.NextstopServices.Driver;
 using LordeVan.MiddleTier.NextstopServices.Order;
