@@ -14,7 +14,7 @@ using LordeVan.Utilities.General.Exceptions;
 using LordeVan.Utilities.General.Extensions;
 using LordeVan.Utilities.Database;
 using LordeVan.MiddleTier.Enums;
-using ImportAuditEnums = LordeVan.MiddleTier.DataAccess.Models.ImportAudit.Enums;
+using ImportAuditEnums = global::ImportAuditEnums;
 
 
 namespace LordeVan.MiddleTier.NextstopServices
@@ -139,7 +139,7 @@ namespace LordeVan.MiddleTier.NextstopServices
 			if (auditType == LordeVan.MiddleTier.Enums.TopLevelEnums.TYPE_SELECTOR.ON_DEMAND)
 			{
 				UserAccessChecks.UserCanDeleteImportedOrders(user);
-				if (importAudit.type != ImportAudit.Enums.IMPORT_TYPE.ON_DEMAND)
+				if (importAudit.type != ImportAuditEnums.IMPORT_TYPE.ON_DEMAND)
 				{
 					throw new DataValidationException(ONLY_ONDEMAND_CAN_BE_CANCELED_ERR);
 				}
@@ -176,7 +176,7 @@ namespace LordeVan.MiddleTier.NextstopServices
 		{
 			var audit = new ImportAudit();
 			audit.custId = row.GetFromDB<int>("CustID").Value;
-			audit.type = EnumUtility.GetByDescription<ImportAudit.Enums.IMPORT_TYPE>(row.GetFromDB("Type"));
+			audit.type = EnumUtility.GetByDescription<ImportAuditEnums.IMPORT_TYPE>(row.GetFromDB("Type"));
 			audit.totalSuccessful = row.GetFromDB<int>("TotalSuccessful");
 			audit.totalFailed = row.GetFromDB<int>("TotalFailed");
 			audit.processDate = row.GetFromDB<DateTime>("ProcessDate").Value;

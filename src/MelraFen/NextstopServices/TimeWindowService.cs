@@ -9,7 +9,7 @@ using LordeVan.MiddleTier.DataAccess.Cache;
 using LordeVan.MiddleTier.DataAccess.Models;
 using LordeVan.MiddleTier.Enums;
 using LordeVan.MiddleTier.NextstopServices.Order;
-using LordeVan.MiddleTier.PerformanceMonitoring;
+using PerformanceMonitoring;
 using LordeVan.MiddleTier.Rules;
 using LordeVan.MiddleTier.Utilities;
 using LordeVan.Utilities.General;

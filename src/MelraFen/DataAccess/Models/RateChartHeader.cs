@@ -2,7 +2,6 @@ using LordeVan.MiddleTier.Enums;
 using LordeVan.MiddleTier.Utilities;
 using LordeVan.MiddleTier.Utilities.Attributes;
 using System.ComponentModel.DataAnnotations;
-using static LordeVan.MiddleTier.Enums.CommonEnums;
 using static LordeVan.MiddleTier.Enums.FindEnums;
 using static LordeVan.MiddleTier.Enums.RatingEnums;
 

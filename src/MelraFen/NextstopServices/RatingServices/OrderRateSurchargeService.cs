@@ -7,7 +7,7 @@ using LordeVan.MiddleTier.DataAccess.Daos;
 using LordeVan.MiddleTier.DataAccess.Models;
 using LordeVan.MiddleTier.Enums;
 using LordeVan.MiddleTier.NextstopServices.Order;
-using LordeVan.MiddleTier.PerformanceMonitoring;
+using PerformanceMonitoring;
 using LordeVan.MiddleTier.Utilities;
 using LordeVan.Utilities.General;
 using LordeVan.Utilities.General.Interfaces;

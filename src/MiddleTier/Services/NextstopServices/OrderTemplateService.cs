@@ -7,7 +7,6 @@ using LordeVan.MiddleTier.Utilities;
 using Microsoft.VisualBasic;
 using System.Transactions;
 using ExpressMapper;
-using static LordeVan.MiddleTier.Utilities.BooleanExp;
 
 namespace LordeVan.MiddleTier.NextstopServices
 {

@@ -10,7 +10,6 @@ using Newtonsoft.Json;
 using System;
 using System.Runtime.Caching;
 using static LordeVan.MiddleTier.Enums.ParcelEnums;
-using static LordeVan.MiddleTier.Enums.SurchargeEnums;
 using static LordeVan.MiddleTier.Enums.OrderEnums;
 using LordeVan.MiddleTier.NextstopServices.ServiceMethods;
 using SyradexUtilities;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using LordeVan.MiddleTier.DataAccess.Models;
-using LordeVan.MiddleTier.DataAccess.Utilities;
+using LordeVan.MiddleTier.Utilities;
 using LordeVan.Utilities.General.Extensions;
 
 namespace LordeVan.MiddleTier.Rules

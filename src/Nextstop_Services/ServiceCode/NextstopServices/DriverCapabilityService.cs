@@ -5,7 +5,7 @@ using LordeVan.Utilities.General.Interfaces;
 using LordeVan.MiddleTier.BusinessLogic;
 using LordeVan.MiddleTier.Core.Entities.Drivers;
 using LordeVan.MiddleTier.DataAccess.Models;
-using LordeVan.MiddleTier.DataAccess.Models.Enum;
+using LordeVan.MiddleTier.Enums;
 using LordeVan.MiddleTier.NextstopServices.Parameters;
 using LordeVan.MiddleTier.NextstopServices.PermissionChecks;
 using LordeVan.MiddleTier.Utilities;

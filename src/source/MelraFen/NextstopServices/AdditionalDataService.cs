@@ -11,7 +11,6 @@ using System.Data.SqlClient;
 using LordeVan.MiddleTier.BusinessLogic;
 using LordeVan.MiddleTier.DataAccess.Models;
 using LordeVan.MiddleTier.NextstopServices.PermissionChecks;
-using LordeVan.MiddleTier.NextstopServices.Route;
 
 namespace LordeVan.MiddleTier.NextstopServices
 {

@@ -19,7 +19,7 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
 using System.Text.RegularExpressions;
-using IFileService = LordeVan.MiddleTier.NextstopServices.Web.Order.IFileService;
+using IFileService = LordeVan.MiddleTier.NextstopServices.IFileService;
 
 namespace LordeVan.MiddleTier.NextstopServices.Web
 {

@@ -7,7 +7,6 @@ using LordeVan.Utilities.General.Exceptions;
 using LordeVan.MiddleTier.Utilities;
 using static LordeVan.MiddleTier.Enums.WorkOrderEnums;
 using LordeVan.MiddleTier.Enums.WorkOrder;
-using static LordeVan.MiddleTier.Enums.SearchEnums;
 using LordeVan.MiddleTier.Constants;
 
 namespace LordeVan.MiddleTier.Utilities

@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using LordeVan.MiddleTier.DataAccess.Sql;
 using System.Data.Common;
-using LordeVan.MiddleTier.NextstopServices.Route;
 using static LordeVan.MiddleTier.Enums.RouteStopEnums;
 using static LordeVan.MiddleTier.Enums.SqlEnums;
 using LordeVan.MiddleTier.NextstopServices.Web.Route;
