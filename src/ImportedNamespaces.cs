@@ -38,7 +38,11 @@ namespace LordeVan.MiddleTier.DataAccess.Validations { }
 namespace LordeVan.MiddleTier.DataAccess.Validators { }
 namespace LordeVan.MiddleTier.DataAccessInterfaces { }
 namespace LordeVan.MiddleTier.DataServices.Web { }
+namespace LordeVan.MiddleTier.Enums.ColumnEnums.Mappings { }
 namespace LordeVan.MiddleTier.Enums.Extensions { }
+namespace LordeVan.MiddleTier.Enums.Mappings { }
+namespace LordeVan.MiddleTier.Enums.Mappings.AddressEnums { }
+namespace LordeVan.MiddleTier.Enums.Mappings.ProfileEnums { }
 namespace LordeVan.MiddleTier.Enums.Sql { }
 namespace LordeVan.MiddleTier.Enums.WorkOrder { }
 namespace LordeVan.MiddleTier.EnumsMapper { }
