@@ -357,7 +357,7 @@ namespace LordeVan.MiddleTier.NextstopServices
         {
             ICustomProcedureService customProcedureService = new CustomProcedureService();
             CustomProcedure customProc = customProcedureService.Get(customProcId, user.ElevatePrivilege());
-            if (customProc.type != CustomProcedureEnums.CUSTOM_PROC_TYPE.INVOICE)
+            if (customProc.type != CustomReportFormatEnums.CUSTOM_PROCEDURE_TYPES.INVOICE_EXPORT)
             {
                 throw new DataValidationException(CUSTOM_PROC_NOT_FOR_INVOICE_USE);
             }
