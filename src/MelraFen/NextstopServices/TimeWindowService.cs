@@ -10,7 +10,7 @@ using LordeVan.MiddleTier.DataAccess.Cache;
 using LordeVan.MiddleTier.DataAccess.Models;
 using LordeVan.MiddleTier.Enums;
 using LordeVan.MiddleTier.NextstopServices.Order;
-using LordeVan.MiddleTier.PerformanceMonitoring;
+using PerformanceMonitoring;
 using LordeVan.MiddleTier.Rules;
 using LordeVan.MiddleTier.Utilities;
 using LordeVan.Utilities.General;
@@ -255,8 +255,8 @@ namespace LordeVan.MiddleTier.NextstopServices
                     timeTo = result.time;
                     if (result.exit) return timeTo;        
                     break;
-                case OrderTypeEnums.BUSINESS_LINE.DISTRIBUTION:
-                case OrderTypeEnums.BUSINESS_LINE.SCHEDULED:
+                case OrderTypeEnums.BUSINESS_LINE.SYRADEX_DISTRIBUTION:
+                case OrderTypeEnums.BUSINESS_LINE.SYRADEX_SCHEDULED:
                     var distributionAndScheduledRule = rules.GetByKey("DistributionAndScheduledBusinessLines");
                     result = TimeWindowUtility.ProcessRuleCalculation(distributionAndScheduledRule, readyToDueTo, timeTo);
                     timeTo = result.time;
