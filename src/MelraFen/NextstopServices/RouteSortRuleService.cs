@@ -267,7 +267,7 @@ namespace LordeVan.MiddleTier.NextstopServices
 
             //Remove
             List<SqlParameter> spParams = new List<SqlParameter>();
-            DataTable idTable = ListToDataTable(ids, "ID");
+            DataTable idTable = DataTableUtility.ListToDataTable(ids, "ID");
             spParams.Add(createSqlParameter("@IDList", SqlDbType.Structured, idTable));
 
             SqlParameter rowCountParam = createSqlParameter("@RowCount", SqlDbType.Int, ParameterDirection.Output);

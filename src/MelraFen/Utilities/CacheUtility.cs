@@ -62,7 +62,7 @@ namespace LordeVan.MiddleTier.Utilities
 		/// <param name="key">The unique identifier for the cached item.</param>
 		/// <param name="lookupFunction">A function instance that helps perform the data retrieval itself, most likely a reference to a SQL query in the service.</param>
 		/// <returns></returns>
-		public static V Memoize<K, V>(ConcurrentDictionary<K, V> memoHash, K key, Func<K, V> lookupFunction)
+		public static V Memoize<K, V>(this ConcurrentDictionary<K, V> memoHash, K key, Func<K, V> lookupFunction)
 		{
 			#region DEBUGGING CODE, DISABLES CACHING TO FORCE APP TO RECALCULATE EVERYTHING
 			if (memoizationDisabled)
@@ -83,7 +83,7 @@ namespace LordeVan.MiddleTier.Utilities
 		/// <param name="keys">The unique identifier key provided by a list of IDs </param>
 		/// <param name="lookupFunction">A function instance that helps perform the data retrieval itself, most likely a reference to a SQL query in the service.</param>
 		/// <returns></returns>
-		public static R Memoize<K, V, R>(ConcurrentDictionary<K, V> memoHash, List<K> keys, Func<List<K>, R> lookupFunction, Func<V, K> keySelector)
+		public static R Memoize<K, V, R>(this ConcurrentDictionary<K, V> memoHash, List<K> keys, Func<List<K>, R> lookupFunction, Func<V, K> keySelector)
 			where R : List<V>
 		{
 			#region DEBUGGING CODE, DISABLES CACHING TO FORCE APP TO RECALCULATE EVERYTHING

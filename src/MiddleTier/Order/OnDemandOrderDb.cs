@@ -214,7 +214,7 @@ namespace LordeVan.MiddleTier.NextstopServices.Order
         public List<OrderDM.OnDemandOrder> SelectMany(List<decimal> orderIds, OrderDM.User user)
         {
             orderIds.ValidateCollectionPropertyNonNullNonEmpty("order id(s)");
-            user.ValidateArgumentNonNull("user");
+            ValidationUtility.ValidateArgumentNonNull(user, "user");
 
             var orders = new List<OrderDM.OnDemandOrder>();
             var canViewDriverPay = false;
@@ -308,8 +308,8 @@ namespace LordeVan.MiddleTier.NextstopServices.Order
         public OrderDM.OnDemandOrderSync SyncOrders(OrderDM.OnDemandOrderSyncRequests requests, OrderDM.User user, int driverId,
             int completedLookBackMinutes, int maxDaysOverdue, int? lookForwardMinutes = null)
         {
-            requests.ValidateArgumentNonNull("id list");
-            user.ValidateArgumentNonNull("user");
+            ValidationUtility.ValidateArgumentNonNull(requests, "id list");
+            ValidationUtility.ValidateArgumentNonNull(user, "user");
 
             OrderDM.OnDemandOrderSync retVal = new OrderDM.OnDemandOrderSync();
             List<SqlParameter> ops = new List<SqlParameter>
@@ -719,7 +719,7 @@ namespace LordeVan.MiddleTier.NextstopServices.Order
         #region Order Labels
         public List<Guid> GetLabelGuidsForOrder(decimal orderId)
         {
-            orderId.ValidateArgumentNonNull("orderId");
+            ValidationUtility.ValidateArgumentNonNull(orderId, "orderId");
 
             var labelGuids = new List<Guid>();
             var ops = new List<SqlParameter>();
@@ -736,7 +736,7 @@ namespace LordeVan.MiddleTier.NextstopServices.Order
 
         public List<decimal> GetOrderIdsForLabel(Guid labelId)
         {
-            labelId.ValidateArgumentNonNull("labelId");
+            ValidationUtility.ValidateArgumentNonNull(labelId, "labelId");
 
             var orderIds = new List<decimal>();
             var ops = new List<SqlParameter>();
@@ -762,7 +762,7 @@ namespace LordeVan.MiddleTier.NextstopServices.Order
 
         public int DeleteLabelForOrder(Guid labelId, decimal orderId)
         {
-            labelId.ValidateArgumentNonNull("labelId");
+            ValidationUtility.ValidateArgumentNonNull(labelId, "labelId");
 
             SqlParameter rowCntParam = SqlParameterHelper.createSqlParameter("@RowCount", SqlDbType.Int, ParameterDirection.Output);
             List<SqlParameter> ops = new List<SqlParameter>();

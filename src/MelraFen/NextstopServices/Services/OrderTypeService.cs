@@ -149,7 +149,7 @@ namespace LordeVan.MiddleTier.NextstopServices
 
             UserAccessChecks.UserCanCreateOrderTypes(user);
 
-            orderType.ValidateObject();
+            ValidationUtility.ValidateObject(orderType);
 
             var parameters = GetParameters(orderType, user);
 
@@ -165,8 +165,8 @@ namespace LordeVan.MiddleTier.NextstopServices
 
             UserAccessChecks.UserCanUpdateOrderTypes(user);
 
-            orderType.ValidateObject();
-            if (!skipRowVersionCheck) orderType.rowVersion.ValidatePropertyNonNull("rowVersion");
+            ValidationUtility.ValidateObject(orderType);
+            if (!skipRowVersionCheck) ValidationUtility.ValidatePropertyNonNull(orderType.rowVersion, "rowVersion");
 
             var parameters = GetParameters(orderType, user);
 

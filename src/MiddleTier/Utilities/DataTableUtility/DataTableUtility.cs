@@ -46,7 +46,7 @@ namespace LordeVan.MiddleTier.Utilities
         /// <param name="listToConvert"></param>
         /// <param name="columnName">The name of the column to populate in the data table</param>
         /// <returns>A data table with one table and one column name</returns>
-        public static DataTable ListToDataTable<T>(List<T> listToConvert, string columnName)
+        public static DataTable ListToDataTable<T>(this List<T> listToConvert, string columnName = "ID")
         {
             //if the temp list is empty just initialize it here so 
             //we can make the datatable without nulls

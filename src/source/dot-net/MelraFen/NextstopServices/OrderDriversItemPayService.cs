@@ -424,7 +424,7 @@ namespace LordeVan.MiddleTier.NextstopServices
         /// <returns></returns>
         private List<ParentObjFromOrderDriverId> GetParentIdsFromOrderDriverIds(List<int> orderDriversPkids)
         {
-            orderDriversPkids.ValidateArgumentNonNull(nameof(orderDriversPkids));
+            ValidationUtility.ValidateArgumentNonNull(orderDriversPkids, nameof(orderDriversPkids));
             if (orderDriversPkids.IsNullOrEmpty()) return new List<ParentObjFromOrderDriverId>();
 
             Func<IList<int>, List<ParentObjFromOrderDriverId>> missingLambda = (ids) =>

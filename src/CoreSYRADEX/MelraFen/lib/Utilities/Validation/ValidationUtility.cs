@@ -98,7 +98,7 @@ namespace LordeVan.MiddleTier.Utilities
 				throw new ArgumentNullException(argName);
 		}
 
-		public static decimal GetOrderIdValueOrThrowException(decimal? orderId)
+		public static decimal GetOrderIdValueOrThrowException(this decimal? orderId)
 		{
 			if (orderId == null)
 				throw new ArgumentNullException("order ID");
@@ -106,7 +106,7 @@ namespace LordeVan.MiddleTier.Utilities
 			return orderId.Value;
 		}
 
-		public static T GetValueOrThrowException<T>(T? argument, string argName) where T:struct
+		public static T GetValueOrThrowException<T>(this T? argument, string argName) where T:struct
 		{
 			if (argument == null)
 				throw new ArgumentNullException(argName);
@@ -152,7 +152,7 @@ namespace LordeVan.MiddleTier.Utilities
 		/// </summary>
 		/// <param name="property">Collectible object property</param>
 		/// <param name="propName">Property name</param>
-		public static void ValidateCollectionPropertyNonNullNonEmpty(ICollection property, string propName)
+		public static void ValidateCollectionPropertyNonNullNonEmpty(this ICollection property, string propName)
 		{
 			if (property == null || property.Count == 0)
 				throw new NoNullAllowedException(string.Format(COLLECTION_CANNOT_BE_NULL_OR_EMPTY, propName));
@@ -175,13 +175,13 @@ namespace LordeVan.MiddleTier.Utilities
 		/// <param name="arg">Value to check</param>
 		/// <param name="argName">Name of int in question</param>
 		/// <param name="treatZeroAsPositive">Whether to treat zero as positive in the test</param>
-		public static void ValidatePositiveIntVal(int arg, string argName, bool treatZeroAsPositive = false)
+		public static void ValidatePositiveIntVal(this int arg, string argName, bool treatZeroAsPositive = false)
 		{
 			if (treatZeroAsPositive ? arg < 0 : arg <= 0)
 				throw new DataValidationException(string.Format(INT_ARGUMENT_MUST_BE_POSITIVE, argName));
 		}
 
-		public static void ValidateIsNullOrPositiveIntVal(int? arg, string argName, bool treatZeroAsPositive = false)
+		public static void ValidateIsNullOrPositiveIntVal(this int? arg, string argName, bool treatZeroAsPositive = false)
 		{
 			if (arg.HasValue)
 				ValidatePositiveIntVal(arg.Value, argName, treatZeroAsPositive);
@@ -243,7 +243,7 @@ namespace LordeVan.MiddleTier.Utilities
 		/// <typeparam name="T">Type of enum</typeparam>
 		/// <param name="enumValue">Enum value</param>
 		/// <param name="enumTypeDescription">Enum type description (should be generic)</param>
-		public static void ValidateEnumExists<T>(T enumValue, string enumTypeDescription) where T : struct, IConvertible
+		public static void ValidateEnumExists<T>(this T enumValue, string enumTypeDescription) where T : struct, IConvertible
 		{
 			if (!EnumUtility.Exists(enumValue))
 				throw new DataValidationException(string.Format(NOT_VALID_ENUM, enumValue, enumTypeDescription, EnumUtility.GetDelimitedList<T>(@", ", false)));
@@ -281,7 +281,7 @@ namespace LordeVan.MiddleTier.Utilities
 		/// <typeparam name="T">Enum type</typeparam>
 		/// <param name="enumValue">Enum value</param>
 		/// <param name="allowedEnums">List of allowed enums</param>
-		public static void ValidateEnumInSubset<T>(T enumValue, IList<T> allowedEnums)
+		public static void ValidateEnumInSubset<T>(this T enumValue, IList<T> allowedEnums)
 		{
 			if (!allowedEnums.Contains(enumValue))
 				throw new DataValidationException(string.Format(ENUM_NOT_IN_SUBSET, enumValue, string.Join(", ", allowedEnums)));
