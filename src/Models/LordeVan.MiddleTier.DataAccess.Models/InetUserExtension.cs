@@ -56,7 +56,7 @@ namespace LordeVan.MiddleTier.DataAccess.Models
             this.isSuperUser = isSuperUser;
         }
 
-        private InetUser inetUser => _inetUser ?? (_inetUser = new NextstopServices.InetUserService(null).GetBypassPermissionChecks(strID));
+        private InetUser inetUser => _inetUser ?? (_inetUser = new NextstopServices.InetUserService().GetBypassPermissionChecks(strID));
 
         public override String GetCreatedByUpdatedByString()
         {
@@ -236,7 +236,7 @@ namespace LordeVan.MiddleTier.DataAccess.Models
                 {
                     case PARENT_DOC_TYPE.ORDER:
                         IOnDemandService orderService = new OnDemandService();
-                        OnDemandOrder order = orderService.RetrieveOnDemandOrder(key.Item2, isElevated: ElevatePrivilege());
+                        OnDemandOrder order = orderService.RetrieveOnDemandOrder(key.Item2, user: ElevatePrivilege());
                         return IsCustomerAllowed(order.custId) && inetUser.viewDetailTracking ? UserAccessPermissions.GetAllAllowed() : UserAccessPermissions.GetAllForbidden();
                     case PARENT_DOC_TYPE.ROUTE_STOP:
                         IRouteStopService stopService = new RouteStopService();

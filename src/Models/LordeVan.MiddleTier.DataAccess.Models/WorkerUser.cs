@@ -71,7 +71,7 @@ namespace LordeVan.MiddleTier.DataAccess.Models
                 {
                     case PARENT_DOC_TYPE.ORDER:
                         IOnDemandService orderService = new OnDemandService();
-                        OnDemandOrder order = orderService.RetrieveOnDemandOrder(key.Item2, isElevated: ElevatePrivilege());
+                        OnDemandOrder order = orderService.RetrieveOnDemandOrder(key.Item2, user: ElevatePrivilege());
                         return order.orderStatus.delivered == null ? UserAccessPermissions.GetAllAllowed() : UserAccessPermissions.GetListOnly();
                     case PARENT_DOC_TYPE.ROUTE_STOP:
                         IRouteStopService stopService = new RouteStopService();

@@ -411,14 +411,14 @@ namespace LordeVan.MiddleTier.DataAccess.Models
         public virtual UserAccessPermissions InetUserIsAllowed(string inetUserId) { return isElevated ? UserAccessPermissions.GetAllAllowed() : UserAccessPermissions.GetAllForbidden(); }
 
         public virtual UserAccessPermissions GetOrderTypePermissions() { return isElevated ? UserAccessPermissions.GetAllAllowed() : UserAccessPermissions.GetReadOnly(); }
-        public virtual UserAccessPermissions GetQueryGroupPermissions(int? queryGroupId) { return isElevated ? UserAccessPermissions.GetAllAllowed() : UserAccessPermissions.GetAllForbidden(); }
+        public virtual UserAccessPermissions GetQueryGroupPermissions(int? queryGroupId = null) { return isElevated ? UserAccessPermissions.GetAllAllowed() : UserAccessPermissions.GetAllForbidden(); }
         public virtual UserAccessPermissions GetQueryGroupMovePermissions() { return isElevated ? UserAccessPermissions.GetAllAllowed() : UserAccessPermissions.GetAllForbidden(); }
         public virtual UserAccessPermissions GetQueryDefinitionPermissions() { return isElevated ? UserAccessPermissions.GetAllAllowed() : UserAccessPermissions.GetAllForbidden(); }
         public virtual UserAccessPermissions GetQueryMaxRowValuePermissions() { return isElevated ? UserAccessPermissions.GetAllAllowed() : UserAccessPermissions.GetAllForbidden(); }
         public virtual UserAccessPermissions GetLabelsPermissions() { return isElevated ? UserAccessPermissions.GetAllAllowed() : UserAccessPermissions.GetAllForbidden(); }
         public virtual bool CanRunFindsForTable(LordeVan.MiddleTier.Enums.FindEnums.FIND_OPTIONS findTable) { return isElevated; }
         public virtual UserAccessPermissions GetAdvancedFindPermissions() { return isElevated ? UserAccessPermissions.GetAllAllowed() : UserAccessPermissions.GetAllForbidden(); }
-        public virtual UserAccessPermissions GetCustomProcedurePermissions(int? customProcedureId) { return isElevated ? UserAccessPermissions.GetAllAllowed() : UserAccessPermissions.GetAllForbidden(); }
+        public virtual UserAccessPermissions GetCustomProcedurePermissions(int? customProcedureId = null) { return isElevated ? UserAccessPermissions.GetAllAllowed() : UserAccessPermissions.GetAllForbidden(); }
         public virtual UserAccessPermissions GetContractStopPermissions() { return isElevated ? UserAccessPermissions.GetAllAllowed() : UserAccessPermissions.GetAllForbidden(); }
         public virtual UserAccessPermissions GetContractStopRatePermissions() { return isElevated ? UserAccessPermissions.GetAllAllowed() : UserAccessPermissions.GetAllForbidden(); }
         public virtual UserAccessPermissions GetContractStopRemarksPermissions() { return isElevated ? UserAccessPermissions.GetAllAllowed() : UserAccessPermissions.GetAllForbidden(); }

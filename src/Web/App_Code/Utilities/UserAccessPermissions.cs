@@ -8,7 +8,7 @@ namespace LordeVan.MiddleTier.DataAccess.Models {
         /// <summary>
         /// Primary constructor.
         /// </summary>
-        public UserAccessPermissions(bool canCreate, bool canRead, bool canUpdate, bool canDelete, bool? canList = null, string message = null) {
+        public UserAccessPermissions(bool canCreate, bool canRead, bool canUpdate, bool canDelete = false, bool? canList = null, string message = null) {
             this.canCreate = canCreate;
             this.canRead = canRead;
             this.canUpdate = canUpdate;
