@@ -21,7 +21,6 @@ namespace LordeVan.MiddleTier.NextstopServices
     /// <summary>
     /// Sign-in of drivers, workers, internet users and XD users: password checks (with re-hashing of passwords still
     /// stored the old way), tokens (only their hash is stored), log-out, password changes and the customer login audit.
-    /// Each kind of sign-in stays subject to the licence key of the global profile.
     /// </summary>
     public class AuthenticationService : IAuthenticationService
     {
@@ -59,7 +58,6 @@ namespace LordeVan.MiddleTier.NextstopServices
         public const string DRIVER_NOT_ACTIVE_FMT = "Driver {0} is not active";
         public const string PASSWORD_TOO_SHORT_FMT = "The password must be at least {0} characters long";
         public const string PASSWORD_REQUIRED = "A password is required";
-        public const string NOT_LICENSED_FMT = "The licence key does not allow {0} sign-in";
 
         public AuthenticationService() : this(new dbUtility(BusinessLogicHelperMethods.GetConnectionString())) { }
 
@@ -128,8 +126,6 @@ namespace LordeVan.MiddleTier.NextstopServices
 
         public LordeVan.MiddleTier.DataAccess.Models.Driver ValidateDriverAuth(int driverId)
         {
-            ValidateLicensed(AuthenticationEnums.AUTHENTICATION_TYPES.DRIVER);
-
             LordeVan.MiddleTier.NextstopServices.Driver.IDriverService driverService = new LordeVan.MiddleTier.NextstopServices.Driver.DriverService(db);
             LordeVan.MiddleTier.DataAccess.Models.Driver driver;
             try
@@ -218,8 +214,6 @@ namespace LordeVan.MiddleTier.NextstopServices
         public string CreateInternetUserToken(string userId, string plaintextPassword)
         {
             ValidationUtility.ValidateArgumentNonNull(userId, nameof(userId));
-            ValidateLicensed(AuthenticationEnums.AUTHENTICATION_TYPES.INTERNET_USER);
-
             InetUser inetUser = GetInetUser(userId);
             ValidateNotLockedOut(inetUser, userId);
 
@@ -248,7 +242,6 @@ namespace LordeVan.MiddleTier.NextstopServices
             AuthenticatedEntity existing = GetLiveEntity(username, token, AuthenticationEnums.AUTHENTICATION_TYPES.INTERNET_USER);
             if (existing != null)
             {
-                ValidateLicensed(AuthenticationEnums.AUTHENTICATION_TYPES.INTERNET_USER);
                 return existing;
             }
 
@@ -293,8 +286,6 @@ namespace LordeVan.MiddleTier.NextstopServices
         public string CreateXdUserToken(string userId, string plaintextPassword, string deviceType, string appVersion, string pushToken)
         {
             ValidationUtility.ValidateArgumentNonNull(userId, nameof(userId));
-            ValidateLicensed(AuthenticationEnums.AUTHENTICATION_TYPES.DISPATCHER);
-
             XdUser xdUser = GetXdUser(userId);
             ValidateNotLockedOut(xdUser, userId);
             if (!IsPasswordValidWithOptionalUpdate(User.CreateXdUser(userId), plaintextPassword, xdUser.hashedPassword))
@@ -323,7 +314,6 @@ namespace LordeVan.MiddleTier.NextstopServices
             AuthenticatedEntity existing = GetLiveEntity(userId, token, AuthenticationEnums.AUTHENTICATION_TYPES.DISPATCHER);
             if (existing != null)
             {
-                ValidateLicensed(AuthenticationEnums.AUTHENTICATION_TYPES.DISPATCHER);
                 return existing;
             }
 
@@ -461,38 +451,6 @@ namespace LordeVan.MiddleTier.NextstopServices
         {
             if (account != null && account.isLockedOut(DateTime.Now))
                 throw new AuthenticationException(string.Format(USER_LOCKED_OUT_FMT, userId));
-        }
-
-        /// <summary>
-        /// The licence key of the global profile decides which kinds of user may sign in.
-        /// </summary>
-        private static void ValidateLicensed(AuthenticationEnums.AUTHENTICATION_TYPES userType)
-        {
-            IProfileService profileService = new ProfileService();
-            LicenseKeyPermissions licence = profileService.GetLicenseKeyPermissions();
-
-            bool allowed;
-            string product;
-            switch (userType)
-            {
-                case AuthenticationEnums.AUTHENTICATION_TYPES.DRIVER:
-                    allowed = licence != null && licence.xMobileAndXTrackingEnabled;
-                    product = "XMobile";
-                    break;
-                case AuthenticationEnums.AUTHENTICATION_TYPES.INTERNET_USER:
-                    allowed = licence != null && licence.xInternetEnabled;
-                    product = "XInternet";
-                    break;
-                case AuthenticationEnums.AUTHENTICATION_TYPES.DISPATCHER:
-                    allowed = licence != null && licence.xDispatchEnabled;
-                    product = "XDispatch";
-                    break;
-                default:
-                    return;
-            }
-
-            if (!allowed)
-                throw new PermissionDeniedException(string.Format(NOT_LICENSED_FMT, product));
         }
 
         private void RecordLoginAttempt(string userId, AuthenticationEnums.AUTHENTICATION_TYPES userType, bool succeeded)
