@@ -69,7 +69,7 @@ namespace LordeVan.MiddleTier.NextstopServices
 					var getDriver = driverService.Get(
 												user,
 												searchColumn: LordeVan.MiddleTier.Enums.DriverEnums.DRIVER_SEARCH_SORT_COLUMNS.SECONDARY_EMAIL,
-												searchText: emailAddress);
+												searchCriteria: emailAddress);
 
 					var driver = getDriver.drivers.FindAll(x => x.secondaryEmail.Equals(emailAddress, StringComparison.InvariantCultureIgnoreCase));
 
@@ -86,7 +86,7 @@ namespace LordeVan.MiddleTier.NextstopServices
 					break;
 				case User.UserType.Inet:
 					var inetUserService = new InetUserService();
-					var getInetUsers = inetUserService.SearchInetUsers(user, column: LordeVan.MiddleTier.Enums.InetUserEnums.INET_USER_SEARCH_COLUMN.EMAIL, searchText: emailAddress);
+					var getInetUsers = inetUserService.SearchInetUsers(user, searchColumn: LordeVan.MiddleTier.Enums.InetUserEnums.INET_USER_SEARCH_COLUMN.EMAIL, searchText: emailAddress);
 					var inetUser = getInetUsers.inetUsers.FindAll(x => x.email.Equals(emailAddress, StringComparison.InvariantCultureIgnoreCase));
 					if(inetUser.Count > 1)
 						throw new DataValidationException(MUTLIPLE_USERS_FOUND);

@@ -124,7 +124,7 @@ namespace LordeVan.MiddleTier.NextstopServices {
                 }
             };
 
-            StopTypes stopTypes = cacheManager.RetrieveCacheDataClone(request, enabled: CacheUtility.CachingEnabled());
+            StopTypes stopTypes = cacheManager.RetrieveCacheDataClone(request, cachingEnabled: CacheUtility.CachingEnabled());
 
             return stopTypes;
         }
@@ -183,7 +183,7 @@ namespace LordeVan.MiddleTier.NextstopServices {
                 }
             };
 
-            StopTypes stopTypes = cacheManager.RetrieveCacheDataClone(request, enabled: CacheUtility.CachingEnabled());
+            StopTypes stopTypes = cacheManager.RetrieveCacheDataClone(request, cachingEnabled: CacheUtility.CachingEnabled());
 
             return stopTypes;
         }

@@ -103,7 +103,7 @@ namespace LordeVan.MiddleTier.NextstopServices
                 }
             }
 
-            int combinedCount = totalCount.Value is DBNull ? 0 : (int)totalCount.Value;
+            int combinedCount = totalCount.Value is System.DBNull ? 0 : (int)totalCount.Value;
 
             QueryGroups queryGroups = Get(groupIDs, user, sortColumn, sortDirection);
 

@@ -60,9 +60,9 @@ namespace LordeVan.MiddleTier.DataAccess
 			}
 		}
 
-        public Driver GetDriverInfo(string phone)
+        public Models.Driver GetDriverInfo(string phone)
         {
-            Driver _driver = null;
+            Models.Driver _driver = null;
             if (GeneralUtility.IsNumeric(phone))
             {
                 IDriverService _driverService = new DriverService();

@@ -224,7 +224,7 @@ namespace LordeVan.MiddleTier.NextstopServices
                 var cacheManager = ConfiguredCacheManager.instance;
 
 
-                cacheManager.DeleteCacheData(SERVICE_TYPES_CACHE_KEY);
+                cacheManager.DeleteCacheData<ServiceTypes>(SERVICE_TYPES_CACHE_KEY);
             }
         }
 

@@ -19,7 +19,7 @@ namespace LordeVan.MiddleTier.DataAccess.Models
         {
         }
 
-        public MobileOptionEntryOverride(int overrideEntryId, string overrideVal, int driverId, int? overridePermissionId)
+        public MobileOptionEntryOverride(int overrideEntryId, string overrideVal, int driverId, int? overridePermissionId = null)
         {
             overrideEntryID = overrideEntryId;
             overrideValue = overrideVal;

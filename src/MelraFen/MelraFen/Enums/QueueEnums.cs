@@ -43,7 +43,10 @@ namespace LordeVan.MiddleTier.Enums
 
             /// <summary>The action type for orders placed off-hours.</summary>
             /// <remarks>Placed in this namespace because some projects do not have an explicit dependency on the DataAccess project.</remarks>
-            OFF_HOURS_ORDER_PLACEMENT = -1
+            OFF_HOURS_ORDER_PLACEMENT = -1,
+
+            /// <summary>No action: the alert only names the entity whose data fills a message format.</summary>
+            NONE = -2
         }
 
         public enum ENTITY_TYPES

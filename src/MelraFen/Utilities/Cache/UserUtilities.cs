@@ -69,8 +69,8 @@ namespace LordeVan.MiddleTier.Utilities
             ICacheManager cacheMgr = ConfiguredCacheManager.instance;
             CacheRequest<AuthenticatedEntity> cacheRequest
                 = new CacheRequest<AuthenticatedEntity>(
-                    pBaseKey: BASE_CACHE_KEY,
-                    pUniqueQualifier: token)
+                    baseKey: BASE_CACHE_KEY,
+                    id: token)
                 {
                     cacheExpirationOffset = CacheUtility.GetCacheLifespan(CacheUtility.LIFESPAN_CONFIG_KEYS.AUTHENTICATED_ENTITY_CACHE_LIFESPAN),
                     cacheRefreshCallbackParams = new object[] { token },
@@ -104,8 +104,8 @@ namespace LordeVan.MiddleTier.Utilities
             ICacheManager cacheMgr = ConfiguredCacheManager.instance;
             cacheMgr.DeleteCacheData(
                 new CacheRequest<AuthenticatedEntity>(
-                    pBaseKey: BASE_CACHE_KEY,
-                    pUniqueQualifier: token));
+                    baseKey: BASE_CACHE_KEY,
+                    id: token));
         }
 
         private static string SP_GETAUTHENTICATEDUSERBYTOKENHASH = "spWS_RetrieveTokenUser";

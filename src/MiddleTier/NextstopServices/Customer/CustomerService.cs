@@ -347,7 +347,7 @@ namespace LordeVan.MiddleTier.NextstopServices
             ICacheManager cacheManager = ConfiguredCacheManager.instance;
             CacheRequest<PaginatedCustomerIdAndNames> cacheRequest = new CacheRequest<PaginatedCustomerIdAndNames>(
                     Enums.CacheEnums.BASE_CACHE_KEYS.CUSTOMER.GetDescription() + BASE_CACHE_SUFFIX_BY_SEARCH,
-                    null, 
+                    (List<string>)null, 
                     searchInfo
                 );
             cacheRequest.cacheExpirationOffset = GetCacheLifespan(LIFESPAN_CONFIG_KEYS.CUSTOMER_SEARCH_LIFESPAN);

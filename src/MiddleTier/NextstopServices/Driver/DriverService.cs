@@ -200,8 +200,8 @@ namespace LordeVan.MiddleTier.NextstopServices.Driver
 
             ICacheManager cache = ConfiguredCacheManager.instance;
 
-            var cacheRequest = new CacheRequest<Drivers>(baseKey: BASE_CACHE_KEY, cacheKeyParams: ids.Select(x => x.ToString()).ToList(),
-                metaCacheKeyParam: $"{sortColumn.ToString()}{sortDirection.ToString()}", data: null);
+            var cacheRequest = new CacheRequest<Drivers>(baseKey: BASE_CACHE_KEY, ids: ids.Select(x => x.ToString()).ToList(),
+                suffix: $"{sortColumn.ToString()}{sortDirection.ToString()}", cacheValue: null);
             cacheRequest.cacheExpirationOffset = CacheUtility.GetCacheLifespan(CacheUtility.LIFESPAN_CONFIG_KEYS.DRIVER_CACHE_LIFESPAN);
             cacheRequest.cacheRefreshCallbackParams = new object[] { ids, sortColumn, sortDirection };
             cacheRequest.cacheRefreshCallback = (parms) =>
@@ -966,8 +966,8 @@ namespace LordeVan.MiddleTier.NextstopServices.Driver
             ICacheManager cache = ConfiguredCacheManager.instance;
 
             CacheRequest<PaginatedMobileUsers> cacheRequest = new CacheRequest<PaginatedMobileUsers>(
-                baseKey: FLEET_CONSTRAINT_BASE_CACHE_KEY, cacheKeyParams: null,
-                metaCacheKeyParam: $"{status}{allowedFleetsRepresentation}{sortCol}{sortDir}{searchCol}{searchCriteria}{pageNum}{pageSize}", data: null);
+                baseKey: FLEET_CONSTRAINT_BASE_CACHE_KEY, ids: null,
+                suffix: $"{status}{allowedFleetsRepresentation}{sortCol}{sortDir}{searchCol}{searchCriteria}{pageNum}{pageSize}", cacheValue: null);
 
             cacheRequest.cacheExpirationOffset = CacheUtility.GetCacheLifespan(CacheUtility.LIFESPAN_CONFIG_KEYS.DRIVER_CACHE_LIFESPAN);
             cacheRequest.cacheRefreshCallbackParams = new object[] { status, allowedFleets, sortCol, sortDir, searchCol, searchCriteria, pageNum, pageSize };

@@ -358,9 +358,9 @@ namespace LordeVan.MiddleTier.NextstopServices
                     refAlert = new StatusAlert
                     {
                         entityId = topLevelTypeId.ToString(),
-                        entityType = StatusAlert.EntityTypes.ORDER,
+                        entityType = QueueEnums.ENTITY_TYPES.ORDER,
                         additionalData = null,
-                        actionType = StatusAlert.ActionTypes.NONE
+                        actionType = QueueEnums.ACTION_TYPES.NONE
                     };
                     attachments = CUSTOMER_ON_DEMAND_AVAILABLE_FIELDS.ATTACHMENTS.GetDescription();
                     vpod = CUSTOMER_ON_DEMAND_AVAILABLE_FIELDS.VPOD.GetDescription();
@@ -402,9 +402,9 @@ namespace LordeVan.MiddleTier.NextstopServices
                     refAlert = new StatusAlert
                     {
                         entityId = topLevelTypeId.ToString(),
-                        entityType = StatusAlert.EntityTypes.ROUTE_STOP,
+                        entityType = QueueEnums.ENTITY_TYPES.ROUTE_STOP,
                         additionalData = null,
-                        actionType = StatusAlert.ActionTypes.NONE
+                        actionType = QueueEnums.ACTION_TYPES.NONE
                     };
                     attachments = CUSTOMER_ROUTE_AVAILABLE_FIELDS.ATTACHMENTS.GetDescription();
                     vpod = CUSTOMER_ROUTE_AVAILABLE_FIELDS.VPOD.GetDescription();

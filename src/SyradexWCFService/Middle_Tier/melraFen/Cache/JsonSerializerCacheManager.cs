@@ -70,5 +70,14 @@ namespace LordeVan.MiddleTier.DataAccess.Cache
             }
             else return String.Empty;
         }
+
+        protected CacheRequest<T> DeserializeCacheRequest<T>(String serializedRequest)
+        {
+            if (!String.IsNullOrWhiteSpace(serializedRequest))
+            {
+                return JsonConvert.DeserializeObject<CacheRequest<T>>(serializedRequest);
+            }
+            else return null;
+        }
     }
 }

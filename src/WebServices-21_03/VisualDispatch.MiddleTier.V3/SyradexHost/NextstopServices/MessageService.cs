@@ -203,7 +203,7 @@ namespace LordeVan.MiddleTier.NextstopServices
                     StatusAlert statusAlert = new StatusAlert()
                     {
                         entityId = orderIdValue.ToString(),
-                        entityType = StatusAlert.EntityTypes.Order
+                        entityType = QueueEnums.ENTITY_TYPES.ORDER
                     };
 
                     if (mf.executeSp)
