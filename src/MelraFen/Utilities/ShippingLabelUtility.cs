@@ -56,7 +56,7 @@ namespace LordeVan.MiddleTier.Utilities
 							try
 							{
 								IOnDemandService odSvc = new OnDemandService();
-								order = odSvc.RetrieveOnDemandOrder(orderId, user.ElevatePrivilege(), suppressRatingCalculation: true);
+								order = odSvc.RetrieveOnDemandOrder(orderId, user.ElevatePrivilege());
 
 								ICustomerService custSvc = new CustomerService();
 								cust = custSvc.GetCustomer(order.custId, user);

@@ -357,7 +357,7 @@ namespace LordeVan.MiddleTier.NextstopServices
                         decimal overriddenDistance = overrideRow.GetFromDB<decimal>("Dist").Value;
                         WS_DISTANCE_CALC_METHODS overriddenCalcMethod = ConvertDistanceEnum(GetByIndex<XD_HISTORIC_CALC_METHODS>(overrideRow.GetFromDB<int>("CalcType"),XD_HISTORIC_CALC_METHODS.GREAT_CIRCLE));
 
-                        distResult = new DistanceResult(overriddenCalcMethod, overriddenDistance);
+                        distResult = new DistanceResult(overriddenCalcMethod, overriddenDistance, null);
 
                     }
                     

@@ -221,7 +221,7 @@ namespace LordeVan.MiddleTier.NextstopServices.Order
             int driverId = -1;
 
             orderIds = orderIds.Distinct().ToList();
-            orderIds.ForEach(x => UserAccessChecks.UserCanReadOrder(x, user, checkPermitEffectiveDate: true));
+            orderIds.ForEach(x => UserAccessChecks.UserCanReadOrder(x, user));
 
             if (user.IsDriver)
             {
@@ -440,10 +440,10 @@ namespace LordeVan.MiddleTier.NextstopServices.Order
             ops.Add(SqlParameterHelper.createSqlParameter("@FlightManifestId", SqlDbType.Decimal, dbOrder.flightManifestId, 19, 2));
             ops.Add(SqlParameterHelper.createSqlParameter("@TemplateID", SqlDbType.Int, dbOrder.orderTemplateId));
             ops.Add(SqlParameterHelper.createSqlParameter("@AutoDispatchFlag", SqlDbType.Bit, dbOrder.autoDispatchFlag));
-            ops.Add(SqlParameterHelper.createSqlParameter("@EnsendaOriginAddressType", SqlDbType.VarChar, dbOrder.ensendaOriginAddressType, 20));
-            ops.Add(SqlParameterHelper.createSqlParameter("@EnsendaDestAddressType", SqlDbType.VarChar, dbOrder.ensendaDestAddressType, 20));
-            ops.Add(SqlParameterHelper.createSqlParameter("@EnsendaQuotedPrice", SqlDbType.Money, dbOrder.ensendaQuotedPrice));
-            ops.Add(SqlParameterHelper.createSqlParameter("@EnsendaSettledPrice", SqlDbType.Money, dbOrder.ensendaSettledPrice));
+            ops.Add(SqlParameterHelper.createSqlParameter("@EnsendaOriginAddressType", SqlDbType.VarChar, dbOrder.caltevexOriginAddressType, 20));
+            ops.Add(SqlParameterHelper.createSqlParameter("@EnsendaDestAddressType", SqlDbType.VarChar, dbOrder.caltevexDestAddressType, 20));
+            ops.Add(SqlParameterHelper.createSqlParameter("@EnsendaQuotedPrice", SqlDbType.Money, dbOrder.caltevexQuotedPrice));
+            ops.Add(SqlParameterHelper.createSqlParameter("@EnsendaSettledPrice", SqlDbType.Money, dbOrder.caltevexSettledPrice));
             ops.Add(SqlParameterHelper.createSqlParameter("@ImportPKID", SqlDbType.Int, dbOrder.importPkid));
             ops.Add(SqlParameterHelper.createSqlParameter("@OriginalPostDate", SqlDbType.DateTime, dbOrder.originalPostDate));
             ops.Add(SqlParameterHelper.createSqlParameter("@ParcelShortageAcknowledged", SqlDbType.DateTime, dbOrder.parcelShortageAcknowledged));
@@ -471,10 +471,10 @@ namespace LordeVan.MiddleTier.NextstopServices.Order
 
             order.hasAssociatedRouteStops = row.GetFromDBAsBoolIfExists<int>("HasAssociatedRouteStops");
             order.autoDispatchFlag = row.GetFromDBIfExists<bool>("AutoDispatchFlag");
-            order.ensendaQuotedPrice = row.GetFromDBIfExists<decimal>("EnsendaQuotedPrice");
-            order.ensendaSettledPrice = row.GetFromDBIfExists<decimal>("EnsendaSettledPrice");
-            order.ensendaOriginAddressType = row.GetFromDB("EnsendaOriginAddressType");
-            order.ensendaDestAddressType = row.GetFromDB("EnsendaDestAddressType");
+            order.caltevexQuotedPrice = row.GetFromDBIfExists<decimal>("EnsendaQuotedPrice");
+            order.caltevexSettledPrice = row.GetFromDBIfExists<decimal>("EnsendaSettledPrice");
+            order.caltevexOriginAddressType = row.GetFromDB("EnsendaOriginAddressType");
+            order.caltevexDestAddressType = row.GetFromDB("EnsendaDestAddressType");
             order.importPkid = row.GetFromDBIfExists<int>("ImportPKID");
             order.originalPostDate = row.GetFromDBIfExists<DateTime>("OriginalPostDate");
             order.orderTypeDescription = row.GetFromDBIfExists("OrderTypeDescription");

@@ -19,6 +19,9 @@ namespace LordeVan.MiddleTier.DataAccess.Models
 		public CreditCardType()
 		{}
 
+		// card type id sent for a card whose type is not known
+		public const int UNKNOWN = 0;
+
 		public int id { get; set; }
 		[StringLength(50, ErrorMessage = "Description cannot exceed 50 characters.")]
 		public String description { get; set; }

@@ -346,7 +346,7 @@ namespace LordeVan.MiddleTier.NextstopServices
                 string subject = this.ReplaceInvoiceDynamicFields(emailInvoice.subject, dynamicFields);
                 string body = this.ReplaceInvoiceDynamicFields(emailInvoice.body, dynamicFields);
 
-                messageService.createOutgoingEmail(currentUser.friendlyName, emailAddress, subject, body, attachmentBytes: fileData, attachmentName: filename);
+                messageService.createOutgoingEmail(currentUser.friendlyName, emailAddress, subject, body, attachment: fileData, attachmentFileName: filename);
             }
         }
 

@@ -105,8 +105,8 @@ namespace LordeVan.MiddleTier.NextstopServices.Order
             AssignedStatusCode obj = null;
 
             if (user == null || !(user.IsDriver || user.IsInetUser) ||
-                ((user.IsDriver && row.GetFromDBIfExists<bool>("MobileDisplay")) ||
-                 (user.IsInetUser && row.GetFromDBIfExists<bool>("InternetDisplay"))))
+                ((user.IsDriver && row.GetFromDBIfExists<bool>("MobileDisplay") == true) ||
+                 (user.IsInetUser && row.GetFromDBIfExists<bool>("InternetDisplay") == true)))
             {
                 obj = new AssignedStatusCode()
                           {

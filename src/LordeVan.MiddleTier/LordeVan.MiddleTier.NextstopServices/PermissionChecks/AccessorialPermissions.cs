@@ -90,7 +90,7 @@ namespace LordeVan.MiddleTier.NextstopServices.PermissionChecks
 
         public static void ValidateDeleteAllowed(User user, decimal orderId, int onDemandItemId, OrderItem existing = null)
         {
-            UserAccessChecks.UserCanUpdateOrder(orderId, user, updateStatusingOnly: false);
+            UserAccessChecks.UserCanUpdateOrder(orderId, user);
             UserAccessChecks.UserCanEditAccessorials(user);
             if (user.IsDriver)
             {

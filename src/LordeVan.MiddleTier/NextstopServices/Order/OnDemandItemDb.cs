@@ -549,7 +549,7 @@ namespace LordeVan.MiddleTier.NextstopServices.Order
                       flags);
 
                   // Now update the order
-                  onDemandOrderSvc.UpdateOnDemandOrder(order, user.ElevatePrivilege(), recalculateRate: false, suppressNotifications: true, appendNotes: true);
+                  onDemandOrderSvc.UpdateOnDemandOrder(order, user.ElevatePrivilege(), rerate: false);
 
                   // And finally, persist the drivers and driver pays from rating
                   driverPaySvc.PersistOrderDriversItemPays(rateReturnValue.currentDriverPaysForOrder, rateReturnValue.historicalDriverPaysForOrder, user);
@@ -658,7 +658,7 @@ namespace LordeVan.MiddleTier.NextstopServices.Order
                order.weight = item.quantity;
 
             IOnDemandService onDemandSvc = new OnDemandService();
-            onDemandSvc.UpdateOnDemandOrder(order, user, true, suppressNotifications: true);
+            onDemandSvc.UpdateOnDemandOrder(order, user, true);
          }
       }
 

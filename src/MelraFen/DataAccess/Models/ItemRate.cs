@@ -7,7 +7,7 @@ namespace LordeVan.MiddleTier.DataAccess.Models
         }
 
         public ItemRate(decimal rate, byte driverSplit, string comment,
-            bool ignoreBaseDriverSplit, string itemDescription = null)
+            bool ignoreBaseDriverSplit = false, string itemDescription = null)
         {
             this.rate = rate;
             itemRateComment = comment;

@@ -372,7 +372,7 @@ namespace LordeVan.MiddleTier.NextstopServices
 
             var orderStatus = onDemandSvc.RetrieveOnDemandStatus(orderId, user);
             orderStatus.dispatched = DateTimeRepository.GetSyradexDate() ?? orderStatus.dispatched;
-            onDemandSvc.UpdateOnDemandStatus(orderStatus, user, updateLegacyInvoiceId: true, checkIfInvoiced: true);
+            onDemandSvc.UpdateOnDemandStatus(orderStatus, user);
         }
 
         private void AssignDriverAndRecalculateDriverPay(int driverId, User user, string dispatcher, decimal existingPercent, OnDemandDrivers drivers, OnDemandOrder order)
@@ -499,13 +499,13 @@ namespace LordeVan.MiddleTier.NextstopServices
                 if (!DriverIsSettled(driver) && driver.driverId.GetValueOrDefault(0) != 0)
                 {
                     driver.driverPercent = existingPercent / drivers.Count;
-                    onDemandSvc.UpdateOnDemandDriver(driver, user, rethink: true);
+                    onDemandSvc.UpdateOnDemandDriver(driver, user);
                     try
                     {
                         if (driver.driverId != null)
                         {
                             var driverPayParams = GetDriverPayParameters(orderId, custId, driver.driverId, driver.driverPercent);
-                            var driverPayList = driverPaySvc.GetDriverPay(driverPayParams, user, isBackendProcess: false);
+                            var driverPayList = driverPaySvc.GetDriverPay(driverPayParams, user);
 
                             driverPayList?.ForEach(tmpPay =>
                             {

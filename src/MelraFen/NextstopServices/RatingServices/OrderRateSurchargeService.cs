@@ -185,7 +185,7 @@ namespace LordeVan.MiddleTier.NextstopServices.RatingServices
             Stopwatch sw = PerformanceMonitorUtility.StartWatch();
 
             IProfileService profileService = new ProfileService();
-            GlobalProfile profile = profileService.GetGlobalProfile(includeUserPassword: true);
+            GlobalProfile profile = profileService.GetGlobalProfile();
 
             ValidationUtility.ValidateArgumentNonNull(order, nameof(order));
 

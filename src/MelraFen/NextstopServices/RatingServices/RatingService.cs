@@ -301,7 +301,7 @@ namespace LordeVan.MiddleTier.NextstopServices.RatingServices
                 IDistanceService distSvc = new DistanceService();
 
                 IProfileService profileService = new ProfileService();
-                var globalProfile = profileService.GetGlobalProfile(ignorePermissions: true);
+                var globalProfile = profileService.GetGlobalProfile();
 
                 if (interval.orderTypes != null && interval.orderTypes.Count > 0)
                 {
@@ -986,7 +986,7 @@ namespace LordeVan.MiddleTier.NextstopServices.RatingServices
             request.rateChart = db.GetOverrideRateChart(request.rateChart, (int)request.custIdVal, user,
                                                         request.rateChartOverrideLookup, request.rateChartOverrideLookup2);
 
-            var chartHeader = db.GetRateChartHeader((int)request.rateChart);
+            var chartHeader = db.GetRateChartHeader((int)request.rateChart, -1);
             int routeSurchargeType = chartHeader?.routeSurchargeType ?? 0;
 
             decimal totalSurchargePercent = routeSurchargePercent + globalSurchargePercent + contractSurchargePercent + contractStopSurchargePercent;
@@ -1627,7 +1627,7 @@ namespace LordeVan.MiddleTier.NextstopServices.RatingServices
                         List<OrderDriverPay> pays = null;
                         if (getItemsFromDb)
                         {
-                            pays = payService.GetDriverPay(BuildDriverPayParameter(order.custId, rsOrderDrivers2.driverId ?? -1, isRecurring, rsOrderDrivers2.driverPercent ?? 0.00M, effectiveDate, orderId), user, loadFreshRates: true);
+                            pays = payService.GetDriverPay(BuildDriverPayParameter(order.custId, rsOrderDrivers2.driverId ?? -1, isRecurring, rsOrderDrivers2.driverPercent ?? 0.00M, effectiveDate, orderId), user);
                         }
                         else 
                         {
@@ -2032,7 +2032,7 @@ namespace LordeVan.MiddleTier.NextstopServices.RatingServices
             return retVal;
         }
 
-        private static RateOrderFlags timeWindowsFlags = new RateOrderFlags(updateTimeWindows: true, applyTimeWindowOffset: true, chargeForWaitTime: true, rateLocked: false, isRecurringOrder: false, allowReApplyForWaitTime: false, shouldApplySuggestion: false);
+        private static RateOrderFlags timeWindowsFlags = new RateOrderFlags { updateTimeWindows = true, allowReratingLocked = false, isRecurringOrder = false };
 
         /// <summary>
         /// Gets the rate chart headers.

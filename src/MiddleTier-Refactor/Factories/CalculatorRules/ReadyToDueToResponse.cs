@@ -9,7 +9,7 @@ namespace LordeVan.MiddleTier.Rules
 
 		public ReadyToDueToResponse() { }
 
-		public ReadyToDueToResponse(DateTime readyTo, bool exit)
+		public ReadyToDueToResponse(DateTime readyTo, bool exit = false)
 		{
 			time = readyTo;
 			this.exit = exit;

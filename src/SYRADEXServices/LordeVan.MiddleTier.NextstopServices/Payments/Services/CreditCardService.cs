@@ -57,7 +57,7 @@ namespace LordeVan.MiddleTier.NextstopServices.Payments
             parameters.Add(SqlParameterHelper.createSqlParameter("@CardType", SqlDbType.Int, (int?)CreditCardType.UNKNOWN));
             if (orderId.HasValue)
             {
-                if(!isNewOrder) UserAccessChecks.UserCanUpdateOrder(orderId, user, putCxLegacyOnAdmin: false);
+                if(!isNewOrder) UserAccessChecks.UserCanUpdateOrder(orderId, user);
                 parameters.Add(SqlParameterHelper.createSqlParameter("@OrderID", SqlDbType.Decimal, orderId, 19, 2));
             }
             if (prevTokenId != null)
