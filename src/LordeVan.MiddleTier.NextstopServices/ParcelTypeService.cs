@@ -87,7 +87,7 @@ namespace LordeVan.MiddleTier.NextstopServices
             ICacheManager cacheMgr = ConfiguredCacheManager.instance;
             CacheRequest<ParcelTypes> parcelTypesCacheRequest = new CacheRequest<ParcelTypes>(
                 BASE_CACHE_KEY,
-                null,
+                (List<string>)null,
                 includeAll.ToString(),
                 null);
             parcelTypesCacheRequest.cacheExpirationOffset = CacheUtility.GetCacheLifespan(CacheUtility.LIFESPAN_CONFIG_KEYS.AVAILABLE_PARCEL_TYPES_CACHE_LIFESPAN);
@@ -714,8 +714,8 @@ namespace LordeVan.MiddleTier.NextstopServices
             {
                 ICacheManager cacheMgr = ConfiguredCacheManager.instance;
                 #region Clear out all cache entries
-                cacheMgr.DeleteCacheData<ParcelTypes>(new CacheRequest<ParcelTypes>(BASE_CACHE_KEY, null, true.ToString(), null));
-                cacheMgr.DeleteCacheData<ParcelTypes>(new CacheRequest<ParcelTypes>(BASE_CACHE_KEY, null, false.ToString(), null));
+                cacheMgr.DeleteCacheData<ParcelTypes>(new CacheRequest<ParcelTypes>(BASE_CACHE_KEY, (List<string>)null, true.ToString(), null));
+                cacheMgr.DeleteCacheData<ParcelTypes>(new CacheRequest<ParcelTypes>(BASE_CACHE_KEY, (List<string>)null, false.ToString(), null));
 
                 if (itemId != null)
                 {

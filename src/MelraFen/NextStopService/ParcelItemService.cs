@@ -53,7 +53,7 @@ namespace LordeVan.MiddleTier.NextstopServices
             var cacheManager = ConfiguredCacheManager.instance;
             var cacheRequestParcelItems = new CacheRequest<ParcelItems>(
                 BASE_CACHE_KEY,
-                null,
+                (List<string>)null,
                 null,
                 null
             );

@@ -96,7 +96,7 @@ namespace LordeVan.MiddleTier.NextstopServices
             }
 
             //Get total count
-            int totalCount = totalRecordsParam.Value is DBNull ? 0 : (int)totalRecordsParam.Value;
+            int totalCount = totalRecordsParam.Value is System.DBNull ? 0 : (int)totalRecordsParam.Value;
             RouteSortRules routeSortRules = Get(routeSortRuleIds, user, sortColumn, sortDirection);
 
             //Return result

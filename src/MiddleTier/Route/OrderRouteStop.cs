@@ -375,7 +375,7 @@ namespace LordeVan.MiddleTier.NextstopServices.Web.Route
                 {
                     IFileService svcFile = new FileService();
                     IDictionary<decimal, SimpleAttachments> atts = includeSimpleAttachments ?
-                        svcFile.ListAttachmentsAsDictionary(pkids.Select(x => (decimal)x).ToList(), FileEnums.PARENT_DOC_TYPE.ROUTE_STOP, user, fetchBlobs: true) :
+                        svcFile.ListAttachmentsAsDictionary(pkids.Select(x => (decimal)x).ToList(), FileEnums.PARENT_DOC_TYPE.ROUTE_STOP, user) :
                         null;
 
                     foreach (DataRow row in ds.Tables[0].Rows)

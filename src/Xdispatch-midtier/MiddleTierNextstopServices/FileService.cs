@@ -86,7 +86,7 @@ namespace LordeVan.MiddleTier.NextstopServices
         private byte GetAttachmentSizeFromProfile(bool isInetUser)
         {
             IProfileService svc = new ProfileService();
-            GlobalProfile profile = svc.GetGlobalProfile(throwPermissionsError: true);
+            GlobalProfile profile = svc.GetGlobalProfile(true);
             byte maxSize = isInetUser ?  profile.inetMaxAttachmentSize : profile.companyMaxAttachmentSize;
             return maxSize;
         }
@@ -136,7 +136,7 @@ namespace LordeVan.MiddleTier.NextstopServices
             if (!String.IsNullOrEmpty(attachment.base64EncodedData))
             {
                 IProfileService svc = new ProfileService();
-                GlobalProfile profile = svc.GetGlobalProfile(throwPermissionsError: true);
+                GlobalProfile profile = svc.GetGlobalProfile(true);
                 if (S3Enabled(profile))
                 {
                     string filePath = UploadFileToS3(attachment, profile);
@@ -284,7 +284,7 @@ namespace LordeVan.MiddleTier.NextstopServices
                 {
                     var dict = JsonConvert.DeserializeObject<Dictionary<string, object>>(attachment.s3FilePath);
                     IProfileService svc = new ProfileService();
-                    GlobalProfile profile = svc.GetGlobalProfile(throwPermissionsError: true);
+                    GlobalProfile profile = svc.GetGlobalProfile(true);
                     var s3Data = new S3Data(profile, dict["S3_filePath"].ToString());
 
                     using (var utility = new AmazonS3Utility())
@@ -346,7 +346,7 @@ namespace LordeVan.MiddleTier.NextstopServices
             {
                 var dict = JsonConvert.DeserializeObject<Dictionary<string, object>>(attachmentItem.s3FilePath);
                 IProfileService svc = new ProfileService();
-                GlobalProfile profile = svc.GetGlobalProfile(throwPermissionsError: true);
+                GlobalProfile profile = svc.GetGlobalProfile(true);
                 var s3Data = new S3Data(profile, dict["S3_filePath"].ToString());
 
                 using (var utility = new AmazonS3Utility())

@@ -292,10 +292,10 @@ namespace LordeVan.MiddleTier.NextstopServices
 
     public ParentIdFromParcelObj(DataRow row) : this()
     {
-      parcelId = row.GetFromDB<int>("ParcelId");
+      parcelId = row.GetFromDB<int>("ParcelId").Value;
       parentType = EnumUtility.GetByIndex<TopLevelEnums.TYPE_SELECTOR>(row.GetFromDB<byte>("ParentType"))
         .GetValueOrDefault();
-      parentId = row.GetFromDB<decimal>("ParentId");
+      parentId = row.GetFromDB<decimal>("ParentId").Value;
     }
 
     public int parcelId { get; set; }

@@ -956,7 +956,7 @@ namespace LordeVan.MiddleTier.NextstopServices.Web
         private List<string> GetLocationBarcodes(OnDemandOrder order, RouteStop stop)
         {
             List<string> retVal = new List<string>();
-            GlobalProfile globalProfile = profileService.GetGlobalProfile(throwRowCountExceeded: true);
+            GlobalProfile globalProfile = profileService.GetGlobalProfile(true);
 
             if (order != null)
             {

@@ -55,7 +55,7 @@ namespace LordeVan.MiddleTier.NextstopServices
                 {
                     foreach (DataRow row in dt.Rows)
                     {
-                        ids.Add(row.GetFromDB<int>("DepotID"));
+                        ids.Add(row.GetFromDB<int>("DepotID").Value);
                     }
 
                     if (ids.Count > 0) depots = Get(ids, user);
@@ -194,7 +194,7 @@ namespace LordeVan.MiddleTier.NextstopServices
         {
             Depot depot = new Depot();
 
-            depot.id = row.GetFromDB<int>("DepotID");
+            depot.id = row.GetFromDB<int>("DepotID").Value;
             depot.addressId = row.GetFromDB<int>("PointID");
             depot.name = row.GetFromDB("DepotName");
             depot.createdBy = row.GetFromDB("CreatedBy");

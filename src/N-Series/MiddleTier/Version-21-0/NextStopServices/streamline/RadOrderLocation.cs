@@ -12,7 +12,7 @@ namespace LordeVan.MiddleTier.NextstopServices
         public ParentObjFromOrderDriverId() { }
         public ParentObjFromOrderDriverId(DataRow row)
         {
-            orderDriverId = row.GetFromDB<int>("OrderDriverId");
+            orderDriverId = row.GetFromDB<int>("OrderDriverId").Value;
             orderId = row.GetFromDBIfExists<decimal>("OrderId");
             driverId = row.GetFromDBIfExists<int>("DriverId");
         }
