@@ -165,7 +165,7 @@ namespace LordeVan.MiddleTier.NextstopServices
         /// <returns>barcode image as byte array</returns>
         private byte[] BuildBarcode(string addressName, string concatAddress, string cityStateZip, string barcode)
         {
-            IBarcodeWriter barcodeWriter = new BarcodeWriter
+            IBarcodeWriter<Bitmap> barcodeWriter = new BarcodeWriter
             {
                 Format = BarcodeFormat.CODE_128,
                 Options = new EncodingOptions

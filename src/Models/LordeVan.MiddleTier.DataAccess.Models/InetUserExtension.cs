@@ -282,7 +282,7 @@ namespace LordeVan.MiddleTier.DataAccess.Models
         /// <summary>
         /// Returns the type of driver tracking (historical or realtime) (or none) for the inet user
         /// </summary>
-        public DRIVER_LOCATION_DISPLAY GetDriverLocationDisplayAccessibility(int? custId)
+        public override DRIVER_LOCATION_DISPLAY GetDriverLocationDisplayAccessibility(int? custId)
         {
             if (inetUser.driverLocationDisplayAccessibility == INET_DRIVER_LOCATION_DISPLAY.USE_CUSTOMER)
             {

@@ -348,6 +348,7 @@ namespace LordeVan.MiddleTier.DataAccess.Models
         public virtual UserAccessPermissions GetBusinessUnitPermissions() { return isElevated ? UserAccessPermissions.GetAllAllowed() : UserAccessPermissions.GetAllForbidden(); }
         public virtual UserAccessPermissions GetStatusCodePermissions() { return isElevated ? UserAccessPermissions.GetAllAllowed() : UserAccessPermissions.GetAllForbidden(); }
         public virtual UserAccessPermissions GetDriverTrackingPermissions(int driverId, int ? customerId = null) { return isElevated ? UserAccessPermissions.GetAllAllowed() : UserAccessPermissions.GetAllForbidden(); }
+        public virtual DriverLocationTrackingEnums.DRIVER_LOCATION_DISPLAY GetDriverLocationDisplayAccessibility(int? custId) { return DriverLocationTrackingEnums.DRIVER_LOCATION_DISPLAY.AFTER_DISPATCH; }
         public virtual UserAccessPermissions GetGlAccountPermissions() { return isElevated ? UserAccessPermissions.GetAllAllowed() : UserAccessPermissions.GetAllForbidden(); }
         public virtual UserAccessPermissions GetDeductionItemPermissions() { return isElevated ? UserAccessPermissions.GetAllAllowed() : UserAccessPermissions.GetAllForbidden(); }
         public virtual UserAccessPermissions GetHolidayPermissions() { return isElevated ? UserAccessPermissions.GetAllAllowed() : UserAccessPermissions.GetAllForbidden(); }

@@ -122,7 +122,7 @@ namespace LordeVan.MiddleTier.NextstopServices.Web
                     RouteStop stop = routeStopService.GetRouteStop(Decimal.ToInt32(wo.stopId), user);
                     this.ConvertWorkOrderToRouteStop(wo, stop);
 
-                    routeStopService.UpdateRouteStop(stop, user, skipRowVersionCheck, skipValidation: true, skipEventCreate: true, preserveExistingChainToStops: true);
+                    routeStopService.UpdateRouteStop(stop, user, skipRowVersionCheck, creditLimitBypass: true);
                 }
                 else if (wo.type == TopLevelEnums.TYPE_SELECTOR.ON_DEMAND)
                 {
@@ -155,7 +155,7 @@ namespace LordeVan.MiddleTier.NextstopServices.Web
                     }
 
                     ConvertWorkOrderToOnDemand(wo, o, isPickup);
-                    onDemandSerivce.UpdateOnDemandOrder(o, user, false, null, skipRerate: false, skipValidation: true, skipRowVersionCheck: skipRowVersionCheck);
+                    onDemandSerivce.UpdateOnDemandOrder(o, user, false, null, skipValidation: true, skipRowVersionCheck: skipRowVersionCheck);
                     StopAndOrderHelper.RerateWorkOrder(wo.stopId, TopLevelEnums.TYPE_SELECTOR.ON_DEMAND, user, workOrderPiecesOrWeightChanged);
                 }
                 else
@@ -187,7 +187,7 @@ namespace LordeVan.MiddleTier.NextstopServices.Web
                 if (isPickup || workOrderId.ToLower().StartsWith(DELIVERY_PREFIX))
                 {
                     OnDemandService onDemandSvc = new OnDemandService(db);
-                    OnDemandOrder order = onDemandSvc.RetrieveOnDemandOrder(dWorkOrderId, user, includeAttachments: false);
+                    OnDemandOrder order = onDemandSvc.RetrieveOnDemandOrder(dWorkOrderId, user);
                     retVal = ConvertOrderLeg(order, isPickup);
 
                     //update to actual stop sequence
@@ -512,13 +512,13 @@ namespace LordeVan.MiddleTier.NextstopServices.Web
                         case DriverLocationTrackingEnums.DRIVER_LOCATION_DISPLAY.DISABLED:
                             break;
                         case DriverLocationTrackingEnums.DRIVER_LOCATION_DISPLAY.AFTER_DISPATCH:
-                            location = (locationService.GetDriverGpsLocationHistory(user, driverId, stopCountBehind: 0, sinceUtc: null, toUtc: null, custId: order1.custId))?[0];
+                            location = (locationService.GetDriverGpsLocationHistory(user, driverId, startDateTime: null, endDateTime: null, custId: order1.custId))?[0];
                             break;
                         case DriverLocationTrackingEnums.DRIVER_LOCATION_DISPLAY.EN_ROUTE:
                             var stopCountAway = PickupDeliveryStopsAway(driverId, order);
                             if (stopCountAway.HasValue && stopCountAway <= 1)
                             {
-                                location = (locationService.GetDriverGpsLocationHistory(user, driverId, stopCountBehind: 0, sinceUtc: null, toUtc: null, custId: order1.custId))?[0];
+                                location = (locationService.GetDriverGpsLocationHistory(user, driverId, startDateTime: null, endDateTime: null, custId: order1.custId))?[0];
                                 if (location != null) location.numStopsAway = stopCountAway.Value;
                             }
                             break;
@@ -543,13 +543,13 @@ namespace LordeVan.MiddleTier.NextstopServices.Web
                             case DriverLocationTrackingEnums.DRIVER_LOCATION_DISPLAY.DISABLED:
                                 break;
                             case DriverLocationTrackingEnums.DRIVER_LOCATION_DISPLAY.AFTER_DISPATCH:
-                                location = (locationService.GetDriverGpsLocationHistory(user, stopDriverId: (int)stop.driverId, stopCountBehind: 0, sinceUtc: null, toUtc: null, custId: stop.custId))?[0];
+                                location = (locationService.GetDriverGpsLocationHistory(user, driverId: (int)stop.driverId, startDateTime: null, endDateTime: null, custId: stop.custId))?[0];
                                 break;
                             case DriverLocationTrackingEnums.DRIVER_LOCATION_DISPLAY.EN_ROUTE:
                                 var stopCountAway = RouteStopsAway(order);
                                 if (stopCountAway.HasValue && stopCountAway <= 1)
                                 {
-                                    location = (locationService.GetDriverGpsLocationHistory(user, stopDriverId: (int)stop.driverId, stopCountBehind: 0, sinceUtc: null, toUtc: null, custId: stop.custId))?[0];
+                                    location = (locationService.GetDriverGpsLocationHistory(user, driverId: (int)stop.driverId, startDateTime: null, endDateTime: null, custId: stop.custId))?[0];
                                     if (location != null) location.numStopsAway = stopCountAway.Value;
                                 }
                                 break;

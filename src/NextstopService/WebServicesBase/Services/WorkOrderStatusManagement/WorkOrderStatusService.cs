@@ -253,7 +253,7 @@ namespace LordeVan.MiddleTier.NextstopServices.Web
 				odStatus.pod = status.pod;
 				odStatus.podComments = status.podComments;
 				odStatus.rowVersion = status.rowVersion;
-				onDemandService.UpdateOnDemandStatus( odStatus, user, updateLoad: false, runPrePostProcesses: false,  skipRowVersionCheck: skipRowVersionCheck );
+				onDemandService.UpdateOnDemandStatus( odStatus, user, runPrePostProcesses: false,  skipRowVersionCheck: skipRowVersionCheck );
 			}
 			else {
 				IOrderRouteStop routeStopService = new LordeVan.MiddleTier.NextstopServices.Web.Route.OrderRouteStop( db );
