@@ -6,7 +6,7 @@ namespace LordeVan.MiddleTier.NextstopServices.Order
 {
     public interface IOnDemandOrderStatus
     {
-        void Update(OnDemandOrderStatus orderItem, User user, bool clearConfirmed = false, bool clearRejected = false, bool skipRowVersionCheck = false);
+        void Update(OnDemandOrderStatus orderItem, User user, bool clearConfirmed = false, bool clearRejected = false, bool skipRowVersionCheck = false, bool runPrePostProcesses = true);
 
         OnDemandOrderStatus Select(decimal? orderId, User user);
 

@@ -141,7 +141,7 @@ namespace LordeVan.MiddleTier.NextstopServices
 
         public void UpdateActiveDriverNextStop(int driverId, decimal? orderId, DispatchEnums.ORDER_STOP_TYPE? stopType, User user)
         {
-            UserAccessChecks.UserCanReadOrder(orderId, user, checkRPO : true, checkGeopointAssigned : false);
+            UserAccessChecks.UserCanReadOrder(orderId, user);
 
             decimal validatedOrderId = ValidationUtility.GetOrderIdValueOrThrowException(orderId);
 
@@ -226,7 +226,7 @@ namespace LordeVan.MiddleTier.NextstopServices
         }
         public List<int> GetActiveDriverIdsForOrder(decimal orderId, User user)
         {
-            UserAccessChecks.UserCanReadOrder(orderId, user, checkRPO: true, checkGeopointAssigned: false);
+            UserAccessChecks.UserCanReadOrder(orderId, user);
             List<int> activeDriverIds = new List<int>();
             //make the SQL query
             List<SqlParameter> parameters = new List<SqlParameter>{ SqlParameterHelper.createSqlParameter("@OrderID", SqlDbType.Decimal, orderId) };

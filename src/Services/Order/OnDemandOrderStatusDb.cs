@@ -155,12 +155,12 @@ public class OnDemandOrderStatusDb: IOnDemandOrderStatus
         return orderStatus;
     }
 
-    public void Update(OnDemandOrderStatus orderStatus, User user, bool clearConfirmed = false, bool clearRejected=false,bool skipRowVersionCheck = false)
+    public void Update(OnDemandOrderStatus orderStatus, User user, bool clearConfirmed = false, bool clearRejected=false,bool skipRowVersionCheck = false, bool runPrePostProcesses = true)
     {
         decimal validatedOrderId = ValidationUtility.GetOrderIdValueOrThrowException(orderStatus.orderId);
 
         UserAccessChecks.UserCanUpdateOrder(orderStatus.orderId, user);
-        bool recalcWaitTimes = WorkOrderCompletionUtility.OnDemandCompletionValidations(orderStatus, user, validatedOrderId);
+        bool recalcWaitTimes = runPrePostProcesses && WorkOrderCompletionUtility.OnDemandCompletionValidations(orderStatus, user, validatedOrderId);
 
         OnDemandOrderStatus currentStatusObject = this.Select(validatedOrderId, user);
 
@@ -221,6 +221,7 @@ public class OnDemandOrderStatusDb: IOnDemandOrderStatus
 
         SqlParameterHelper.ValidateSpResult(recordExistsParam, string.Format(OnDemandService.ORDER_STATUS_NOT_FOUND_FMT, validatedOrderId));
         SqlParameterHelper.ValidateDataSync(recordInSyncParam, string.Format(OnDemandService.ORDER_STATUS_OUT_OF_SYNC_FMT, validatedOrderId));
+        if (!runPrePostProcesses) return;
 
         IRatingService ratingService = new RatingService();
         

@@ -155,7 +155,7 @@ namespace LordeVan.MiddleTier.NextstopServices.Web
                     }
 
                     ConvertWorkOrderToOnDemand(wo, o, isPickup);
-                    onDemandSerivce.UpdateOnDemandOrder(o, user, false, null, skipValidation: true, skipRowVersionCheck: skipRowVersionCheck);
+                    onDemandSerivce.UpdateOnDemandOrder(o, user, true, null, skipRowVersionCheck: skipRowVersionCheck);
                     StopAndOrderHelper.RerateWorkOrder(wo.stopId, TopLevelEnums.TYPE_SELECTOR.ON_DEMAND, user, workOrderPiecesOrWeightChanged);
                 }
                 else

@@ -68,7 +68,7 @@ namespace LordeVan.MiddleTier.NextstopServices.Order
         int DeleteOnDemandOrderStatusCode(decimal? orderID, int PKID, User user);
 
         OnDemandOrderStatus RetrieveOnDemandStatus(decimal? orderID, User user);
-        void UpdateOnDemandStatus(OnDemandOrderStatus status, User user, bool clearConfirmed = false, bool clearRejected = false, bool skipRowVersionCheck = false);
+        void UpdateOnDemandStatus(OnDemandOrderStatus status, User user, bool clearConfirmed = false, bool clearRejected = false, bool skipRowVersionCheck = false, bool runPrePostProcesses = true);
         int DeleteOnDemandOrderStatus(decimal? orderID, User user);
         void UpdateOnDemandOrderStatus(decimal? orderID, User user, OrderEnums.STATUS_EVENT statusEvent, DateTime? timestamp);
         bool ConfirmOrders(User user, List<decimal?> orderIDs, DateTime confirmedAt);

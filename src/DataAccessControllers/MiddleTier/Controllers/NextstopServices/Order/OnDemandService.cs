@@ -768,12 +768,12 @@ namespace LordeVan.MiddleTier.NextstopServices.Order
             return statusDb.Select(orderID, user);
         }
 
-        public void UpdateOnDemandStatus(OnDemandOrderStatus status, User user, bool clearConfirmed = false, bool clearRejected = false, bool skipRowVersionCheck = false)
+        public void UpdateOnDemandStatus(OnDemandOrderStatus status, User user, bool clearConfirmed = false, bool clearRejected = false, bool skipRowVersionCheck = false, bool runPrePostProcesses = true)
         {
             ValidationUtility.ValidateArgumentNonNull(status, nameof(status));
             ValidationUtility.ValidateArgumentNonNull(user, nameof(user));
 
-            statusDb.Update(status, user, clearConfirmed, clearRejected, skipRowVersionCheck);
+            statusDb.Update(status, user, clearConfirmed, clearRejected, skipRowVersionCheck, runPrePostProcesses);
         }
 
         public int DeleteOnDemandOrderStatus(decimal? orderID, User user)
