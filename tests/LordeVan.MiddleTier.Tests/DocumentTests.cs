@@ -1,0 +1,117 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Text;
+using LordeVan.MiddleTier.DataAccess.Models;
+using LordeVan.MiddleTier.Enums;
+using LordeVan.MiddleTier.NextstopServices;
+using LordeVan.Utilities.General.Exceptions;
+using Xunit;
+using ZXing;
+
+namespace LordeVan.MiddleTier.Tests
+{
+    /// <summary>Jobs J37 (signatures), J38 (attachments and S3), J39 (address barcodes) and J40 (public tracking).</summary>
+    public class DocumentTests
+    {
+        private static User Dispatcher() => User.CreateXdUser("area9disp", false).ElevatePrivilege();
+
+        // J40: scan events get the origin or destination by event type; street lines and POD only for a known user.
+        [Fact]
+        public void TrackingByItemShowsEventsWithTheirAddressesAndHidesStreetsFromAnonymous()
+        {
+            var service = new TrackingService();
+
+            TrackingResults known = service.getViaItemID("cust77", "TRK-881");
+            Assert.Equal("TRK-881", known.TrackingID);
+            Assert.Equal(new[] { "PICKUP", "DELIVER" }, known.ScanEvents.Select(e => e.EventType));
+            Assert.Equal("12 Mill Rd", known.ScanEvents[0].Location.AddressLine1);
+            Assert.Equal("Dayton", known.ScanEvents[0].Location.City);
+            Assert.Equal("400 Pine St", known.ScanEvents[1].Location.AddressLine1);
+            Assert.Equal("R. Alvarez", known.ScanEvents[1].PODName);
+            Assert.Equal(Convert.ToBase64String(Encoding.Unicode.GetBytes("<svg>sig</svg>")), known.ScanEvents[1].Signature);
+            Assert.Equal("Columbus", known.DeliverTo.Location.City);
+
+            TrackingResults anonymous = service.getViaItemID(null, "TRK-881");
+            Assert.Null(anonymous.ScanEvents[1].PODName);
+            Assert.Null(anonymous.ScanEvents[0].Location.AddressLine1);
+            Assert.Equal("43215", anonymous.ScanEvents[1].Location.PostalCode);
+        }
+
+        // J37: signatures of several route stops, returned base64 of their SVG text.
+        [Fact]
+        public void SignaturesOfRouteStopsAreReturnedAsBase64Svg()
+        {
+            var signatures = new SignatureService().GetSignatures(TopLevelEnums.TYPE_SELECTOR.ROUTE_STOP, new List<decimal> { 501, 502, 501 }, Dispatcher());
+
+            Assert.Equal(new[] { 501m, 502m }, signatures.Select(s => s.parentId));
+            Assert.Equal("<svg><path d='M5 5 L9 1'/></svg>", Encoding.UTF8.GetString(Convert.FromBase64String(signatures[1].base64EncodedSignature)));
+            Assert.All(signatures, s => Assert.Equal(TopLevelEnums.TYPE_SELECTOR.ROUTE_STOP, s.type));
+        }
+
+        [Fact]
+        public void SignatureOfAnotherFileTypeIsRefused()
+        {
+            var signature = new Signature { parentId = 501, type = TopLevelEnums.TYPE_SELECTOR.ROUTE_STOP, base64EncodedSignature = "PHN2Zy8+", fileType = (FileEnums.SIGNATURE_FILE_TYPE)7 };
+
+            Assert.Throws<DataValidationException>(() => new SignatureService().UpsertSignature(signature, Dispatcher()));
+        }
+
+        // J38: an attachment goes to S3 (the profile has keys) under its parent's path and comes back from there.
+        [Fact]
+        public void AttachmentIsStoredInS3AndReadBack()
+        {
+            byte[] content = Encoding.UTF8.GetBytes("delivered to rear door, signed by R. Alvarez");
+            var attachment = new Attachment
+            {
+                parentDocType = FileEnums.PARENT_DOC_TYPE.ORDER, parentDocID = 12, fileName = "pod.txt",
+                fileCategory = FileEnums.FILE_CATEGORY.POD_IMAGE, base64EncodedData = Convert.ToBase64String(content)
+            };
+            var service = new FileService();
+
+            int id = service.UpsertAttachment(attachment, Dispatcher());
+
+            string stored = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "S3", "lordevan-attachments", "XDispatch", "Attachments", "0", "12", "pod.txt");
+            Assert.Equal(content, File.ReadAllBytes(stored));
+            Attachment read = service.GetAttachment(id, Dispatcher());
+            Assert.Equal(3101, id);
+            Assert.Equal(content, Convert.FromBase64String(read.base64EncodedData));
+        }
+
+        [Fact]
+        public void AttachmentLargerThanTheProfileAllowsIsRefused()
+        {
+            var attachment = new Attachment
+            {
+                parentDocType = FileEnums.PARENT_DOC_TYPE.ROUTE_STOP, parentDocID = 12, fileName = "big.txt",
+                base64EncodedData = Convert.ToBase64String(new byte[800 * 1024])
+            };
+
+            var ex = Assert.Throws<DataValidationException>(() => new FileService().UpsertAttachment(attachment, Dispatcher()));
+            Assert.Contains("1 MB", ex.Message);
+        }
+
+        // J39: the barcode of an XD address point decodes back to the point's code.
+        [Fact]
+        public void AddressBarcodeDecodesToTheAddressPointCode()
+        {
+            string base64 = new BarcodeService().GetAddressBarcode(7, Dispatcher());
+
+            using (var bitmap = new Bitmap(new MemoryStream(Convert.FromBase64String(base64))))
+            {
+                var result = new BarcodeReader { Options = { PossibleFormats = new[] { BarcodeFormat.CODE_128 }, TryHarder = true } }.Decode(bitmap);
+                string custId = new ProfileService().GetGlobalProfile(true).custId;
+                Assert.NotNull(result);
+                Assert.Equal("X-" + custId + "-L-7", result.Text);
+            }
+        }
+
+        [Fact]
+        public void AddressBarcodeIsRefusedToADriver()
+        {
+            Assert.Throws<PermissionDeniedException>(() => new BarcodeService().GetAddressBarcode(7, User.CreateDriverUser(4401)));
+        }
+    }
+}
