@@ -1,0 +1,50 @@
+using System.Linq;
+using LordeVan.MiddleTier.DataAccess.Models;
+using LordeVan.MiddleTier.Enums;
+using LordeVan.MiddleTier.NextstopServices;
+using LordeVan.Utilities.General.Exceptions;
+using Xunit;
+
+namespace LordeVan.MiddleTier.Tests
+{
+    /// <summary>Jobs J35 (parcel lookup by barcode) and J36 (parcel types per customer).</summary>
+    public class ParcelTests
+    {
+        private static User Dispatcher() => User.CreateXdUser("area9disp", false).ElevatePrivilege();
+
+        // J35: a driver gets the parcels of the barcode whose parent it may read, each with its assignments,
+        // and sees an exception only where the exception is shown on mobile.
+        [Fact]
+        public void BarcodeLookupForADriverKeepsReadableParcelsAndMobileExceptions()
+        {
+            var parcels = new ParcelLookupService().GetParcelsFromBarcode("CP-1", User.CreateDriverUser(4401));
+
+            Assert.Equal(new[] { 701, 702 }, parcels.Select(p => p.id));
+            Assert.Equal(TopLevelEnums.TYPE_SELECTOR.ROUTE_STOP, parcels[0].parentType);
+            Assert.Equal(801, parcels[0].assignments.Single().id);
+            Assert.Null(parcels[0].assignments[0].exceptionDesc);
+            Assert.Equal("Late pickup", parcels[1].assignments.Single().exceptionDesc);
+            Assert.Equal(ParcelEnums.PARCEL_ASSIGNMENT_TYPE.DELIVERY, parcels[1].assignments[0].type);
+
+            var all = new ParcelLookupService().GetParcelsFromBarcode("CP-1", Dispatcher());
+            Assert.Equal(3, all.Count);
+            Assert.Equal("Damaged", all[0].assignments[0].exceptionDesc);
+        }
+
+        // J36: the parcel types a customer may not use are the available ones less those set for the customer
+        // (a customer type without a description does not count).
+        [Fact]
+        public void DisallowedParcelTypesAreTheAvailableOnesNotSetForTheCustomer()
+        {
+            string[] disallowed = new ParcelTypeService().GetDisallowedParcelTypeIdsForCustomer(33, Dispatcher());
+
+            Assert.Equal(new[] { "2", "3" }, disallowed);
+        }
+
+        [Fact]
+        public void ParcelTypeForCustomerCannotBeDisallowedByADriver()
+        {
+            Assert.Throws<PermissionDeniedException>(() => new ParcelTypeService().DisallowParcelTypeForCustomer(33, 2, User.CreateDriverUser(4401)));
+        }
+    }
+}
