@@ -3,7 +3,8 @@
 // the connection string is "Data Source=<folder>" (a relative folder is taken from the application's base directory);
 // the folder holds "<procedure name>.xml" per stored procedure and "nonsp.xml" for SQL text, each a DataSet written
 // with DataSet.WriteXml(path, XmlWriteMode.WriteSchema). Each table of the answer keeps only the rows whose columns
-// equal the call's input parameters of the same name; output parameters take the value of the column of their name
+// equal the call's input parameters of the same name (a table-valued parameter: whose column holds one of the
+// values of the list's first column); output parameters take the value of the column of their name
 // in the first row of the first table. Every call is appended as one line to "<folder>/calls.log".
 using System;
 using System.Collections;
@@ -146,8 +147,18 @@ namespace LordeVan.Utilities.General
             var filters = new List<Tuple<DataColumn, object>>();
             foreach (Arg arg in args)
             {
-                if (arg.Direction != ParameterDirection.Input || arg.Type == SqlDbType.Structured || arg.Value is DataTable)
+                if (arg.Direction != ParameterDirection.Input)
                     continue;
+                if (arg.Type == SqlDbType.Structured || arg.Value is DataTable)
+                {
+                    // A table-valued parameter (an id list) filters by a column of its own name: the row is kept when
+                    // the column's value is one of the values in the list's first column.
+                    DataColumn listColumn = FindColumn(table, arg.Name);
+                    DataTable list = arg.Value as DataTable;
+                    if (listColumn != null && list != null && list.Columns.Count > 0)
+                        filters.Add(Tuple.Create(listColumn, (object)list.Rows.Cast<DataRow>().Select(r => r[0]).ToList()));
+                    continue;
+                }
                 DataColumn column = FindColumn(table, arg.Name);
                 if (column != null)
                     filters.Add(Tuple.Create(column, arg.Value));
@@ -156,7 +167,9 @@ namespace LordeVan.Utilities.General
 
             foreach (DataRow row in table.Rows.Cast<DataRow>().ToList())
             {
-                if (!filters.All(f => Matches(row[f.Item1], f.Item2, f.Item1.DataType)))
+                if (!filters.All(f => f.Item2 is List<object> values
+                        ? values.Any(v => Matches(row[f.Item1], v, f.Item1.DataType))
+                        : Matches(row[f.Item1], f.Item2, f.Item1.DataType)))
                     table.Rows.Remove(row);
             }
             table.AcceptChanges();
