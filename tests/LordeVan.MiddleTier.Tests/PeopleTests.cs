@@ -3,6 +3,7 @@ using System.Linq;
 using LordeVan.MiddleTier.DataAccess.Models;
 using LordeVan.MiddleTier.Enums;
 using LordeVan.MiddleTier.NextstopServices;
+using LordeVan.MiddleTier.NextstopServices.Driver;
 using LordeVan.Utilities.General.Exceptions;
 using Xunit;
 
@@ -80,6 +81,67 @@ namespace LordeVan.MiddleTier.Tests
             Assert.Equal(12, service.Get("a7web2", User.CreateInetUser("a7web2")).custId);
             Assert.Throws<PermissionDeniedException>(() => service.Get("a7web1", User.CreateInetUser("a7web2")));
             Assert.Throws<EntityDoesNotExistException>(() => service.Get("a7nobody", Admin));
+        }
+
+        [Fact]
+        public void J12_DriversFoundBySearchCarryTheirOwnCapabilitiesSchedulesAndAccessorialRights()
+        {
+            PaginatedDrivers page = new DriverService().Get(User.CreateXdUser("a7admin", true), searchCriteria: "a7");
+
+            Assert.Equal(2, page.totalCount);
+            Driver ann = page.drivers.Single(x => x.id == 701);
+            Driver bob = page.drivers.Single(x => x.id == 702);
+            Assert.Equal(new List<int> { 21, 22 }, ann.allowedCapabilityItemIds);
+            Assert.Equal(new List<int> { 23 }, bob.allowedCapabilityItemIds);
+            Assert.Empty(ann.roScheduleIds);
+            Assert.Equal(new List<int> { 31 }, bob.roScheduleIds);
+            Assert.Single(ann.labelIds);
+            Assert.Empty(bob.labelIds);
+            Assert.True(ann.canEditAccessorials);
+            Assert.False(ann.canAddAccessorials);
+            Assert.False(bob.canEditAccessorials);
+            Assert.Equal(DriverEnums.STATUS.INACTIVE, ann.status);
+            Assert.Equal(DriverEnums.STATUS.ACTIVE, bob.status);
+        }
+
+        [Fact]
+        public void J12_ADriverReadsOnlyItselfAndAnUnknownDriverDoesNotExist()
+        {
+            var service = new DriverService();
+
+            Assert.Equal("Ann", service.Get(701, User.CreateDriverUser(701)).firstName);
+            Assert.Throws<PermissionDeniedException>(() => service.Get(702, User.CreateDriverUser(701)));
+            Assert.Throws<EntityDoesNotExistException>(() => service.Get(799, Admin));
+        }
+
+        [Fact]
+        public void J12_ASearchByNameNeedsSearchText()
+        {
+            Assert.Throws<DataValidationException>(() => new DriverService().Get(Admin, searchColumn: DriverEnums.DRIVER_SEARCH_SORT_COLUMNS.FIRST_NAME));
+        }
+
+        [Fact]
+        public void J13_AWorkersExpiryDatesAreReadWithTheirEnforcementLevels()
+        {
+            HumanResourcesDates dates = new HumanResourcesDateService().GetDatesForWorker(801, Admin);
+
+            Assert.Equal(new[] { 41, 42 }, dates.Select(x => x.id).ToArray());
+            Assert.All(dates, x => Assert.Equal(801, x.workerId));
+            Assert.Equal(TopLevelEnums.CRITICAL_DATE_ENFORCEMENT_LEVEL.ENFORCE, dates[0].criticalDateEnforcement);
+            Assert.Equal(new System.DateTime(2027, 3, 31), dates[0].expiration);
+            Assert.Equal(TopLevelEnums.CRITICAL_DATE_ENFORCEMENT_LEVEL.WARN, dates[1].criticalDateEnforcement);
+        }
+
+        [Fact]
+        public void J13_ASecondDateOfTheSameKindForAWorkerIsRefusedByName()
+        {
+            var service = new HumanResourcesDateService();
+            var licence = new HumanResourcesDate { workerId = 801, customHrDateId = 1, expiration = new System.DateTime(2028, 1, 1) };
+
+            var e = Assert.Throws<DataValidationException>(() => service.Create(licence, Admin));
+            Assert.Contains("Driver licence", e.Message);
+            Assert.Throws<PermissionDeniedException>(() => service.GetDatesForWorker(801, Clerk));
+            Assert.Throws<EntityDoesNotExistException>(() => service.Get(49, Admin));
         }
     }
 }
