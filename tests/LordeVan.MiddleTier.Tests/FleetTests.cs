@@ -1,0 +1,133 @@
+using System;
+using System.IO;
+using System.Linq;
+using LordeVan.MiddleTier.DataAccess.Models;
+using LordeVan.MiddleTier.Enums;
+using LordeVan.MiddleTier.NextstopServices;
+using LordeVan.MiddleTier.NextstopServices.Web;
+using LordeVan.Utilities.General.Exceptions;
+using Xunit;
+
+namespace LordeVan.MiddleTier.Tests
+{
+    /// <summary>Fleet: vehicles, mobile option sets, active drivers, the organisation, geofences (jobs J14 to J18).</summary>
+    public class FleetTests
+    {
+        private static User Admin => User.CreateXdUser("a7admin", true);
+
+        // The clerk's stored permissions (spWS_SelectPermissionsByIds) allow reading fleets, not editing them, and no vehicles.
+        private static User Clerk => User.CreateXdUser("a7clerk");
+
+        /// <summary>The last call the SQL Server stand-in logged for a stored procedure.</summary>
+        private static string LastCall(string storedProcedure)
+        {
+            string log = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "calls.log");
+            return File.ReadAllLines(log).Last(l => l.Contains("\t" + storedProcedure + " "));
+        }
+
+        [Fact]
+        public void J14_VehiclesFoundBySearchMapTheirClassOwnerAndDateEnforcement()
+        {
+            PaginatedVehicles page = new VehicleService().Get(Admin, searchText: "a7");
+
+            Assert.Equal(2, page.totalCount);
+            Vehicle van = page.vehicles.Single(x => x.id == 51);
+            Vehicle other = page.vehicles.Single(x => x.id == 52);
+            Assert.Equal(VehicleEnums.VEHICLE_CLASS.PICKUP, van.vehicleClass);
+            Assert.Equal(VehicleEnums.VEHICLE_CLASS.CAR, other.vehicleClass);
+            Assert.Equal(VehicleEnums.VEHICLE_OWNER.DRIVER, van.vehicleOwner);
+            Assert.Equal(TopLevelEnums.CRITICAL_DATE_ENFORCEMENT_LEVEL.ENFORCE, van.licenseCriticalDateEnforcement);
+            Assert.Equal(TopLevelEnums.CRITICAL_DATE_ENFORCEMENT_LEVEL.WARN, other.insuranceCriticalDateEnforcement);
+        }
+
+        [Fact]
+        public void J14_VehiclesAreRefusedWithoutPermissionMissingOnesDoNotExistAndOverlongFieldsAreReported()
+        {
+            var service = new VehicleService();
+
+            Assert.Throws<PermissionDeniedException>(() => service.Get(51, Clerk));
+            Assert.Throws<EntityDoesNotExistException>(() => service.Get(59, Admin));
+            Assert.Throws<DataValidationException>(() => service.Create(new Vehicle { id = 53, description = new string('x', 51) }, Admin));
+        }
+
+        [Fact]
+        public void J16_PositioningADriverByPostalCodeMovesItsCurrentReportToTheZoneAndKeepsTheLastOne()
+        {
+            new ActiveDriverService().PositionDriver(701, "M5V 2T6", Admin);
+
+            Assert.Contains("@Zip='M5V' @Plus4='2T6'", LastCall("spWS_GetLatLonFromZones"));
+            string update = LastCall("spWS_UpdateActiveDriver");
+            Assert.Contains("@CurrentReportLat=43.642566 @CurrentReportLon=-79.387057", update);
+            Assert.Contains("@CurrentreportZip='M5V'", update);
+            Assert.Contains("@LastReportLat=40.75 @LastReportLon=-73.99", update);
+            Assert.Contains("@LastReportZip='10001' @LastReportZone='MANH'", update);
+            Assert.Contains("@DriverID=701 @Lat=43.642566 @Lon=-79.387057", LastCall("spWS_UpdateActiveDriverFurthestStop"));
+        }
+
+        [Fact]
+        public void J16_APostalCodeOutsideTheZonesIsPositionedByAddressValidation()
+        {
+            new ActiveDriverService().PositionDriver(702, "60601", Admin);
+
+            Assert.Contains("@AddressString='     60601  US'", LastCall("spWS_AddressCacheCheck"));
+            Assert.Contains("@DriverID=702 @Lat=41.885612 @Lon=-87.622145", LastCall("spWS_UpdateActiveDriverFurthestStop"));
+        }
+
+        [Fact]
+        public void J16_PositioningIsRefusedToADriverAndAnInactiveDriverDoesNotExist()
+        {
+            var service = new ActiveDriverService();
+
+            Assert.Throws<PermissionDeniedException>(() => service.PositionDriver(701, "M5V 2T6", User.CreateDriverUser(701)));
+            Assert.Throws<EntityDoesNotExistException>(() => service.PositionDriver(709, "M5V 2T6", Admin));
+            Assert.False(service.GetDriverCheckInStatus(709, Admin));
+            Assert.True(service.GetDriverCheckInStatus(701, Admin));
+        }
+
+        [Fact]
+        public void J17_AllFleetsAreReadFromTheTopList()
+        {
+            Fleets fleets = new FleetService().GetAllFleets(Admin);
+
+            Assert.Equal(new[] { 3, 4 }, fleets.Select(x => x.id).ToArray());
+            Assert.Equal("south@example.com", fleets[1].dispatchEmail);
+        }
+
+        [Fact]
+        public void J17_FleetEditsAreRefusedToAReaderAndReportMissingOrChangedFleets()
+        {
+            var service = new FleetService();
+
+            Assert.Equal("North fleet", service.Get(3, Clerk).description);
+            Assert.Throws<PermissionDeniedException>(() => service.UpdateFleet(new Fleet { id = 3, description = "N" }, Clerk));
+            Assert.Throws<EntityDoesNotExistException>(() => service.UpdateFleet(new Fleet { id = 9, description = "N" }, Admin));
+            Assert.Throws<SyncException>(() => service.UpdateFleet(new Fleet { id = 4, description = "S" }, Admin));
+        }
+
+        [Fact]
+        public void J18_GeofencesFoundBySearchMapTheirTypeAndTarget()
+        {
+            Tuple<GeofenceDetails, int> found = new GeofencingService().GetGeofencesBySearch(searchText: "a7");
+
+            Assert.Equal(2, found.Item2);
+            GeofenceDetail driverFence = found.Item1.Single(x => x.id == 61);
+            GeofenceDetail globalFence = found.Item1.Single(x => x.id == 62);
+            Assert.Equal(GeofenceEnums.GEOFENCING_TYPE.DRIVER, driverFence.type);
+            Assert.Equal(701, driverFence.typeId);
+            Assert.Equal(GeofenceEnums.GEOFENCING_TYPE.GLOBAL, globalFence.type);
+            Assert.Null(globalFence.typeId);
+            Assert.Equal(0.5m, globalFence.radius);
+        }
+
+        [Fact]
+        public void J18_AGeofenceForAMissingDriverIsRefusedAndAMissingGeofenceDoesNotExist()
+        {
+            var service = new GeofencingService();
+            var fence = new GeofenceDetail { type = GeofenceEnums.GEOFENCING_TYPE.DRIVER, typeId = 799, priority = 1, radius = 1m };
+
+            Assert.Throws<EntityDoesNotExistException>(() => service.UpsertGeofence(fence, Admin));
+            Assert.Equal(5, service.GetGeofenceById(61).gracePeriod);
+            Assert.Throws<EntityDoesNotExistException>(() => service.GetGeofenceById(69));
+        }
+    }
+}
