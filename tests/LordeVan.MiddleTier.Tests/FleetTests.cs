@@ -51,6 +51,34 @@ namespace LordeVan.MiddleTier.Tests
         }
 
         [Fact]
+        public void J15_ADriversMobileOptionSetCarriesItsOwnOverridesAndTheGlobalOptions()
+        {
+            var service = new MobileOptionSetService();
+
+            MobileOptionSet ann = service.GetMobileOptionSetByDriverId(701, true);
+            MobileOptionSet bob = service.GetMobileOptionSetByDriverId(702, true);
+
+            Assert.Equal("Couriers", ann.name);
+            MobileOptionEntry annStop = ann.mobileOptionEntries.Single(x => x.id == 21);
+            Assert.Equal("true", annStop.actualVal);
+            Assert.Equal("false", annStop.defaultVal);
+            Assert.Equal("CHANGEABLE", annStop.permission.name);
+            Assert.Equal(new[] { "true", "false" }, annStop.mobileOptions.Select(x => x.value).ToArray());
+            MobileOptionEntry bobStop = bob.mobileOptionEntries.Single(x => x.id == 21);
+            Assert.Equal("false", bobStop.actualVal);
+            Assert.Equal("LOCKED", bobStop.permission.name);
+        }
+
+        [Fact]
+        public void J15_StopLevelStatusCodesAreRefusedToADriverWhoseOptionIsOffAndAnUnknownSetDoesNotExist()
+        {
+            Assert.True(MobileOptionStatusCodeHelper.AllowStopLevelStatusCodes(User.CreateDriverUser(701)));
+            Assert.True(MobileOptionStatusCodeHelper.AllowStopLevelStatusCodes(Clerk));
+            Assert.Throws<PermissionDeniedException>(() => MobileOptionStatusCodeHelper.AllowStopLevelStatusCodes(User.CreateDriverUser(702)));
+            Assert.Throws<EntityDoesNotExistException>(() => new MobileOptionSetService().GetMobileOptionSetByID(9, true));
+        }
+
+        [Fact]
         public void J16_PositioningADriverByPostalCodeMovesItsCurrentReportToTheZoneAndKeepsTheLastOne()
         {
             new ActiveDriverService().PositionDriver(701, "M5V 2T6", Admin);
