@@ -4,6 +4,7 @@ using System.Linq;
 using LordeVan.MiddleTier.DataAccess.Models;
 using LordeVan.MiddleTier.Enums;
 using LordeVan.MiddleTier.NextstopServices;
+using LordeVan.MiddleTier.NextstopServices.Driver.Location;
 using LordeVan.MiddleTier.NextstopServices.Web;
 using LordeVan.Utilities.General.Exceptions;
 using Xunit;
@@ -110,6 +111,20 @@ namespace LordeVan.MiddleTier.Tests
             Assert.Throws<EntityDoesNotExistException>(() => service.PositionDriver(709, "M5V 2T6", Admin));
             Assert.False(service.GetDriverCheckInStatus(709, Admin));
             Assert.True(service.GetDriverCheckInStatus(701, Admin));
+        }
+
+        [Fact]
+        public void J16_ADriversGpsHistoryHoldsOnlyItsOwnFixesAndIsRefusedToAnotherDriver()
+        {
+            var service = new LocationService();
+
+            DriverGPSLocations fixes = service.GetDriverGpsLocationHistory(User.CreateDriverUser(701), 701);
+
+            Assert.Equal(new[] { 91, 92 }, fixes.Select(x => x.id).ToArray());
+            Assert.Equal(43.65, fixes[1].location.coords.latitude, 6);
+            Assert.Null(fixes[0].gpsLocationError);
+            Assert.Equal(GpsEnums.LOCATION_ERROR.LOCATION_PERMISSION_DENIED, fixes[1].gpsLocationError);
+            Assert.Throws<PermissionDeniedException>(() => service.GetDriverGpsLocationHistory(User.CreateDriverUser(702), 701));
         }
 
         [Fact]
