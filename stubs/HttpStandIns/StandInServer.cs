@@ -16,6 +16,7 @@ namespace HttpStandIns
         public string Method { get; set; }
         public string Path { get; set; }
         public System.Collections.Specialized.NameValueCollection Query { get; set; }
+        public System.Collections.Specialized.NameValueCollection Headers { get; set; }
         public string Body { get; set; }
     }
 
@@ -54,6 +55,7 @@ namespace HttpStandIns
                     Method = context.Request.HttpMethod,
                     Path = context.Request.Url.AbsolutePath,
                     Query = context.Request.QueryString,
+                    Headers = context.Request.Headers,
                     Body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd()
                 };
                 Requests.Enqueue(request);

@@ -71,6 +71,10 @@ namespace LordeVan.Utilities
         public const string ADVANCED_FIND_WEB_SERVICE_PATH_KEY = nameof(ADVANCED_FIND_WEB_SERVICE_PATH_KEY);
         public const string DEFAULT_ADVANCED_FIND_WEB_SERVICE_PATH = "";
 
+        // Google Cloud Print (CloudPrintService): the service's base URL
+        public const string GOOGLE_CLOUD_PRINT_URL_KEY = nameof(GOOGLE_CLOUD_PRINT_URL_KEY);
+        public const string DEFAULT_GOOGLE_CLOUD_PRINT_URL = "https://www.google.com/cloudprint";
+
         // Folder of the product's configuration files (DistanceService); the same folder BusinessLogicHelperMethods reads Azure.config from
         public const string DEFAULT_APP_CONFIG_FILE_LOCATION = @"C:\ProgramData\Alrora\Configuration\";
     }

@@ -23,7 +23,17 @@ namespace LordeVan.MiddleTier.Tests
         private static readonly Lazy<AdvancedFindStandIn> advancedFind =
             new Lazy<AdvancedFindStandIn>(() => new AdvancedFindStandIn("http://127.0.0.1:18131/", "/ReportLibrary"));
 
+        private static readonly Lazy<GoogleCloudPrintStandIn> cloudPrint =
+            new Lazy<GoogleCloudPrintStandIn>(() => new GoogleCloudPrintStandIn("http://127.0.0.1:18132/", "/cloudprint"));
+        private static readonly Lazy<GoogleOAuthStandIn> googleOAuth =
+            new Lazy<GoogleOAuthStandIn>(() => new GoogleOAuthStandIn("http://127.0.0.1:18133/", "/token"));
+        private static readonly Lazy<XmlListenerStandIn> xmlListener =
+            new Lazy<XmlListenerStandIn>(() => new XmlListenerStandIn("http://127.0.0.1:18134/"));
+
         public static ActiveReportsStandIn ActiveReports => activeReports.Value;
+        public static GoogleCloudPrintStandIn CloudPrint => cloudPrint.Value;
+        public static GoogleOAuthStandIn GoogleOAuth => googleOAuth.Value;
+        public static XmlListenerStandIn XmlListener => xmlListener.Value;
         public static AdvancedFindStandIn AdvancedFind => advancedFind.Value;
     }
 

@@ -13,6 +13,8 @@ using LordeVan.MiddleTier.BusinessLogic;
 using LordeVan.Utilities.General.Exceptions;
 using LordeVan.MiddleTier.DataAccess.Models;
 using LordeVan.Utilities.General.Interfaces;
+using LordeVan.Utilities;
+using LordeVan.MiddleTier.Utilities;
 
 namespace LordeVan.MiddleTier.GoogleCloudPrint
 {
@@ -20,7 +22,7 @@ namespace LordeVan.MiddleTier.GoogleCloudPrint
     {
         private static readonly ILog _log = LogManager.GetLogger(typeof(CloudPrintService));
 
-        private const string BASE_URL = "https://www.google.com/cloudprint";
+        private static readonly string BASE_URL = AppSettingsUtility.GetValue(ConfigUtility.GOOGLE_CLOUD_PRINT_URL_KEY, ConfigUtility.DEFAULT_GOOGLE_CLOUD_PRINT_URL);
         private static readonly string BOUNDARY = "----CloudPrintFormBoundary-" + DateTime.UtcNow.Ticks;
 
         private GoogleDbLayer db;
