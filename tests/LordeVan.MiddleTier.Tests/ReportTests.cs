@@ -102,6 +102,20 @@ namespace LordeVan.MiddleTier.Tests
         }
 
         [Fact]
+        public void SavedAdvancedFindRunsItsSqlMarkedWithItsCallerAndKeepsToMaxRows()
+        {
+            var find = new QueryDefinition { definition = "Recent", sqlText = "select OrderID, Caller, Charges from tblOrders", maxRows = 1, isActive = true, description = "" };
+            int mark = CallsLog.Mark();
+
+            var (tables, baseTable, columns) = new QueryDefinitionService().Run(find, Admin, QueryDefinitionEnums.CALLER.FIND);
+
+            Assert.Equal(101m, tables.Single().Rows.Cast<System.Data.DataRow>().Single()["OrderID"]);
+            Assert.Equal(new[] { "OrderID", "Caller", "Charges" }, columns);
+            Assert.Null(baseTable);
+            Assert.Contains(CallsLog.Since(mark), l => l.Contains("-- User: reportadmin; Caller: ND Find Service; Caller Saved Query: \"Recent\""));
+        }
+
+        [Fact]
         public void AdvancedFindWithPromptsOrWritingSqlIsNotEligible()
         {
             var prompted = new QueryDefinition { definition = "By customer", sqlText = "select * from tblOrders where CustID = <<Customer>>", isActive = true, description = "" };
