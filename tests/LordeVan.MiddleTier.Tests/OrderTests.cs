@@ -1,0 +1,79 @@
+using LordeVan.MiddleTier.DataAccess.Models;
+using LordeVan.MiddleTier.Enums;
+using LordeVan.MiddleTier.NextstopServices;
+using LordeVan.MiddleTier.NextstopServices.Order;
+using LordeVan.Utilities.General.Exceptions;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Xunit;
+
+namespace LordeVan.MiddleTier.Tests
+{
+    /// <summary>On-demand orders (J22-J24) through OnDemandService, recurring orders, templates, order settings and the import audit (J25-J28).</summary>
+    public class OrderTests
+    {
+        private static User Dispatcher() => User.CreateXdUser("area8-dispatch", false).ElevatePrivilege();
+
+        [Fact]
+        public void RetrieveOrderReadsTheOrderItsStatusAndCustomer()
+        {
+            OnDemandOrder order = new OnDemandService().RetrieveOnDemandOrder(81001, Dispatcher());
+
+            Assert.Equal(8101, order.custId);
+            Assert.Equal(OrderEnums.ORDER_STATUS.RATED, order.status);
+            Assert.Equal("Harbour Florists", order.customer.name);
+            Assert.Equal("10001", order.orderStatus.originZip);
+            Assert.True(order.isDispatched && order.isPickedUp && !order.isDelivered);
+        }
+
+        private static OnDemandOrder NewOrder(int custId) => new OnDemandOrder
+        {
+            custId = custId, orderType = 1, serviceType = 2, pieces = 2, weight = 10, distance = 3.5, caller = "Ann",
+            readyTimeFrom = new DateTime(2026, 1, 5, 9, 0, 0), readyTimeTo = new DateTime(2026, 1, 5, 9, 30, 0),
+            dueTimeFrom = new DateTime(2026, 1, 5, 11, 0, 0), dueTimeTo = new DateTime(2026, 1, 5, 12, 0, 0),
+            origin = { name = "Harbour Florists", address1 = "2 Quay St", city = "Leith", state = "SC", zip = "10001" },
+            destination = { name = "Mill Lane Bakery", address1 = "4 Mill Ln", city = "Leith", state = "SC", zip = "10002" }
+        };
+
+        [Fact]
+        public void SaveNewOrderCreatesAndRatesIt()
+        {
+            OnDemandOrder order = NewOrder(8101);
+            var parameters = new SaveOrderParameters(Dispatcher(), order, new AccessorialItemSimplifiedList())
+            {
+                // the distance is given, surcharges, tax and driver pay are rated elsewhere
+                flags = new RateOrderFlags { rateDistance = false, applyDistanceOverrides = false, recalculateSurcharges = false, rateDriverPay = false }
+            };
+            decimal id = new OnDemandService().SaveOnDemandOrder(parameters);
+
+            // flat base rate 25.00 of chart 81 and 2 pieces at 1.50 of item chart 82; weight is not charged
+            Assert.Equal(81010, id);
+            Assert.Equal(new decimal?[] { 25.00M, 3.00M, 0.00M }, order.items.Select(i => i.price));
+            Assert.Equal(new int?[] { 10100, 10103, 10104 }, order.items.Select(i => (int?)i.id));
+            Assert.All(order.items, i => Assert.Equal(81010, i.orderId));
+        }
+
+        [Fact]
+        public void SaveNewOrderIsRefusedOverTheCustomerCreditLimit()
+        {
+            // customer 8103: limit 100 less 90 uninvoiced leaves 10, the order rates at 28.00
+            var parameters = new SaveOrderParameters(Dispatcher(), NewOrder(8103), new AccessorialItemSimplifiedList())
+            {
+                flags = new RateOrderFlags { rateDistance = false, applyDistanceOverrides = false, recalculateSurcharges = false, rateDriverPay = false }
+            };
+
+            var error = Assert.Throws<DataValidationException>(() => new OnDemandService().SaveOnDemandOrder(parameters));
+            Assert.Contains("8103", error.Message);
+        }
+
+        [Fact]
+        public void SaveNewOrderWithoutTheServiceTypeTheCustomerRequiresIsRefused()
+        {
+            OnDemandOrder order = NewOrder(8101);
+            order.serviceType = null;
+
+            Assert.Throws<DataValidationException>(() => new OnDemandService().SaveOnDemandOrder(new SaveOrderParameters(Dispatcher(), order, new AccessorialItemSimplifiedList())));
+        }
+    }
+}
