@@ -75,5 +75,19 @@ namespace LordeVan.MiddleTier.Tests
 
             Assert.Throws<DataValidationException>(() => new OnDemandService().SaveOnDemandOrder(new SaveOrderParameters(Dispatcher(), order, new AccessorialItemSimplifiedList())));
         }
+
+        [Fact]
+        public void DispatcherWithoutTheInvoicedOrdersPermissionMayEditADispatchedOrderButNotAnInvoicedOne()
+        {
+            // area8-clerk may edit orders and dispatched orders of business unit 3, but has no EditInvoicedOrders
+            IOnDemandService service = new OnDemandService();
+            OnDemandOrder dispatched = service.RetrieveOnDemandOrder(81001, Dispatcher());
+            OnDemandOrder invoiced = service.RetrieveOnDemandOrder(81002, Dispatcher());
+            dispatched.specialInst = invoiced.specialInst = "Ring twice";
+
+            service.UpdateOnDemandOrder(dispatched, User.CreateXdUser("area8-clerk"));
+            var error = Assert.Throws<PermissionDeniedException>(() => service.UpdateOnDemandOrder(invoiced, User.CreateXdUser("area8-clerk")));
+            Assert.Contains("invoiced", error.Message);
+        }
     }
 }

@@ -3,7 +3,8 @@
 // the connection string is "Data Source=<folder>" (a relative folder is taken from the application's base directory);
 // the folder holds "<procedure name>.xml" per stored procedure and "nonsp.xml" for SQL text, each a DataSet written
 // with DataSet.WriteXml(path, XmlWriteMode.WriteSchema). Each table of the answer keeps only the rows whose columns
-// equal the call's input parameters of the same name; output parameters take the value of the column of their name
+// equal the call's input parameters of the same name (for a table-valued parameter: whose column holds one of the
+// values of the table's first column); output parameters take the value of the column of their name
 // in the first row of the first table. Every call is appended as one line to "<folder>/calls.log".
 using System;
 using System.Collections;
@@ -146,7 +147,7 @@ namespace LordeVan.Utilities.General
             var filters = new List<Tuple<DataColumn, object>>();
             foreach (Arg arg in args)
             {
-                if (arg.Direction != ParameterDirection.Input || arg.Type == SqlDbType.Structured || arg.Value is DataTable)
+                if (arg.Direction != ParameterDirection.Input)
                     continue;
                 DataColumn column = FindColumn(table, arg.Name);
                 if (column != null)
@@ -156,7 +157,9 @@ namespace LordeVan.Utilities.General
 
             foreach (DataRow row in table.Rows.Cast<DataRow>().ToList())
             {
-                if (!filters.All(f => Matches(row[f.Item1], f.Item2, f.Item1.DataType)))
+                if (!filters.All(f => f.Item2 is DataTable list && list.Columns.Count > 0
+                        ? list.Rows.Cast<DataRow>().Any(r => Matches(row[f.Item1], r[0], f.Item1.DataType))
+                        : Matches(row[f.Item1], f.Item2, f.Item1.DataType)))
                     table.Rows.Remove(row);
             }
             table.AcceptChanges();

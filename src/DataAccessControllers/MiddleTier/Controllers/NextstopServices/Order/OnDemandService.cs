@@ -247,13 +247,16 @@ namespace LordeVan.MiddleTier.NextstopServices.Order
 
             UserAccessChecks.UserCanUpdateOrder(orderId, user);
 
+            // A dispatcher's permissions for dispatched, invoiced and settled orders go by the order as it is stored
+            OnDemandOrder existing = OrderDb.Select(orderId, user.ElevatePrivilege());
+            if (user.IsXdUser) UserAccessChecks.UserCanEditOrdersBasedOnStatus(existing, user);
+
             if (!bypassValidation) ValidateOrder(order, user);
 
             // Rate again only when something the rate is made from has changed since the order was read
             RateReturnValue rateResult = null;
             if (rerate && string.IsNullOrEmpty(order.GetRateLockedByOrDefault()))
             {
-                OnDemandOrder existing = OrderDb.Select(orderId, user.ElevatePrivilege());
                 if (RatingInputsChanged(existing, order))
                 {
                     IRateOrderService rateSvc = new RateOrderService(db);
@@ -283,7 +286,8 @@ namespace LordeVan.MiddleTier.NextstopServices.Order
                     itemDb.DeleteByItemId(orderId, itemId, user);
             }
 
-            if (order.drivers != null)
+            // An order read by RetrieveOnDemandOrder carries no drivers: those are kept as they are
+            if (!order.drivers.IsNullOrEmpty())
                 driverDb.DelUpsertDriversOnOrder(orderId, order.drivers, user, skipRowVersionCheck);
 
             if (order.userFields != null && order.userFields.orderId == orderId)
