@@ -89,5 +89,36 @@ namespace LordeVan.MiddleTier.Tests
             var error = Assert.Throws<PermissionDeniedException>(() => service.UpdateOnDemandOrder(invoiced, User.CreateXdUser("area8-clerk")));
             Assert.Contains("invoiced", error.Message);
         }
+
+        [Fact]
+        public void RetrieveOrderThatDoesNotExistThrows()
+        {
+            Assert.Throws<EntityDoesNotExistException>(() => new OnDemandService().RetrieveOnDemandOrder(81099, Dispatcher()));
+        }
+
+        [Fact]
+        public void DriverSeesTheAccessorialsOfEachOrderThatAreNotForbiddenToDrivers()
+        {
+            var accessorials = new OnDemandService().RetrieveOrderAccessorialsAccessibleToDriver(new List<decimal> { 81001, 81002 }, 31, Dispatcher());
+
+            Assert.Equal(new[] { "Wait time", "Stairs" }, accessorials[81001].Select(a => a.description));
+            Assert.Equal(new[] { "QUANTITY", "CHECKBOX" }, accessorials[81001].Select(a => a.userEntryType.ToString()));
+            Assert.Equal(new int?[] { 5 }, accessorials[81002].Select(a => a.qty));
+        }
+
+        [Fact]
+        public void OrderDriversShowTheirPayOnlyToUsersAllowedToSeeIt()
+        {
+            IOnDemandService service = new OnDemandService();
+
+            OnDemandDrivers drivers = service.RetrieveOnDemandDrivers(81001, Dispatcher());
+            Assert.Equal(100.0M, drivers.Sum(d => d.driverPercent));
+            Assert.Equal(50.5M, drivers.Sum(d => d.payAmount));
+
+            // area8-clerk has neither ViewDriverPayPercents nor ViewDriverPayAmounts
+            OnDemandDrivers seenByClerk = service.RetrieveOnDemandDrivers(81001, User.CreateXdUser("area8-clerk"));
+            Assert.Equal(new[] { 31, 32 }, seenByClerk.Select(d => d.driverId ?? 0));
+            Assert.All(seenByClerk, d => { Assert.Null(d.driverPercent); Assert.Equal(0.0M, d.payAmount); });
+        }
     }
 }
