@@ -120,5 +120,62 @@ namespace LordeVan.MiddleTier.Tests
             Assert.Equal(new[] { 31, 32 }, seenByClerk.Select(d => d.driverId ?? 0));
             Assert.All(seenByClerk, d => { Assert.Null(d.driverPercent); Assert.Equal(0.0M, d.payAmount); });
         }
+
+        [Fact]
+        public void RecurringOrdersAreReadWithTheirWeekdayRules()
+        {
+            RecurringOrders orders = new RecurringOrderService().Get(Dispatcher());
+
+            Assert.Equal(new[] { 81051M, 81052M }, orders.Select(o => o.id ?? 0));
+            Assert.Equal(new[] { "SAME_DAY", "NEXT_WEEKDAY" }, orders.Select(o => o.readyToDay.ToString()));
+            Assert.Equal(new[] { "NEXT_DAY", "NEXT_WEEKDAY" }, orders.Select(o => o.dueFromDay.ToString()));
+            Assert.All(orders, o => Assert.Equal("R7", o.route));
+            Assert.Throws<PermissionDeniedException>(() => new RecurringOrderService().Get(User.CreateXdUser("area8-clerk")));
+        }
+
+        [Fact]
+        public void OrderTemplatesOfAPortalUserAreReadWithTheirTimesAndAddressChecks()
+        {
+            OrderTemplatesPaged page = new OrderTemplateService().RetrieveOrderTemplatesByInetUserAndCustomer("area8-portal", 8101, 1, 2);
+
+            Assert.Equal(7, page.totalResultCount);
+            Assert.Equal(new[] { "Morning flowers", "Late bread" }, page.orderTemplates.Select(t => t.templateName));
+            Assert.Equal(new TimeSpan?[] { new TimeSpan(8, 15, 0), new TimeSpan(16, 45, 0) }, page.orderTemplates.Select(t => t.readyTimeFrom));
+            Assert.Equal(new bool?[] { true, false }, page.orderTemplates.Select(t => t.originIdIsValid));
+            Assert.Equal("10001", page.orderTemplates[0].origin.zip);
+        }
+
+        [Fact]
+        public void SearchingOrderTemplatesWithoutCriteriaIsRefused()
+        {
+            Assert.Throws<DataValidationException>(() => new OrderTemplateService().SearchOrderTemplates("area8-portal", 8101, ""));
+        }
+
+        [Fact]
+        public void ServiceTypesOfACustomerAreTheListedOnesItsFiltersName()
+        {
+            List<ServiceType> types = ServiceTypeService.GetFilteredServiceTypesByCustomer(Dispatcher(), 8102);
+
+            Assert.Equal(new[] { "Economy", "Rush", "Overnight" }, types.Select(t => t.description));
+        }
+
+        [Fact]
+        public void ImportAuditsAreListedWithTheirTypesAndCount()
+        {
+            PaginatedImportAudits audits = new ImportAuditService().Get(Dispatcher(), 1, 10);
+
+            Assert.Equal(2, audits.totalCount);
+            Assert.Equal(new[] { "ON_DEMAND", "ASN" }, audits.importAudits.Select(a => a.type.ToString()));
+            Assert.Equal(new int?[] { 12, 40 }, audits.importAudits.Select(a => a.totalSuccessful));
+            Assert.Throws<PermissionDeniedException>(() => new ImportAuditService().Get(User.CreateXdUser("area8-clerk"), 1, 10));
+        }
+
+        [Fact]
+        public void OnlyOnDemandImportsCanBeUnpostedAsOrders()
+        {
+            var error = Assert.Throws<DataValidationException>(() =>
+                new ImportAuditService().UnpostImportedOrdersOrStops(8152, 8102, TopLevelEnums.TYPE_SELECTOR.ON_DEMAND, Dispatcher()));
+            Assert.Equal(ImportAuditService.ONLY_ONDEMAND_CAN_BE_CANCELED_ERR, error.Message);
+        }
     }
 }
