@@ -177,5 +177,20 @@ namespace LordeVan.MiddleTier.Tests
                 new ImportAuditService().UnpostImportedOrdersOrStops(8152, 8102, TopLevelEnums.TYPE_SELECTOR.ON_DEMAND, Dispatcher()));
             Assert.Equal(ImportAuditService.ONLY_ONDEMAND_CAN_BE_CANCELED_ERR, error.Message);
         }
+
+        [Fact]
+        public void DispatcherWithoutTheInvoicedStatusPermissionMayNotChangeTheStatusOfAnInvoicedOrder()
+        {
+            // area8-clerk has no EditInvoicedOrderStatus
+            IOnDemandService service = new OnDemandService();
+            User clerk = User.CreateXdUser("area8-clerk");
+            OnDemandOrderStatus status = service.RetrieveOnDemandStatus(81001, clerk);
+            status.atDestination = new DateTime(2026, 1, 5, 11, 30, 0);
+
+            service.UpdateOnDemandStatus(status, clerk, runPrePostProcesses: false);
+            var error = Assert.Throws<PermissionDeniedException>(() =>
+                service.UpdateOnDemandOrderStatus(81002, clerk, OrderEnums.STATUS_EVENT.DELIVERED, new DateTime(2026, 1, 5, 11, 40, 0)));
+            Assert.Contains("invoiced", error.Message);
+        }
     }
 }

@@ -777,6 +777,9 @@ namespace LordeVan.MiddleTier.NextstopServices.Order
             ValidationUtility.ValidateArgumentNonNull(status, nameof(status));
             ValidationUtility.ValidateArgumentNonNull(user, nameof(user));
 
+            // A dispatcher's permissions for the status of invoiced and settled orders go by the order as it is stored
+            if (user.IsXdUser) UserAccessChecks.UserCanEditOrderStatusBasedOnStatus(OrderDb.Select(status.orderId, user.ElevatePrivilege()), user);
+
             statusDb.Update(status, user, clearConfirmed, clearRejected, skipRowVersionCheck, runPrePostProcesses);
         }
 
@@ -834,7 +837,7 @@ namespace LordeVan.MiddleTier.NextstopServices.Order
                     throw new ArgumentOutOfRangeException(nameof(statusEvent), statusEvent, null);
             }
 
-            statusDb.Update(status, user);
+            UpdateOnDemandStatus(status, user);
         }
 
         public bool ConfirmOrders(User user, List<decimal?> orderIDs, DateTime confirmedAt)
