@@ -192,5 +192,23 @@ namespace LordeVan.MiddleTier.Tests
                 service.UpdateOnDemandOrderStatus(81002, clerk, OrderEnums.STATUS_EVENT.DELIVERED, new DateTime(2026, 1, 5, 11, 40, 0)));
             Assert.Contains("invoiced", error.Message);
         }
+
+        [Fact]
+        public void DisplayChargesRollTheStandardItemsIntoTheBaseRateForUsersWhoMaySeeCharges()
+        {
+            OnDemandOrder order = NewOrder(8101);
+            order.items = new OrderItems
+            {
+                new OrderItem { itemId = 0, price = 25.00M }, new OrderItem { itemId = 3, price = 3.00M },
+                new OrderItem { itemId = -1, price = 4.20M }, new OrderItem { itemId = 11, itemDescription = "Wait time", price = 7.50M }
+            };
+            IOnDemandService service = new OnDemandService();
+
+            ItemizedOrderCharges charges = service.GetItemizedDisplayCharges(order, Dispatcher());
+            Assert.Equal(new int?[] { 0, 11 }, charges.Select(c => c.id));
+            Assert.Equal(new decimal?[] { 32.20M, 7.50M }, charges.Select(c => c.price));
+            Assert.Equal(39.70M, service.GetItemizedDisplayCharges(order, Dispatcher(), true).Single().price);
+            Assert.Empty(service.GetItemizedDisplayCharges(order, User.CreateXdUser("area8-clerk")));
+        }
     }
 }
