@@ -1,0 +1,214 @@
+using LordeVan.MiddleTier.DataAccess.Models;
+using LordeVan.MiddleTier.Enums;
+using LordeVan.MiddleTier.NextstopServices;
+using LordeVan.MiddleTier.NextstopServices.Order;
+using LordeVan.Utilities.General.Exceptions;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Xunit;
+
+namespace LordeVan.MiddleTier.Tests
+{
+    /// <summary>On-demand orders (J22-J24) through OnDemandService, recurring orders, templates, order settings and the import audit (J25-J28).</summary>
+    public class OrderTests
+    {
+        private static User Dispatcher() => User.CreateXdUser("area8-dispatch", false).ElevatePrivilege();
+
+        [Fact]
+        public void RetrieveOrderReadsTheOrderItsStatusAndCustomer()
+        {
+            OnDemandOrder order = new OnDemandService().RetrieveOnDemandOrder(81001, Dispatcher());
+
+            Assert.Equal(8101, order.custId);
+            Assert.Equal(OrderEnums.ORDER_STATUS.RATED, order.status);
+            Assert.Equal("Harbour Florists", order.customer.name);
+            Assert.Equal("10001", order.orderStatus.originZip);
+            Assert.True(order.isDispatched && order.isPickedUp && !order.isDelivered);
+        }
+
+        private static OnDemandOrder NewOrder(int custId) => new OnDemandOrder
+        {
+            custId = custId, orderType = 1, serviceType = 2, pieces = 2, weight = 10, distance = 3.5, caller = "Ann",
+            readyTimeFrom = new DateTime(2026, 1, 5, 9, 0, 0), readyTimeTo = new DateTime(2026, 1, 5, 9, 30, 0),
+            dueTimeFrom = new DateTime(2026, 1, 5, 11, 0, 0), dueTimeTo = new DateTime(2026, 1, 5, 12, 0, 0),
+            origin = { name = "Harbour Florists", address1 = "2 Quay St", city = "Leith", state = "SC", zip = "10001" },
+            destination = { name = "Mill Lane Bakery", address1 = "4 Mill Ln", city = "Leith", state = "SC", zip = "10002" }
+        };
+
+        [Fact]
+        public void SaveNewOrderCreatesAndRatesIt()
+        {
+            OnDemandOrder order = NewOrder(8101);
+            var parameters = new SaveOrderParameters(Dispatcher(), order, new AccessorialItemSimplifiedList())
+            {
+                // the distance is given, surcharges, tax and driver pay are rated elsewhere
+                flags = new RateOrderFlags { rateDistance = false, applyDistanceOverrides = false, recalculateSurcharges = false, rateDriverPay = false }
+            };
+            decimal id = new OnDemandService().SaveOnDemandOrder(parameters);
+
+            // flat base rate 25.00 of chart 81 and 2 pieces at 1.50 of item chart 82; weight is not charged
+            Assert.Equal(81010, id);
+            Assert.Equal(new decimal?[] { 25.00M, 3.00M, 0.00M }, order.items.Select(i => i.price));
+            Assert.Equal(new int?[] { 10100, 10103, 10104 }, order.items.Select(i => (int?)i.id));
+            Assert.All(order.items, i => Assert.Equal(81010, i.orderId));
+        }
+
+        [Fact]
+        public void SaveNewOrderIsRefusedOverTheCustomerCreditLimit()
+        {
+            // customer 8103: limit 100 less 90 uninvoiced leaves 10, the order rates at 28.00
+            var parameters = new SaveOrderParameters(Dispatcher(), NewOrder(8103), new AccessorialItemSimplifiedList())
+            {
+                flags = new RateOrderFlags { rateDistance = false, applyDistanceOverrides = false, recalculateSurcharges = false, rateDriverPay = false }
+            };
+
+            var error = Assert.Throws<DataValidationException>(() => new OnDemandService().SaveOnDemandOrder(parameters));
+            Assert.Contains("8103", error.Message);
+        }
+
+        [Fact]
+        public void SaveNewOrderWithoutTheServiceTypeTheCustomerRequiresIsRefused()
+        {
+            OnDemandOrder order = NewOrder(8101);
+            order.serviceType = null;
+
+            Assert.Throws<DataValidationException>(() => new OnDemandService().SaveOnDemandOrder(new SaveOrderParameters(Dispatcher(), order, new AccessorialItemSimplifiedList())));
+        }
+
+        [Fact]
+        public void DispatcherWithoutTheInvoicedOrdersPermissionMayEditADispatchedOrderButNotAnInvoicedOne()
+        {
+            // area8-clerk may edit orders and dispatched orders of business unit 3, but has no EditInvoicedOrders
+            IOnDemandService service = new OnDemandService();
+            OnDemandOrder dispatched = service.RetrieveOnDemandOrder(81001, Dispatcher());
+            OnDemandOrder invoiced = service.RetrieveOnDemandOrder(81002, Dispatcher());
+            dispatched.specialInst = invoiced.specialInst = "Ring twice";
+
+            service.UpdateOnDemandOrder(dispatched, User.CreateXdUser("area8-clerk"));
+            var error = Assert.Throws<PermissionDeniedException>(() => service.UpdateOnDemandOrder(invoiced, User.CreateXdUser("area8-clerk")));
+            Assert.Contains("invoiced", error.Message);
+        }
+
+        [Fact]
+        public void RetrieveOrderThatDoesNotExistThrows()
+        {
+            Assert.Throws<EntityDoesNotExistException>(() => new OnDemandService().RetrieveOnDemandOrder(81099, Dispatcher()));
+        }
+
+        [Fact]
+        public void DriverSeesTheAccessorialsOfEachOrderThatAreNotForbiddenToDrivers()
+        {
+            var accessorials = new OnDemandService().RetrieveOrderAccessorialsAccessibleToDriver(new List<decimal> { 81001, 81002 }, 31, Dispatcher());
+
+            Assert.Equal(new[] { "Wait time", "Stairs" }, accessorials[81001].Select(a => a.description));
+            Assert.Equal(new[] { "QUANTITY", "CHECKBOX" }, accessorials[81001].Select(a => a.userEntryType.ToString()));
+            Assert.Equal(new int?[] { 5 }, accessorials[81002].Select(a => a.qty));
+        }
+
+        [Fact]
+        public void OrderDriversShowTheirPayOnlyToUsersAllowedToSeeIt()
+        {
+            IOnDemandService service = new OnDemandService();
+
+            OnDemandDrivers drivers = service.RetrieveOnDemandDrivers(81001, Dispatcher());
+            Assert.Equal(100.0M, drivers.Sum(d => d.driverPercent));
+            Assert.Equal(50.5M, drivers.Sum(d => d.payAmount));
+
+            // area8-clerk has neither ViewDriverPayPercents nor ViewDriverPayAmounts
+            OnDemandDrivers seenByClerk = service.RetrieveOnDemandDrivers(81001, User.CreateXdUser("area8-clerk"));
+            Assert.Equal(new[] { 31, 32 }, seenByClerk.Select(d => d.driverId ?? 0));
+            Assert.All(seenByClerk, d => { Assert.Null(d.driverPercent); Assert.Equal(0.0M, d.payAmount); });
+        }
+
+        [Fact]
+        public void RecurringOrdersAreReadWithTheirWeekdayRules()
+        {
+            RecurringOrders orders = new RecurringOrderService().Get(Dispatcher());
+
+            Assert.Equal(new[] { 81051M, 81052M }, orders.Select(o => o.id ?? 0));
+            Assert.Equal(new[] { "SAME_DAY", "NEXT_WEEKDAY" }, orders.Select(o => o.readyToDay.ToString()));
+            Assert.Equal(new[] { "NEXT_DAY", "NEXT_WEEKDAY" }, orders.Select(o => o.dueFromDay.ToString()));
+            Assert.All(orders, o => Assert.Equal("R7", o.route));
+            Assert.Throws<PermissionDeniedException>(() => new RecurringOrderService().Get(User.CreateXdUser("area8-clerk")));
+        }
+
+        [Fact]
+        public void OrderTemplatesOfAPortalUserAreReadWithTheirTimesAndAddressChecks()
+        {
+            OrderTemplatesPaged page = new OrderTemplateService().RetrieveOrderTemplatesByInetUserAndCustomer("area8-portal", 8101, 1, 2);
+
+            Assert.Equal(7, page.totalResultCount);
+            Assert.Equal(new[] { "Morning flowers", "Late bread" }, page.orderTemplates.Select(t => t.templateName));
+            Assert.Equal(new TimeSpan?[] { new TimeSpan(8, 15, 0), new TimeSpan(16, 45, 0) }, page.orderTemplates.Select(t => t.readyTimeFrom));
+            Assert.Equal(new bool?[] { true, false }, page.orderTemplates.Select(t => t.originIdIsValid));
+            Assert.Equal("10001", page.orderTemplates[0].origin.zip);
+        }
+
+        [Fact]
+        public void SearchingOrderTemplatesWithoutCriteriaIsRefused()
+        {
+            Assert.Throws<DataValidationException>(() => new OrderTemplateService().SearchOrderTemplates("area8-portal", 8101, ""));
+        }
+
+        [Fact]
+        public void ServiceTypesOfACustomerAreTheListedOnesItsFiltersName()
+        {
+            List<ServiceType> types = ServiceTypeService.GetFilteredServiceTypesByCustomer(Dispatcher(), 8102);
+
+            Assert.Equal(new[] { "Economy", "Rush", "Overnight" }, types.Select(t => t.description));
+        }
+
+        [Fact]
+        public void ImportAuditsAreListedWithTheirTypesAndCount()
+        {
+            PaginatedImportAudits audits = new ImportAuditService().Get(Dispatcher(), 1, 10);
+
+            Assert.Equal(2, audits.totalCount);
+            Assert.Equal(new[] { "ON_DEMAND", "ASN" }, audits.importAudits.Select(a => a.type.ToString()));
+            Assert.Equal(new int?[] { 12, 40 }, audits.importAudits.Select(a => a.totalSuccessful));
+            Assert.Throws<PermissionDeniedException>(() => new ImportAuditService().Get(User.CreateXdUser("area8-clerk"), 1, 10));
+        }
+
+        [Fact]
+        public void OnlyOnDemandImportsCanBeUnpostedAsOrders()
+        {
+            var error = Assert.Throws<DataValidationException>(() =>
+                new ImportAuditService().UnpostImportedOrdersOrStops(8152, 8102, TopLevelEnums.TYPE_SELECTOR.ON_DEMAND, Dispatcher()));
+            Assert.Equal(ImportAuditService.ONLY_ONDEMAND_CAN_BE_CANCELED_ERR, error.Message);
+        }
+
+        [Fact]
+        public void DispatcherWithoutTheInvoicedStatusPermissionMayNotChangeTheStatusOfAnInvoicedOrder()
+        {
+            // area8-clerk has no EditInvoicedOrderStatus
+            IOnDemandService service = new OnDemandService();
+            User clerk = User.CreateXdUser("area8-clerk");
+            OnDemandOrderStatus status = service.RetrieveOnDemandStatus(81001, clerk);
+            status.atDestination = new DateTime(2026, 1, 5, 11, 30, 0);
+
+            service.UpdateOnDemandStatus(status, clerk, runPrePostProcesses: false);
+            var error = Assert.Throws<PermissionDeniedException>(() =>
+                service.UpdateOnDemandOrderStatus(81002, clerk, OrderEnums.STATUS_EVENT.DELIVERED, new DateTime(2026, 1, 5, 11, 40, 0)));
+            Assert.Contains("invoiced", error.Message);
+        }
+
+        [Fact]
+        public void DisplayChargesRollTheStandardItemsIntoTheBaseRateForUsersWhoMaySeeCharges()
+        {
+            OnDemandOrder order = NewOrder(8101);
+            order.items = new OrderItems
+            {
+                new OrderItem { itemId = 0, price = 25.00M }, new OrderItem { itemId = 3, price = 3.00M },
+                new OrderItem { itemId = -1, price = 4.20M }, new OrderItem { itemId = 11, itemDescription = "Wait time", price = 7.50M }
+            };
+            IOnDemandService service = new OnDemandService();
+
+            ItemizedOrderCharges charges = service.GetItemizedDisplayCharges(order, Dispatcher());
+            Assert.Equal(new int?[] { 0, 11 }, charges.Select(c => c.id));
+            Assert.Equal(new decimal?[] { 32.20M, 7.50M }, charges.Select(c => c.price));
+            Assert.Equal(39.70M, service.GetItemizedDisplayCharges(order, Dispatcher(), true).Single().price);
+            Assert.Empty(service.GetItemizedDisplayCharges(order, User.CreateXdUser("area8-clerk")));
+        }
+    }
+}
