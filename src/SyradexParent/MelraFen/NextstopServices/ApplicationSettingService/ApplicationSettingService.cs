@@ -117,7 +117,7 @@ namespace LordeVan.MiddleTier.NextstopServices
 
             // For caching
             CacheRequest<ApplicationSettings> cacheReq = new CacheRequest<ApplicationSettings>(CacheEnums.BASE_CACHE_KEYS.APPLICATION_SETTING, ids,
-                $"{user.GetIdAsString()}{user.userType}" + sortColumn + sortDirection, null);
+                $"{user.GetIdAsString()}{user.userType}{user.HasElevatedPrivileges}" + sortColumn + sortDirection, null);
             cacheReq.cacheExpirationOffset = CacheUtility.GetCacheLifespan(CacheUtility.LIFESPAN_CONFIG_KEYS.APPLICATION_SETTING_CACHE_LIFESPAN);
             cacheReq.cacheRefreshCallbackParams = new object[] { ids, user, sortColumn, sortDirection };
             cacheReq.cacheRefreshCallback = (parms) => {

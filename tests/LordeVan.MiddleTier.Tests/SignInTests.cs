@@ -1,0 +1,111 @@
+using HttpStandIns;
+using LordeVan.MiddleTier.BusinessLogic;
+using LordeVan.MiddleTier.DataAccess.Models;
+using LordeVan.MiddleTier.Enums;
+using LordeVan.MiddleTier.NextstopServices;
+using LordeVan.MiddleTier.NextstopServices.Proxies;
+using LordeVan.MiddleTier.DataAccess.DataTransferObjects.XInternet;
+using LordeVan.MiddleTier.Utilities;
+using LordeVan.Utilities.General.Exceptions;
+using LordeVan.Utilities.Security;
+using System;
+using System.Configuration;
+using System.Linq;
+using System.Security.Authentication;
+using Xunit;
+using static LordeVan.MiddleTier.Tests.PlatformTests;
+
+namespace LordeVan.MiddleTier.Tests
+{
+    /// <summary>Jobs J6 (sign-in, tokens, passwords) and J7 (reCAPTCHA).</summary>
+    public class SignInTests
+    {
+        private static readonly Lazy<RecaptchaStandIn> recaptcha = new Lazy<RecaptchaStandIn>(() =>
+            new RecaptchaStandIn("http://127.0.0.1:18082/", new Uri(ConfigurationManager.AppSettings["RECAPTCHA_VERIFICATION_ADDRESS_KEY"]).AbsolutePath,
+                ConfigurationManager.AppSettings["RECAPTCHA_SECRET_KEY_KEY"]));
+
+        [Fact]
+        public void J6_TokenLookupGivesTheSignedInUserOfEachKind()
+        {
+            AuthenticatedEntity inet = UserUtilities.GetAuthenticatedEntityByToken("tok-inet-A1");
+            AuthenticatedEntity worker = UserUtilities.GetAuthenticatedEntityByToken("tok-worker-B2");
+
+            Assert.Equal(501, inet.PKID);
+            Assert.Equal(AuthenticationEnums.AUTHENTICATION_TYPES.INTERNET_USER, inet.UserType);
+            var inetAuth = Assert.IsType<InternetUserAuthentication>(inet.AuthenticatedUser);
+            Assert.Equal("webshop", inetAuth.UserID);
+            Assert.True(inetAuth.isSuperUser);
+            Assert.Equal(AuthenticationEnums.AUTHENTICATION_TYPES.WORKER, worker.UserType);
+            Assert.Equal(7, Assert.IsType<WorkerAuthentication>(worker.AuthenticatedUser).workerId);
+            Assert.Null(UserUtilities.GetAuthenticatedEntityByToken("tok-never-issued"));
+        }
+
+        [Fact]
+        public void J6_InternetUserSignsInWithTheHashedPasswordOnly()
+        {
+            InternetUserDTO signedIn = null;
+            var rehash = CallsDuring("spWS_UpdateInetUserHashedPassword", () => signedIn = InetUserBusinessLogic.GetInternetUserWithAuthentication("webshop", "Secret#1"));
+
+            Assert.Equal("webshop", signedIn.UserID);
+            Assert.True(signedIn.CanViewRoutes);
+            Assert.False(signedIn.CanModifyRouteStops);
+            Assert.Empty(rehash);   // already hashed: nothing to store
+            Assert.Null(InetUserBusinessLogic.GetInternetUserWithAuthentication("webshop", "secret#1"));
+            Assert.False(new InetUserService().ChangePassword("webshop", "Wrong#1", "NewSecret#2"));
+        }
+
+        [Fact]
+        public void J6_AClearTextAdditionalPasswordIsAcceptedAndStoredHashed()
+        {
+            var stored = CallsDuring("spWS_UpdateInetUserHashedAdditionalPassword",
+                () => Assert.NotNull(InetUserBusinessLogic.GetInternetUserWithAuthentication("webshop", "survey-2019")));
+
+            string line = Assert.Single(stored);
+            Assert.Contains("@USER_ID='webshop'", line);
+            Assert.Contains("@HASHED_PW='$s2$", line);
+        }
+
+        [Fact]
+        public void J6_TokenIsIssuedForTheRightPasswordAndOnlyItsHashIsStored()
+        {
+            var auth = new AuthenticationService();
+            string token = null;
+            var inserted = CallsDuring("spWS_InsertToken", () => token = auth.CreateInternetUserToken("webshop", "Secret#1"));
+
+            string line = Assert.Single(inserted);
+            Assert.Contains($"@TokenHash='{Crypto.createTokenHash(token)}'", line);
+            Assert.DoesNotContain(token, line);
+            Assert.Contains("@UserType=0", line);
+
+            var attempts = CallsDuring("spWS_RecordLoginAttempt", () =>
+                Assert.Throws<AuthenticationException>(() => auth.CreateInternetUserToken("webshop", "Secret#2")));
+            Assert.Contains("@Succeeded=0", Assert.Single(attempts));
+        }
+
+        [Fact]
+        public void J6_PasswordResetByTokenStoresTheNewHashAndDispatchersAreRefused()
+        {
+            var service = new UserService();
+            var stored = CallsDuring("spWS_UpdateInetUserHashedPassword", () => service.ForgotPasswordReset("reset-inet-1", "Brand#New1"));
+            Assert.Contains("@USER_ID='webshop'", Assert.Single(stored));
+
+            Assert.Throws<NotImplementedException>(() => service.ForgotPasswordReset("reset-xd-1", "Brand#New1"));
+            Assert.Throws<EntityDoesNotExistException>(() => service.ForgotPasswordReset("reset-unknown", "Brand#New1"));
+            Assert.Throws<DataValidationException>(() => new AuthenticationService().SetDriverPassword(4, "abc"));
+            Assert.Throws<DataValidationException>(() => new AuthenticationService().SetWorkerPassword(7, ""));
+        }
+
+        [Fact]
+        public void J7_RecaptchaPassesOnlyATokenMadeForTheClient()
+        {
+            string secret = ConfigurationManager.AppSettings["RECAPTCHA_SECRET_KEY_KEY"];
+            var stand = recaptcha.Value;
+            var proxy = new GoogleServiceProxy();
+
+            Assert.True(proxy.DoCaptchaVerification(RecaptchaStandIn.TokenFor(secret, "198.51.100.7"), "198.51.100.7"));
+            Assert.False(proxy.DoCaptchaVerification(RecaptchaStandIn.TokenFor(secret, "198.51.100.7"), "198.51.100.8"));
+            Assert.False(proxy.DoCaptchaVerification(RecaptchaStandIn.TokenFor("guessed-secret", "198.51.100.7"), "198.51.100.7"));
+            Assert.Equal(secret, stand.Requests.Last().Query["secret"]);
+        }
+    }
+}
