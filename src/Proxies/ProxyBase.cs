@@ -169,6 +169,7 @@ namespace LordeVan.MiddleTier.NextstopServices.Proxies
             var streamReader = new StreamReader(responseStream);
 
             var json = streamReader.ReadToEnd();
+            response.Close();
 
             Log.Debug($"GET url: {path}");
 
@@ -196,6 +197,7 @@ namespace LordeVan.MiddleTier.NextstopServices.Proxies
             var streamReader = new StreamReader(responseStream);
 
             var json = streamReader.ReadToEnd();
+            response.Close();
 
             Log.Debug("POSTing: " + (postingLogObjString ?? request) + " to " + path);
 

@@ -137,7 +137,7 @@ namespace LordeVan.MiddleTier.Tests
             var format = new MessageFormat
             {
                 description = "Route notice", type = MessageFormatEnums.MESSAGE_TYPE.CUSTOMER_ROUTE, returnEmailAddress = "dispatch@example.com",
-                returnEmailName = "Dispatch", subject = "Your route", format = "Route stop"
+                returnEmailName = "Dispatch", subject = "Your route", format = "Route stop", executeSqlText = ""
             };
             User admin = User.CreateXdUser("admin", false).ElevatePrivilege();
             var inserts = CallsDuring("spWS_InsertMessageFormat", () =>
