@@ -13,10 +13,7 @@ namespace LordeVan.MiddleTier.DataAccess
 		/// </summary>
 		public static DateTime? GetSyradexDate()
 		{
-			using (var dc = new SyradexDataDataContext(BusinessLogicHelperMethods.GetConnectionString()))
-			{
-				return dc.GetSyradexDate();
-			}
+			return NextstopServices.TimezoneService.GetSyradexNow();
 		}
 
 		/// <summary>
