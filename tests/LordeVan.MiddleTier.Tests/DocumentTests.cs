@@ -113,5 +113,32 @@ namespace LordeVan.MiddleTier.Tests
         {
             Assert.Throws<PermissionDeniedException>(() => new BarcodeService().GetAddressBarcode(7, User.CreateDriverUser(4401)));
         }
+    
+        // J39: a 'pieces' label of order 81001 (3 pieces, no parcels) is one label a piece, numbered "n of 3",
+        // rendered by the ActiveReports service from the Rapidship label layout.
+        [Fact]
+        public void PiecesShippingLabelPdfHasALabelForEachPieceOfTheOrder()
+        {
+            var renderer = Area11StandIns.ActiveReports;
+            var service = new ShippingLabelService();
+
+            ShippingLabelInfo label = service.GetShippingLabel(Dispatcher(), 6, "area9disp");
+            string pdf = Encoding.ASCII.GetString(service.GenerateShippingLabelPdf(label, 81001, Dispatcher(), usePieceCount: true));
+
+            Assert.StartsWith("%PDF", pdf);
+            Assert.Contains("(81001 Mill Lane Bakery 10002 1 of 3) Tj T*\n(81001 Mill Lane Bakery 10002 2 of 3) Tj T*\n(81001 Mill Lane Bakery 10002 3 of 3) Tj", pdf);
+            Assert.DoesNotContain("4 of 3", pdf);
+            Assert.DoesNotContain("(101 ", pdf);
+        }
+
+        [Fact]
+        public void PiecesShippingLabelOfAnOrderWithParcelsIsRefused()
+        {
+            var service = new ShippingLabelService();
+            ShippingLabelInfo label = service.GetShippingLabel(Dispatcher(), 6, "area9disp");
+
+            var e = Assert.Throws<DataValidationException>(() => service.GenerateShippingLabelPdf(label, 81002, Dispatcher(), usePieceCount: true));
+            Assert.Equal(ShippingLabelService.PIECES_SHIPPING_LABEL_PARCELS_ON_ORDER_ERR, e.Message);
+        }
     }
 }

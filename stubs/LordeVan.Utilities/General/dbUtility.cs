@@ -1,7 +1,8 @@
 // Stands in for LordeVan.Utilities.General.dbUtility of the maker's utility library (not published), which ran
 // stored procedures on the product's SQL Server. This replacement answers from a folder (the SQL Server stand-in):
 // the connection string is "Data Source=<folder>" (a relative folder is taken from the application's base directory);
-// the folder holds "<procedure name>.xml" per stored procedure and "nonsp.xml" for SQL text, each a DataSet written
+// the folder holds "<procedure name>.xml" per stored procedure and "nonsp.xml" for SQL text (a table named after a
+// procedure answers the text that calls it, whose inline @Name='value' pairs filter as parameters do), each a DataSet written
 // with DataSet.WriteXml(path, XmlWriteMode.WriteSchema). Each table of the answer keeps only the rows whose columns
 // equal the call's input parameters of the same name (a table-valued parameter: whose column holds one of the
 // values of the list's first column); output parameters take the value of the column of their name
@@ -114,8 +115,11 @@ namespace LordeVan.Utilities.General
             Log(command, args);
 
             DataSet answer = Load(fileName);
+            if (fileName == NON_SP_FILE)
+                KeepTablesForSqlText(answer, command);
+            List<Arg> filters = fileName == NON_SP_FILE ? args.Concat(InlineArgs(command)).ToList() : args;
             foreach (DataTable table in answer.Tables)
-                Filter(table, args);
+                Filter(table, filters);
 
             DataRow first = answer.Tables.Count > 0 && answer.Tables[0].Rows.Count > 0 ? answer.Tables[0].Rows[0] : null;
             foreach (Arg arg in args.Where(a => a.SqlParameter != null && a.Direction != ParameterDirection.Input))
@@ -127,6 +131,26 @@ namespace LordeVan.Utilities.General
                     arg.SqlParameter.Value = DBNull.Value;
             }
             return answer;
+        }
+
+        /// <summary>SQL text calling a procedure ("name @Param='value', ...") is answered by the table of nonsp.xml named
+        /// after that procedure; any other text by the tables that are not named so (Table, Table1, ...).</summary>
+        private static void KeepTablesForSqlText(DataSet answer, string sql)
+        {
+            string called = (sql ?? string.Empty).Trim().Split(new[] { ' ', '\t', '\r', '\n' }, 2)[0];
+            bool callsNamedTable = answer.Tables.Contains(called) && !IsPlainTableName(called);
+            foreach (DataTable table in answer.Tables.Cast<DataTable>().ToList())
+                if (callsNamedTable ? table.TableName != called : !IsPlainTableName(table.TableName))
+                    answer.Tables.Remove(table);
+        }
+
+        private static bool IsPlainTableName(string name) => System.Text.RegularExpressions.Regex.IsMatch(name, @"^Table\d*$");
+
+        /// <summary>The values SQL text gives its procedure's parameters inline (@Name='value'): they filter like parameters.</summary>
+        private static IEnumerable<Arg> InlineArgs(string sql)
+        {
+            foreach (System.Text.RegularExpressions.Match m in System.Text.RegularExpressions.Regex.Matches(sql ?? string.Empty, @"@(\w+)\s*=\s*'((?:[^']|'')*)'"))
+                yield return new Arg { Name = m.Groups[1].Value, Value = m.Groups[2].Value.Replace("''", "'"), Type = SqlDbType.VarChar, Direction = ParameterDirection.Input };
         }
 
         private DataSet Load(string name)
