@@ -87,5 +87,44 @@ namespace LordeVan.MiddleTier.Tests
         {
             Assert.Throws<DataValidationException>(() => new WorkOrderService().BatchScanParcels("x9001", DateTime.Now, Dispatcher()));
         }
+    
+        // J30: a driver completing stop 9301 through the route stop service saves its POD and completion time, while
+        // its change of the stop's name is dropped: a driver only changes the completion fields of a stop.
+        [Fact]
+        public void DriverUpdatingAStopSavesOnlyTheCompletionFields()
+        {
+            var service = new RouteStopService();
+            User driver = User.CreateDriverUser(903);
+            RouteStop stop = service.GetRouteStop(9301, driver);
+            stop.pod = "J. Smith";
+            stop.completedTime = new DateTime(2026, 1, 5, 10, 15, 0);
+            stop.address.name = "Renamed by driver";
+            long mark = Area9Calls.Mark();
+
+            service.UpdateRouteStop(stop, driver);
+
+            string update = Area9Calls.Since(mark, "spWS_UpdateRouteStop").Single();
+            Assert.Contains("@POD='J. Smith'", update);
+            Assert.Contains("@CompletedTime='2026-01-05 10:15:00.000'", update);
+            Assert.Contains("@Name='Mill Lane Bakery'", update);
+            Assert.Contains("@ORSID=9301", update);
+        }
+    
+        // area9web may view the route stops of customer 8101 only and modify none: stop 9302 (customer 8102) may not be
+        // touched at all, stop 9301 may be read but not updated.
+        [Fact]
+        public void PortalUserMayNotUpdateAStopItOnlyViewsNorOneOfAnotherCustomer()
+        {
+            var service = new RouteStopService();
+            User portal = User.CreateInetUser("area9web");
+            RouteStop other = service.GetRouteStop(9302, Dispatcher());
+            RouteStop own = service.GetRouteStop(9301, portal);
+            own.pod = other.pod = "Seen";
+
+            var notHis = Assert.Throws<PermissionDeniedException>(() => service.UpdateRouteStop(other, portal));
+            var readOnly = Assert.Throws<PermissionDeniedException>(() => service.UpdateRouteStop(own, portal));
+            Assert.EndsWith("read route stop 9302", notHis.Message, StringComparison.OrdinalIgnoreCase);
+            Assert.EndsWith("update route stop 9301", readOnly.Message, StringComparison.OrdinalIgnoreCase);
+        }
     }
 }
