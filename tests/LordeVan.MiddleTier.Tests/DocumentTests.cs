@@ -140,5 +140,19 @@ namespace LordeVan.MiddleTier.Tests
             var e = Assert.Throws<DataValidationException>(() => service.GenerateShippingLabelPdf(label, 81002, Dispatcher(), usePieceCount: true));
             Assert.Equal(ShippingLabelService.PIECES_SHIPPING_LABEL_PARCELS_ON_ORDER_ERR, e.Message);
         }
+    
+        // J38: an image search returns the found ids' images with their pictures (not the other images) and the
+        // total count of matches the search reports.
+        [Fact]
+        public void ImageSearchReturnsTheFoundImagesWithTheirPictures()
+        {
+            PaginatedImages page = new ImageService().Get(Dispatcher(), 1, 2, searchText: "logo");
+
+            Assert.Equal(3, page.totalCount);
+            Assert.Equal(new[] { 601, 602 }, page.images.Select(i => i.id));
+            Assert.Equal(new[] { "Logo small", "Logo large" }, page.images.Select(i => i.description));
+            Assert.Equal("PNG-602-large", Encoding.ASCII.GetString(page.images[1].picture, 1, 13));
+            Assert.Throws<EntityDoesNotExistException>(() => new ImageService().Get(699, Dispatcher()));
+        }
     }
 }
