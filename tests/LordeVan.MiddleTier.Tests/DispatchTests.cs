@@ -1,4 +1,8 @@
+using System;
+using System.Configuration;
 using System.Linq;
+using System.Xml.Linq;
+using HttpStandIns;
 using LordeVan.MiddleTier.DataAccess.Models;
 using LordeVan.MiddleTier.Enums;
 using LordeVan.MiddleTier.NextstopServices;
@@ -11,6 +15,10 @@ namespace LordeVan.MiddleTier.Tests
     public class DispatchTests
     {
         private static User Dispatcher() => User.CreateXdUser("area9disp", false).ElevatePrivilege();
+
+        /// <summary>A remote ROWS courier's PlaceOrder endpoint, on the URL App.config gives.</summary>
+        private static readonly Lazy<RowsStandIn> Rows =
+            new Lazy<RowsStandIn>(() => new RowsStandIn("http://127.0.0.1:18110/", new Uri(ConfigurationManager.AppSettings["RowsPlaceOrderUrl"]).AbsolutePath));
 
         // J33: stops are ordered by the end of their window, a pickup found after its delivery is moved ahead of it,
         // and the new sequence numbers are written back.
@@ -69,6 +77,35 @@ namespace LordeVan.MiddleTier.Tests
 
             var blocked = Assert.Throws<DataValidationException>(() => service.AssignDriver(81001, 905, null, Dispatcher(), DriverEnums.ASSIGNMENT_TYPE.SPLIT, criticalDatesWarningBypass: true));
             Assert.Equal(string.Format(AssignDriverService.DRIVER_HAS_AN_EXPIRED_DOCUMENT_ERR_FMT, AssignDriverService.WORKER_DRIVERS_LICENSE), blocked.Message);
+        }
+    
+        // J34 with the ROWS remote dispatch: a driver whose address ends in @ROWS gets the order placed with the remote
+        // courier (with the worker's ROWS login and a reference made of the profile's customer code and the order id),
+        // and the remote order id the courier answers is recorded against the local order; an order placed remotely
+        // before is not sent again.
+        [Fact]
+        public void DispatchingToARowsDriverPlacesTheOrderRemotelyAndRecordsTheRemoteOrderId()
+        {
+            string url = ConfigurationManager.AppSettings["RowsPlaceOrderUrl"];
+            RowsStandIn courier = Rows.Value;
+            long mark = Area9Calls.Mark();
+
+            new AssignDriverService().AssignDriver(81001, 906, url + AssignDriverService.ROWS_SUFFIX, Dispatcher(), DriverEnums.ASSIGNMENT_TYPE.SPLIT);
+
+            XElement placed = courier.Orders.Last();
+            Assert.Equal("lordevan-out", (string)placed.Element("userId"));
+            Assert.Equal("81001", (string)placed.Element("remoteOrderId"));
+            Assert.EndsWith("-D81001", (string)placed.Element("reference1"));
+            Assert.Equal(new[] { "BOX-A", "BOX-B" }, placed.Element("parcels").Elements("parcel").Select(p => (string)p.Element("reference")));
+            string recorded = Area9Calls.Since(mark, "spWS_InsertRemoteOrder").Single();
+            Assert.Contains($"@LocalOrderID=81001 @RemoteOrderID={courier.Orders.Count} ", recorded);
+            Assert.Contains($"@RemoteWSUri='{url}'", recorded);
+
+            // order 81002 has been placed remotely already
+            var again = Assert.Throws<DataValidationException>(() =>
+                new AssignDriverService().AssignDriver(81002, 906, url + AssignDriverService.ROWS_SUFFIX, Dispatcher(), DriverEnums.ASSIGNMENT_TYPE.REASSIGN));
+            Assert.Equal(AssignDriverService.ORDER_ALREADY_DISPATCHED_TO_ROWS_ERR, again.Message);
+            Assert.Equal(1, courier.Orders.Count);
         }
     }
 }
