@@ -1,0 +1,106 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using LordeVan.MiddleTier.DataAccess.Models;
+using LordeVan.MiddleTier.Enums;
+using LordeVan.MiddleTier.NextstopServices;
+using LordeVan.MiddleTier.NextstopServices.Payments;
+using LordeVan.MiddleTier.NextstopServices.Proxies.Requests;
+using LordeVan.Utilities.PaymentProcessing;
+using LordeVan.Utilities.General.Exceptions;
+using Xunit;
+using RatingSalesTaxService = LordeVan.MiddleTier.NextstopServices.RatingServices.SalesTaxService;
+
+namespace LordeVan.MiddleTier.Tests
+{
+    /// <summary>Sales tax, invoices and billing cycles, settlements, driver pay and card pre-authorisation (area 10).</summary>
+    public class MoneyTests
+    {
+        private static User Dispatcher => User.CreateXdUser("area10", false).ElevatePrivilege();
+
+        private static OnDemandOrder AzOrder(int custId, params OrderItem[] items)
+        {
+            var order = new OnDemandOrder { id = 710001, custId = custId, orderType = 7201, dueTimeTo = new DateTime(2026, 3, 4, 17, 0, 0) };
+            order.origin.state = "AZ";
+            order.destination.state = "AZ";
+            order.items.AddRange(items);
+            return order;
+        }
+
+        [Fact]
+        public void SalesTaxIsAddedPerRateOnTheTaxableItemsOnly()
+        {
+            // items 11 and 12 are taxable, 13 is not: 40.10 + 10.00 taxable; 5% and 2.5%, truncated to cents
+            var order = AzOrder(7101, new OrderItem { id = 1, itemId = 11, price = 40.10m }, new OrderItem { id = 2, itemId = 12, price = 10.00m },
+                new OrderItem { id = 3, itemId = 13, price = 99m });
+
+            OrderItems items = new RatingSalesTaxService().CalculateSalesTax(order, order.items, Dispatcher);
+
+            Assert.Equal(5, items.Count);
+            Assert.Equal(2.50m, items.Single(i => i.itemId == 901).price);   // 50.10 * 5% = 2.505
+            Assert.Equal(1.25m, items.Single(i => i.itemId == 902).price);   // 50.10 * 2.5% = 1.2525
+            Assert.Equal("Phoenix city tax", items.Single(i => i.itemId == 902).itemDescription);
+        }
+
+        [Fact]
+        public void SalesTaxIsNotAddedForATaxExemptCustomer()
+        {
+            var order = AzOrder(7102, new OrderItem { id = 1, itemId = 11, price = 40m }, new OrderItem { id = 2, itemId = 12, price = 10m });
+
+            OrderItems items = new RatingSalesTaxService().CalculateSalesTax(order, order.items, Dispatcher);
+
+            Assert.Equal(new int?[] { 11, 12 }, items.Select(i => i.itemId));
+        }
+
+        [Fact]
+        public void SalesTaxRatesAreListedAndAnEditOfAMissingOrChangedRateIsRefused()
+        {
+            var service = new SalesTaxService();
+
+            SalesTaxes all = service.Get(Dispatcher);
+            Assert.Equal(new[] { "AZ state 5%", "Phoenix 2.5%" }, all.Select(t => t.description));
+            Assert.Equal(2.5m, all[1].taxRate);
+
+            var missing = new SalesTax { id = 3, fromState = "AZ", toState = "AZ", description = "Tempe", itemId = 903, taxRate = 1m,
+                beginDate = new DateTime(2026, 1, 1), endDate = new DateTime(2030, 1, 1), rowVersion = new byte[8] };
+            Assert.Throws<EntityDoesNotExistException>(() => service.Edit(missing, Dispatcher, false));
+            var changed = all[1];
+            Assert.Throws<SyncException>(() => service.Edit(changed, Dispatcher, false));
+        }
+
+        private static CreditCard Visa => new CreditCard { name = "Ada Ortiz", number = "4111111111111111", expMonth = TopLevelEnums.MONTH.JAN,
+            expYear = DateTime.Now.Year + 2, securityCode = "123", address = "1 N Central Ave", zip = "85004" };
+
+        [Fact]
+        public void CardIsPreAuthorisedForTheOrderTotalAndStored()
+        {
+            var order = AzOrder(7101, new OrderItem { itemId = 11, price = 41.50m }, new OrderItem { itemId = 12, price = 20m });
+            PlugNPayCreditCard.ApproveForTests = true;
+            try
+            {
+                CreditCardDTO auth = PaymentProcessor.PreAuthorize(order, Visa);
+
+                Assert.Equal("1111", auth.LastFour);
+                Assert.StartsWith("VISA", auth.CardDescription);
+                Assert.False(string.IsNullOrEmpty(auth.Token));
+                Assert.Equal(88, new CreditCardService().InsertCreditCardAuth(order.custId, Dispatcher, auth, order.id));
+            }
+            finally
+            {
+                PlugNPayCreditCard.ApproveForTests = false;
+            }
+        }
+
+        [Fact]
+        public void ADeclinedCardIsReportedWithTheOrderTotal()
+        {
+            var order = AzOrder(7101, new OrderItem { itemId = 11, price = 41.50m }, new OrderItem { itemId = 12, price = 20m });
+
+            var declined = Assert.Throws<RemoteTransactionException>(() => PaymentProcessor.PreAuthorize(order, Visa));
+
+            Assert.Contains(61.50m.ToString("C"), declined.Message);
+            var free = AzOrder(7101, new OrderItem { itemId = 11, price = 0m });
+            Assert.Throws<DataValidationException>(() => PaymentProcessor.PreAuthorize(free, Visa));
+        }
+    }
+}
