@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text;
+using HttpStandIns;
 using LordeVan.MiddleTier.DataAccess.Models;
 using LordeVan.MiddleTier.Enums;
 using LordeVan.MiddleTier.NextstopServices;
@@ -16,6 +18,9 @@ namespace LordeVan.MiddleTier.Tests
     /// <summary>Sales tax, invoices and billing cycles, settlements, driver pay and card pre-authorisation (area 10).</summary>
     public class MoneyTests
     {
+        private static readonly Lazy<ActiveReportsStandIn> activeReports =
+            new Lazy<ActiveReportsStandIn>(() => new ActiveReportsStandIn("http://127.0.0.1:18120/"));
+
         private static User Dispatcher => User.CreateXdUser("area10", false).ElevatePrivilege();
 
         private static OnDemandOrder AzOrder(int custId, params OrderItem[] items)
@@ -101,6 +106,64 @@ namespace LordeVan.MiddleTier.Tests
             Assert.Contains(61.50m.ToString("C"), declined.Message);
             var free = AzOrder(7101, new OrderItem { itemId = 11, price = 0m });
             Assert.Throws<DataValidationException>(() => PaymentProcessor.PreAuthorize(free, Visa));
+        }
+
+        [Fact]
+        public void SettlementOverSeveralOrdersIsTotalledPerDayLessItsDeductions()
+        {
+            SettlementDetailRollup rollup = new SettlementService().GetSettlementDetails(7501, 7401, null, Dispatcher);
+
+            Assert.Equal(new[] { "710101", "710102", "710103" }, rollup.settlementDetails.Select(d => d.displayId));
+            Assert.Equal(new[] { 65.50m, 30.00m }, rollup.dateTotals.Select(t => t.total));
+            Assert.Equal(95.50m, rollup.settlementGross);
+            // 10% of the 03/03 total (6.55) and a flat 15.00
+            Assert.Equal(new[] { -6.55m, -15m }, rollup.deductions.Select(d => d.amount));
+            Assert.Equal(73.95m, rollup.settlementNet);
+            Assert.Equal("Base", rollup.settlementDetails[1].settlementDetailItems.Single().description);
+            Assert.Throws<DataValidationException>(() => new SettlementService().GetSettlementDetails(0, 7401, null, Dispatcher));
+        }
+
+        [Fact]
+        public void APercentDeductionIsRefusedOnADailySchedule()
+        {
+            var service = new SettlementDeductionService();
+            var flat = new DataAccess.Models.SettlementDeduction { workerOrAgentId = 7401, deductionId = 2, amount = 15m, isPercent = false,
+                scheduleId = SettlementDeductionEnums.SCHEDULE.EVERY_DAY_WITHIN_SETTLEMENT };
+            Assert.Equal(31, service.Create(flat, Dispatcher));
+
+            var percent = new DataAccess.Models.SettlementDeduction { workerOrAgentId = 7401, deductionId = 1, amount = 10m, isPercent = true,
+                scheduleId = SettlementDeductionEnums.SCHEDULE.EVERY_DAY_WITHIN_SETTLEMENT };
+            Assert.Throws<DataValidationException>(() => service.Create(percent, Dispatcher));
+        }
+
+        [Fact]
+        public void InvoiceDatesAreGroupedByYearAndTheSummaryTotalsBothParts()
+        {
+            var service = new InvoiceService();
+
+            InvoiceDates dates = service.GetInvoiceDates("7101", Dispatcher);
+            Assert.Equal(new[] { 2025, 2026 }, dates.Select(d => d.year));
+            Assert.Equal(new[] { 1, 2 }, dates[1].months);
+
+            PaginatedInvoiceSummaries found = service.GetInvoiceSummaries(7101, Dispatcher, partialInvoiceNum: "7105");
+            Assert.Equal(455.20m, found.summaries.Single().invoiceTotal);   // on-demand 145.20 + routed 310.00
+
+            Assert.Throws<DataValidationException>(() => service.GetInvoiceSummaries(7101, Dispatcher));
+            Assert.Throws<DataValidationException>(() => service.GetInvoiceSummaries(7101, Dispatcher, year: 2026, month: 13));
+        }
+
+        [Fact]
+        public void InvoicePdfIsRenderedFromTheInvoiceLinesInItsPrintFormat()
+        {
+            var server = activeReports.Value;
+
+            (byte[] pdf, string fileName) = new InvoiceService().GenerateInvoicePdf(7101, 7105, Dispatcher);
+
+            string text = Encoding.GetEncoding(28591).GetString(pdf);
+            Assert.StartsWith("%PDF-1.4", text);
+            Assert.Contains("Same Day Phoenix-Tempe", text);
+            Assert.Contains("Same Day Mesa-Tempe", text);
+            Assert.Equal("Invoice7105.pdf", fileName);   // format 2 has no file name of its own
         }
     }
 }
