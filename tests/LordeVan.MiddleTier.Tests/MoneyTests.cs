@@ -11,6 +11,7 @@ using LordeVan.MiddleTier.NextstopServices.Proxies.Requests;
 using LordeVan.Utilities.PaymentProcessing;
 using LordeVan.Utilities.General.Exceptions;
 using Xunit;
+using DriverPay = LordeVan.MiddleTier.NextstopServices.RatingServices.DriverPayService;
 using RatingSalesTaxService = LordeVan.MiddleTier.NextstopServices.RatingServices.SalesTaxService;
 
 namespace LordeVan.MiddleTier.Tests
@@ -164,6 +165,28 @@ namespace LordeVan.MiddleTier.Tests
             Assert.Contains("Same Day Phoenix-Tempe", text);
             Assert.Contains("Same Day Mesa-Tempe", text);
             Assert.Equal("Invoice7105.pdf", fileName);   // format 2 has no file name of its own
+        }
+
+        [Fact]
+        public void BillingCyclesAreListedAndDeletingUnknownOnesIsRefused()
+        {
+            var service = new BillingCycleService();
+
+            Assert.Equal(new[] { "Weekly", "Monthly" }, service.GetAllBillingCycles(Dispatcher).Select(c => c.description));
+            Assert.Throws<EntityDoesNotExistException>(() => service.DeleteBillingCycle(new List<int> { 97, 98 }, Dispatcher));
+        }
+
+        [Fact]
+        public void DriverPayAppliesTheOrderTypeItemCommissionAndDriverSplits()
+        {
+            var order = AzOrder(7101, new OrderItem { id = 1, itemId = 11, price = 40m, quantity = 1 }, new OrderItem { id = 2, itemId = 12, price = 25m, quantity = 1 });
+            var driver = new OnDemandDriver { driverId = 7401, driverPercent = 60 };
+
+            List<OrderDriverPay> pay = new DriverPay().GetDriverPay(order, driver, Dispatcher, false, null);
+
+            // 40 x 80% order type x 50% item x 90% commission x 60% driver; item 12 ignores the commission
+            Assert.Equal(new decimal?[] { 8.64m, 12.00m }, pay.Select(p => p.payAmount.HasValue ? decimal.Round(p.payAmount.Value, 2) : p.payAmount));
+            Assert.EndsWith("(HR Commission Ignored)(Driver Split 60%)", pay[1].comment);
         }
     }
 }
