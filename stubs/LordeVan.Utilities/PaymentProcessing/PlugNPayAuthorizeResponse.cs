@@ -1,7 +1,8 @@
 // Stands in for LordeVan.Utilities.PaymentProcessing.PlugNPayAuthorizeResponse of the maker's utility library
-// (not served by any registry): the Plug 'n Pay answer, URL-encoded name=value pairs, parsed.
+// (not served by any registry): the Plug 'n Pay answer, URL-encoded name=value pairs, parsed (with System.Net.WebUtility:
+// under Mono, System.Web.HttpUtility starts the ASP.NET configuration system, which hides the app.config's AppSettings).
 using System.Collections.Specialized;
-using System.Web;
+using System.Net;
 
 namespace LordeVan.Utilities.PaymentProcessing
 {
@@ -12,7 +13,13 @@ namespace LordeVan.Utilities.PaymentProcessing
         public PlugNPayAuthorizeResponse(string rawResponse)
         {
             RawResponse = rawResponse;
-            fields = HttpUtility.ParseQueryString(rawResponse ?? string.Empty);
+            fields = new NameValueCollection();
+            foreach (string pair in (rawResponse ?? string.Empty).Split('&'))
+            {
+                if (pair.Length == 0) continue;
+                int eq = pair.IndexOf('=');
+                fields.Add(WebUtility.UrlDecode(eq < 0 ? pair : pair.Substring(0, eq)), eq < 0 ? string.Empty : WebUtility.UrlDecode(pair.Substring(eq + 1)));
+            }
         }
 
         public string RawResponse { get; }

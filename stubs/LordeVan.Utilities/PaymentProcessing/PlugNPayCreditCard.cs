@@ -5,13 +5,15 @@
 // check digit, expiry "MMyy" not past, amount above zero) is refused for that reason; any other card is declined.
 // Only a test may make it approve, by setting the static ApproveForTests to true in its own code (no setting and
 // no code in src sets it); then a card that passes the checks is approved, with an order id as token.
+// (It encodes with System.Net.WebUtility: under Mono, System.Web.HttpUtility starts the ASP.NET configuration system,
+// after which ConfigurationManager.AppSettings no longer reads the app.config.)
 using System;
 using System.Collections.Specialized;
 using System.Globalization;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
-using System.Web;
+using System.Net;
 
 namespace LordeVan.Utilities.PaymentProcessing
 {
@@ -76,7 +78,7 @@ namespace LordeVan.Utilities.PaymentProcessing
             }
             answer.Add("publisher-name", userId);
 
-            string raw = string.Join("&", answer.AllKeys.Select(k => k + "=" + HttpUtility.UrlEncode(answer[k] ?? string.Empty)));
+            string raw = string.Join("&", answer.AllKeys.Select(k => k + "=" + WebUtility.UrlEncode(answer[k] ?? string.Empty)));
             return new PlugNPayAuthorizeResponse(raw);
         }
 

@@ -1,7 +1,9 @@
 // Stands in for LordeVan.Utilities.Web.QueryStringUtility of the maker's utility library (not served by any registry).
+// It encodes with System.Net.WebUtility: under Mono, System.Web.WebUtility.UrlEncode starts the ASP.NET configuration
+// system, after which ConfigurationManager.AppSettings reads an (empty) web configuration instead of the app.config.
 using System.Collections.Specialized;
 using System.Linq;
-using System.Web;
+using System.Net;
 
 namespace LordeVan.Utilities.Web
 {
@@ -18,7 +20,7 @@ namespace LordeVan.Utilities.Web
 
             var pairs = nvc.AllKeys
                 .SelectMany(key => (nvc.GetValues(key) ?? new string[] { null })
-                    .Select(value => HttpUtility.UrlEncode(key ?? string.Empty) + "=" + HttpUtility.UrlEncode(value ?? string.Empty)));
+                    .Select(value => WebUtility.UrlEncode(key ?? string.Empty) + "=" + WebUtility.UrlEncode(value ?? string.Empty)));
 
             return "?" + string.Join("&", pairs);
         }
