@@ -90,8 +90,8 @@ namespace LordeVan.MiddleTier.Rules
                     if (obj.overrides.isOverrideVal == false)
                     {
                         var addTime = obj.overridenDeliveryWithin.AddMinutes(obj.overrides.deliverWithin);
-                        int hour = Microsoft.VisualBasic.DateAndTime.DatePart(Microsoft.VisualBasic.DateInterval.Hour, addTime);
-                        int minute = Microsoft.VisualBasic.DateAndTime.DatePart(Microsoft.VisualBasic.DateInterval.Minute, addTime);
+                        int hour = addTime.Hour;
+                        int minute = addTime.Minute;
                         time = TimeWindowUtility.DateAddH(time, hour, minute);
                     }
                     else
