@@ -1,6 +1,7 @@
 // Stands in for the NextStop licensing server (not to be had here): takes the API-usage audit batches and the
-// customer-login audits (kept in Requests), answers distance requests with the great-circle distance in miles
-// between the "lat,lng" origin and destination it is sent (-1 when they are not coordinates), and answers address
+// customer-login audits (kept in Requests), answers distance requests with the great-circle distance in metres (the
+// unit of the Google pass-through, which DistanceService converts to miles) between the "lat,lng" origin and
+// destination it is sent (-1 when they are not coordinates), and answers address
 // validation by returning the address it was sent as the one match. It licenses nothing.
 using System;
 using System.Globalization;
@@ -27,7 +28,8 @@ namespace HttpStandIns
             const double EARTH_RADIUS_MILES = 3958.8;
             double dLat = (lat2 - lat1) * Math.PI / 180, dLng = (lng2 - lng1) * Math.PI / 180;
             double a = Math.Pow(Math.Sin(dLat / 2), 2) + Math.Cos(lat1 * Math.PI / 180) * Math.Cos(lat2 * Math.PI / 180) * Math.Pow(Math.Sin(dLng / 2), 2);
-            return Math.Round((decimal)(2 * EARTH_RADIUS_MILES * Math.Asin(Math.Sqrt(a))), 2);
+            const double METERS_PER_MILE = 1609.344;
+            return Math.Round((decimal)(2 * EARTH_RADIUS_MILES * Math.Asin(Math.Sqrt(a)) * METERS_PER_MILE), 0);
         }
 
         private static bool LatLng(string value, out double lat, out double lng)

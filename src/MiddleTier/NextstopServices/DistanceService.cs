@@ -478,10 +478,10 @@ namespace LordeVan.MiddleTier.NextstopServices
                     roundedValue = (long)valToRound;
                     break;
                 case ROUNDING_OPTIONS.SYRADEX_UP_ROUNDING:
-                    if (valToRound != (long)(valToRound)) roundedValue = Conversion.Fix(valToRound) + 1; else roundedValue = (long)valToRound;
+                    if (valToRound != (long)(valToRound)) roundedValue = Math.Truncate(valToRound) + 1; else roundedValue = (long)valToRound;
                     break;
                 case ROUNDING_OPTIONS.SYRADEX_DOWN_ROUNDING:
-                    roundedValue = Conversion.Fix(valToRound);
+                    roundedValue = Math.Truncate(valToRound);
                     break;
                 case ROUNDING_OPTIONS.SYRADEX_NO_ROUNDING:
                     roundedValue = valToRound;

@@ -1,0 +1,56 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using LordeVan.MiddleTier.DataAccess.Models;
+using static LordeVan.MiddleTier.Enums.AddressEnums;
+using LordeVan.MiddleTier.NextstopServices;
+using LordeVan.Utilities.General.Exceptions;
+using Xunit;
+
+namespace LordeVan.MiddleTier.Tests
+{
+    /// <summary>Rating an order, surcharges, distance, address validation and time zones (area 10).</summary>
+    public class RatingTests
+    {
+        private static User Dispatcher => User.CreateXdUser("area10", false).ElevatePrivilege();
+
+        private static decimal GreatCircleMiles(double lat1, double lng1, double lat2, double lng2)
+        {
+            double dLat = (lat2 - lat1) * Math.PI / 180, dLng = (lng2 - lng1) * Math.PI / 180;
+            double a = Math.Pow(Math.Sin(dLat / 2), 2) + Math.Cos(lat1 * Math.PI / 180) * Math.Cos(lat2 * Math.PI / 180) * Math.Pow(Math.Sin(dLng / 2), 2);
+            return Math.Round((decimal)(2 * 3958.8 * Math.Asin(Math.Sqrt(a)) * 1609.344), 0) / 1609.344m;
+        }
+
+        [Fact]
+        public void DistanceComesFromTheLicensingServerAndTakesTheOrderTypeMileFactorAndRounding()
+        {
+            var server = StandIns.Licensing;
+            var service = new DistanceService();
+
+            // Phoenix to Tempe, about 7.9 miles; the order type's factor 1.1 makes 8.7, and 0.7 at or above the break (5) rounds up
+            DistanceResult result = service.getDistance("33.4484,-112.0740", "33.4255,-111.9400", 7201, 7101, new DateTime(2026, 3, 4));
+            decimal factored = GreatCircleMiles(33.4484, -112.0740, 33.4255, -111.9400) * 1.1m;
+            Assert.Equal(Math.Ceiling(factored), result.distance);
+
+            // a validated address from the address cache, and a manually overridden pair from the distance cache
+            DistanceResult fromAddress = service.getDistance("1 N Central Ave, Phoenix, 85004", "33.4255,-111.9400");
+            Assert.Equal(GreatCircleMiles(33.4500, -112.0730, 33.4255, -111.9400), fromAddress.distance);
+            Assert.Equal(12.5m, service.getDistance("33.5000,-112.0000", "33.4000,-111.9000").distance);
+        }
+
+        [Fact]
+        public void AnAddressIsTakenFromTheCacheOrValidatedByTheProfileMethod()
+        {
+            var service = new ValidationService();
+
+            ValidatedAddressResult cached = service.ValidateAddress(new UnvalidatedAddress { streetAddress1 = "1 N Central Ave", city = "Phoenix", postalCode = "85004" });
+            Assert.Equal(VALIDATION_TYPE.GOOGLE, cached.validationType);
+            Assert.Equal(new[] { 33.45, -112.073 }, new[] { cached.validationResults[0].geocode.latitude, cached.validationResults[0].geocode.longitude });
+
+            // not cached: the profile validates with no service (NONE), so the address stands as given
+            ValidatedAddressResult asGiven = service.ValidateAddress(new UnvalidatedAddress { streetAddress1 = "80 E Rio Salado Pkwy", city = "Tempe", postalCode = "85281" });
+            Assert.Equal(VALIDATION_TYPE.NONE, asGiven.validationType);
+            Assert.Equal("Tempe", asGiven.validationResults.Single().city);
+        }
+    }
+}
