@@ -52,5 +52,18 @@ namespace LordeVan.MiddleTier.Tests
             Assert.Equal(VALIDATION_TYPE.NONE, asGiven.validationType);
             Assert.Equal("Tempe", asGiven.validationResults.Single().city);
         }
+
+        [Fact]
+        public void LocalTimesFollowThePostalCodeOffsetAndDaylightSaving()
+        {
+            // Phoenix keeps UTC-7 all year; New York is UTC-5 and an hour ahead in summer (daylight saving given: the
+            // service's own check looks up Windows time-zone ids, which Mono on Linux does not have)
+            Assert.Equal(new DateTime(2026, 7, 1, 16, 0, 0), TimezoneService.GetUtcTimeFromLocal(new DateTime(2026, 7, 1, 9, 0, 0), "85004"));
+            Assert.Equal(new DateTime(2026, 7, 1, 12, 0, 0), TimezoneService.GetLocalTimeFromUtc(new DateTime(2026, 7, 1, 16, 0, 0), "10001", dstOverride: true));
+            Assert.Equal(new DateTime(2026, 1, 15, 11, 0, 0), TimezoneService.GetLocalTimeFromUtc(new DateTime(2026, 1, 15, 16, 0, 0), "10001", dstOverride: false));
+            Assert.Equal(new DateTime(2026, 7, 1, 15, 0, 0), TimezoneService.GetUtcTimeFromLocal(new DateTime(2026, 7, 1, 8, 0, 0), "98101", dstOverride: true));
+            // an unknown postal code leaves the time as it is
+            Assert.Equal(new DateTime(2026, 7, 1, 16, 0, 0), TimezoneService.GetLocalTimeFromUtc(new DateTime(2026, 7, 1, 16, 0, 0), "00000", dstOverride: true));
+        }
     }
 }
