@@ -4,6 +4,7 @@ using System.Linq;
 using LordeVan.MiddleTier.DataAccess.Models;
 using static LordeVan.MiddleTier.Enums.AddressEnums;
 using LordeVan.MiddleTier.NextstopServices;
+using LordeVan.MiddleTier.NextstopServices.RatingServices;
 using LordeVan.Utilities.General.Exceptions;
 using Xunit;
 
@@ -64,6 +65,24 @@ namespace LordeVan.MiddleTier.Tests
             Assert.Equal(new DateTime(2026, 7, 1, 15, 0, 0), TimezoneService.GetUtcTimeFromLocal(new DateTime(2026, 7, 1, 8, 0, 0), "98101", dstOverride: true));
             // an unknown postal code leaves the time as it is
             Assert.Equal(new DateTime(2026, 7, 1, 16, 0, 0), TimezoneService.GetLocalTimeFromUtc(new DateTime(2026, 7, 1, 16, 0, 0), "00000", dstOverride: true));
+        }
+
+        [Fact]
+        public void ItemsAreRatedPerUnitOrFromTheirBreakWithTheCustomerAdjustment()
+        {
+            var rating = new RatingService();
+
+            // 3 extra stops at 4.50, plus the customer's 10%
+            ItemRate stops = rating.CalculateItemRate(new ItemRateRequest { rateChart = 7302, orderType = 7201, itemId = 21, qty = 3, curRateAdjustment = 10m }, Dispatcher);
+            Assert.Equal(14.85m, stops.rate);
+            Assert.Equal("(4.50*3)(+Customer Adjustment 1.35)(Item Chart #7302)", stops.itemRateComment);
+
+            // 30 lbs over: the break chart's 25.00 replaces 30 x 1.00; above the maximum (100) the quantity is capped
+            Assert.Equal(27.50m, rating.CalculateItemRate(new ItemRateRequest { rateChart = 7302, orderType = 7201, itemId = 22, qty = 30, curRateAdjustment = 10m }, Dispatcher).rate);
+            Assert.Equal(66.00m, rating.CalculateItemRate(new ItemRateRequest { rateChart = 7302, orderType = 7201, itemId = 22, qty = 140, curRateAdjustment = 10m }, Dispatcher).rate);
+
+            // an item without a rate on the chart is not rated
+            Assert.Equal("(N/A)", rating.CalculateItemRate(new ItemRateRequest { rateChart = 7302, orderType = 7201, itemId = 23, qty = 1 }, Dispatcher).itemRateComment);
         }
     }
 }
