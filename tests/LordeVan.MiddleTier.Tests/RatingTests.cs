@@ -84,5 +84,34 @@ namespace LordeVan.MiddleTier.Tests
             // an item without a rate on the chart is not rated
             Assert.Equal("(N/A)", rating.CalculateItemRate(new ItemRateRequest { rateChart = 7302, orderType = 7201, itemId = 23, qty = 1 }, Dispatcher).itemRateComment);
         }
+
+        private static BaseRateParameters Weekday(int weight) => new BaseRateParameters
+        {
+            user = Dispatcher, custId = 7101, rateChart = 7301, orderType = 7201, rateAdjustment = 10m, weight = weight, pieces = 2, distance = 8,
+            origin = new Address { zip = "85004", state = "AZ" }, destination = new Address { zip = "85281", state = "AZ" },
+            datePlaced = new DateTime(2026, 3, 4), readyTimeFrom = new DateTime(2026, 3, 4, 10, 0, 0), readyTimeTo = new DateTime(2026, 3, 4, 11, 0, 0),
+            dueTimeFrom = new DateTime(2026, 3, 4, 12, 0, 0), dueTimeTo = new DateTime(2026, 3, 4, 14, 0, 0)
+        };
+
+        [Fact]
+        public void BaseRateTakesTheWeightBreakBetweenTheZonesThenRoundsAndAdjusts()
+        {
+            // PHX to TMP 18.00 + 2.00 add-on, with the 25 lb break (6.40) combined: 26.40, up to the quarter 26.50, plus 10% = 29.15
+            BaseRate rate = new RatingService().CalculateBaseRate(Weekday(25));
+            Assert.Equal(29.15m, rate.rate);
+            Assert.Equal(70m, rate.rateCalculationData.driverSplit);
+
+            // 10 lb: no weight charge; 20.00 plus 10% = 22.00, above the chart minimum (20.00 + 10%)
+            Assert.Equal(22.00m, new RatingService().CalculateBaseRate(Weekday(10)).rate);
+            var saturday = Weekday(50);
+            saturday.readyTimeFrom = saturday.readyTimeFrom.AddDays(3);
+            BaseRate weekend = new RatingService().CalculateBaseRate(saturday);
+            Assert.Equal(45.10m, weekend.rate);
+            Assert.Contains("(OT Sat)", weekend.baseRateComment);
+
+            var unknownChart = Weekday(25);
+            unknownChart.rateChart = 7399;
+            Assert.Throws<EntityDoesNotExistException>(() => new RatingService().CalculateBaseRate(unknownChart));   // 50 lb: 20.00 + 14.00 = 34.00, Saturday 20% = 40.80, 41.00 rounded, plus 10%
+        }
     }
 }

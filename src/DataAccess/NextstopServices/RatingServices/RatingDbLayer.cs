@@ -927,7 +927,7 @@ namespace LordeVan.MiddleTier.NextstopServices.RatingServices
         {
             var tokens = address.address1.Split(' ');
             var streetName = string.Join(" ", tokens.Skip(1));
-            var block = (int)Microsoft.VisualBasic.Conversion.Val(tokens[0]);
+            var block = int.TryParse(new string(tokens[0].TakeWhile(char.IsDigit).ToArray()), out var number) ? number : 0; // the leading number, as Val reads it
 
             using (var ds = db.FetchSP(SP_GET_ZONES, new List<Parameter>
                                                          {
