@@ -113,5 +113,23 @@ namespace LordeVan.MiddleTier.Tests
             unknownChart.rateChart = 7399;
             Assert.Throws<EntityDoesNotExistException>(() => new RatingService().CalculateBaseRate(unknownChart));   // 50 lb: 20.00 + 14.00 = 34.00, Saturday 20% = 40.80, 41.00 rounded, plus 10%
         }
+
+        [Fact]
+        public void ScheduledSurchargesArePricedOnTheirIncludedItems()
+        {
+            var order = new OnDemandOrder { id = 710002, custId = 7101, orderType = 7201, readyTimeFrom = new DateTime(2026, 3, 4, 10, 0, 0),
+                readyTimeTo = new DateTime(2026, 3, 4, 11, 0, 0), dueTimeFrom = new DateTime(2026, 3, 4, 12, 0, 0), dueTimeTo = new DateTime(2026, 3, 4, 14, 0, 0) };
+            order.origin.zip = "85004";
+            order.destination.zip = "85281";
+            var items = new OrderItems { new OrderItem { itemId = 0, price = 40m }, new OrderItem { itemId = 21, price = 13.50m } };
+
+            OrderItems priced = new OrderRateSurchargeService().CalculateSurcharges(new List<int> { 7303 }, order, items, Dispatcher);
+
+            // fuel: the PHX to TMP advanced rate 15% (not the chart's 12%) of 53.50 = 8.03; residential: 10% of 13.50, raised to
+            // its 7.50 minimum; after hours is out of schedule
+            Assert.Equal(new int?[] { 0, 21, 31, 33 }, priced.Select(i => i.itemId));
+            Assert.Equal(new decimal?[] { 40m, 13.50m, 8.03m, 7.50m }, priced.Select(i => i.price));
+            Assert.Equal("(Surcharge Chart #7303)", priced[2].rateExplanation);
+        }
     }
 }
