@@ -131,5 +131,22 @@ namespace LordeVan.MiddleTier.Tests
             Assert.Equal(new decimal?[] { 40m, 13.50m, 8.03m, 7.50m }, priced.Select(i => i.price));
             Assert.Equal("(Surcharge Chart #7303)", priced[2].rateExplanation);
         }
+
+        [Fact]
+        public void TimeWindowsFollowTheOrderTypesPickupAndDeliveryWithin()
+        {
+            // (FetchTimeWindows first checks the ready time against the server clock, read through LINQ to SQL, which the
+            // SQL Server stand-in cannot answer; the windows themselves come from GetReadyToDueToTime)
+            OrderType sameDay = new OrderTypeService().Get(7201, Dispatcher);
+            var service = new TimeWindowService();
+            var wednesday = new DateTime(2026, 3, 4, 10, 0, 0);
+
+            // pick up within one hour, deliver within three, the same day (Monday to Friday, 08:00 to 18:00)
+            Assert.Equal(wednesday.AddHours(1), service.GetReadyToDueToTime(sameDay, new OrderTypeOverridesTimeParameter(), new Holidays(), wednesday, 8, 0));
+            Assert.Equal(wednesday.AddHours(3), service.GetReadyToDueToTime(sameDay, new OrderTypeOverridesTimeParameter(), new Holidays(), wednesday, 8, 0, isReadyTo: false));
+            // a customer's override of 45 minutes to deliver
+            var override45 = new OrderTypeOverridesTimeParameter { isOverride = true, pickupWithin = 30, deliverWithin = 45 };
+            Assert.Equal(wednesday.AddMinutes(45), service.GetReadyToDueToTime(sameDay, override45, new Holidays(), wednesday, 8, 0, isReadyTo: false));
+        }
     }
 }
