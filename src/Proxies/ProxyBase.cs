@@ -162,8 +162,8 @@ namespace LordeVan.MiddleTier.NextstopServices.Proxies
             httpWebRequest.ContentType = ProxyEnums.CONTENT_TYPES.APPLICATION_JSON.GetDescription();
             httpWebRequest.Timeout = TIMEOUT;
 
-            var response = httpWebRequest.GetResponse();
-
+            using (var response = httpWebRequest.GetResponse())
+            {
             var responseStream = response.GetResponseStream();
 
             var streamReader = new StreamReader(responseStream);
@@ -173,6 +173,7 @@ namespace LordeVan.MiddleTier.NextstopServices.Proxies
             Log.Debug($"GET url: {path}");
 
             return json;
+            }
         }
 
         public string PostJsonString(string path, string request, string postingLogObjString = null)
@@ -189,8 +190,8 @@ namespace LordeVan.MiddleTier.NextstopServices.Proxies
                 postStream.Write(bytes, 0, bytes.Length);
             }
 
-            var response = httpWebRequest.GetResponse();
-
+            using (var response = httpWebRequest.GetResponse())
+            {
             var responseStream = response.GetResponseStream();
 
             var streamReader = new StreamReader(responseStream);
@@ -202,6 +203,7 @@ namespace LordeVan.MiddleTier.NextstopServices.Proxies
             LAST_REQUEST_SIZE = new ASCIIEncoding().GetByteCount(request);
 
             return json;
+            }
         }
     }
 }

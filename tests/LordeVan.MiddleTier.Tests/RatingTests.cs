@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using LordeVan.MiddleTier.DataAccess.Models;
+using LordeVan.MiddleTier.Enums;
 using static LordeVan.MiddleTier.Enums.AddressEnums;
 using LordeVan.MiddleTier.NextstopServices;
 using LordeVan.MiddleTier.NextstopServices.RatingServices;
@@ -147,6 +148,46 @@ namespace LordeVan.MiddleTier.Tests
             // a customer's override of 45 minutes to deliver
             var override45 = new OrderTypeOverridesTimeParameter { isOverride = true, pickupWithin = 30, deliverWithin = 45 };
             Assert.Equal(wednesday.AddMinutes(45), service.GetReadyToDueToTime(sameDay, override45, new Holidays(), wednesday, 8, 0, isReadyTo: false));
+        }
+
+        private static OnDemandOrder PhoenixToTempe()
+        {
+            var order = new OnDemandOrder { custId = 7101, orderType = 7201, weight = 25, pieces = 2, readyTimeFrom = new DateTime(2026, 3, 4, 10, 0, 0),
+                readyTimeTo = new DateTime(2026, 3, 4, 11, 0, 0), dueTimeFrom = new DateTime(2026, 3, 4, 12, 0, 0), dueTimeTo = new DateTime(2026, 3, 4, 14, 0, 0) };
+            order.origin.zip = "85004"; order.origin.state = "AZ"; order.origin.lat = 33.4484m; order.origin.lon = -112.0740m;
+            order.destination.zip = "85281"; order.destination.state = "AZ"; order.destination.lat = 33.4255m; order.destination.lon = -111.9400m;
+            return order;
+        }
+
+        [Fact]
+        public void AnOrderIsRatedFromItsBaseRateItemsAndSurcharges()
+        {
+            var order = PhoenixToTempe();
+            var extras = new AccessorialItemSimplifiedList { new AccessorialItemSimplified { id = 21, qty = 3 }, new AccessorialItemSimplified { id = 22, qty = 30 } };
+
+            var licensing = StandIns.Licensing;
+            RateReturnValue rated = new RateOrderService().GetRateForOrder(order, Dispatcher, extras);
+
+            // distance 7.9 miles x 1.1 = 8.7, rounded up to 9; base 29.15 (as in the base-rate test); 3 stops 14.85; the 30 lb break
+            // 27.50; fuel 15% of the base and stops (44.00) = 6.60; residential 7.50 minimum; taxes on the stops (taxable): 0.74 and 0.37
+            Assert.Equal(9d, rated.order.distance);
+            var prices = rated.orderItems.Where(i => i.price != 0).ToDictionary(i => i.itemId.Value, i => i.price.Value);
+            Assert.Equal(new Dictionary<int, decimal> { [21] = 14.85m, [22] = 27.50m, [0] = 29.15m, [31] = 6.60m, [33] = 7.50m, [901] = 0.74m, [902] = 0.37m }, prices);
+            Assert.Equal(86.71m, rated.baseRate.rate);
+        }
+
+        [Fact]
+        public void ARateLockedInvoicedOrderIsNotRerated()
+        {
+            var order = PhoenixToTempe();
+            order.status = OrderEnums.ORDER_STATUS.INVOICED;
+            order.rateLockedBy = "billing";
+            var licensing = StandIns.Licensing;
+
+            RateReturnValue rated = new RateOrderService().GetRateForOrder(order, Dispatcher, new AccessorialItemSimplifiedList { new AccessorialItemSimplified { id = 21, qty = 3 } });
+
+            Assert.Null(rated.orderItems);
+            Assert.Equal(0m, rated.baseRate.rate);
         }
     }
 }
