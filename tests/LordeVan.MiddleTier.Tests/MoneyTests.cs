@@ -1,0 +1,189 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using HttpStandIns;
+using LordeVan.MiddleTier.DataAccess.Models;
+using LordeVan.MiddleTier.Enums;
+using LordeVan.MiddleTier.NextstopServices;
+using LordeVan.MiddleTier.NextstopServices.Payments;
+using LordeVan.MiddleTier.NextstopServices.Proxies.Requests;
+using LordeVan.Utilities.PaymentProcessing;
+using LordeVan.Utilities.General.Exceptions;
+using Xunit;
+using DriverPay = LordeVan.MiddleTier.NextstopServices.RatingServices.DriverPayService;
+using RatingSalesTaxService = LordeVan.MiddleTier.NextstopServices.RatingServices.SalesTaxService;
+
+namespace LordeVan.MiddleTier.Tests
+{
+    /// <summary>Sales tax, invoices and billing cycles, settlements, driver pay and card pre-authorisation (area 10).</summary>
+    public class MoneyTests
+    {
+        private static User Dispatcher => User.CreateXdUser("area10", false).ElevatePrivilege();
+
+        private static OnDemandOrder AzOrder(int custId, params OrderItem[] items)
+        {
+            var order = new OnDemandOrder { id = 710001, custId = custId, orderType = 7201, dueTimeTo = new DateTime(2026, 3, 4, 17, 0, 0) };
+            order.origin.state = "AZ";
+            order.destination.state = "AZ";
+            order.items.AddRange(items);
+            return order;
+        }
+
+        [Fact]
+        public void SalesTaxIsAddedPerRateOnTheTaxableItemsOnly()
+        {
+            // items 11 and 12 are taxable, 13 is not: 40.10 + 10.00 taxable; 5% and 2.5%, truncated to cents
+            var order = AzOrder(7101, new OrderItem { id = 1, itemId = 11, price = 40.10m }, new OrderItem { id = 2, itemId = 12, price = 10.00m },
+                new OrderItem { id = 3, itemId = 13, price = 99m });
+
+            OrderItems items = new RatingSalesTaxService().CalculateSalesTax(order, order.items, Dispatcher);
+
+            Assert.Equal(5, items.Count);
+            Assert.Equal(2.50m, items.Single(i => i.itemId == 901).price);   // 50.10 * 5% = 2.505
+            Assert.Equal(1.25m, items.Single(i => i.itemId == 902).price);   // 50.10 * 2.5% = 1.2525
+            Assert.Equal("Phoenix city tax", items.Single(i => i.itemId == 902).itemDescription);
+        }
+
+        [Fact]
+        public void SalesTaxIsNotAddedForATaxExemptCustomer()
+        {
+            var order = AzOrder(7102, new OrderItem { id = 1, itemId = 11, price = 40m }, new OrderItem { id = 2, itemId = 12, price = 10m });
+
+            OrderItems items = new RatingSalesTaxService().CalculateSalesTax(order, order.items, Dispatcher);
+
+            Assert.Equal(new int?[] { 11, 12 }, items.Select(i => i.itemId));
+        }
+
+        [Fact]
+        public void SalesTaxRatesAreListedAndAnEditOfAMissingOrChangedRateIsRefused()
+        {
+            var service = new SalesTaxService();
+
+            SalesTaxes all = service.Get(Dispatcher);
+            Assert.Equal(new[] { "AZ state 5%", "Phoenix 2.5%" }, all.Select(t => t.description));
+            Assert.Equal(2.5m, all[1].taxRate);
+
+            var missing = new SalesTax { id = 3, fromState = "AZ", toState = "AZ", description = "Tempe", itemId = 903, taxRate = 1m,
+                beginDate = new DateTime(2026, 1, 1), endDate = new DateTime(2030, 1, 1), rowVersion = new byte[8] };
+            Assert.Throws<EntityDoesNotExistException>(() => service.Edit(missing, Dispatcher, false));
+            var changed = all[1];
+            Assert.Throws<SyncException>(() => service.Edit(changed, Dispatcher, false));
+        }
+
+        private static CreditCard Visa => new CreditCard { name = "Ada Ortiz", number = "4111111111111111", expMonth = TopLevelEnums.MONTH.JAN,
+            expYear = DateTime.Now.Year + 2, securityCode = "123", address = "1 N Central Ave", zip = "85004" };
+
+        [Fact]
+        public void CardIsPreAuthorisedForTheOrderTotalAndStored()
+        {
+            var order = AzOrder(7101, new OrderItem { itemId = 11, price = 41.50m }, new OrderItem { itemId = 12, price = 20m });
+            PlugNPayCreditCard.ApproveForTests = true;
+            try
+            {
+                CreditCardDTO auth = PaymentProcessor.PreAuthorize(order, Visa);
+
+                Assert.Equal("1111", auth.LastFour);
+                Assert.StartsWith("VISA", auth.CardDescription);
+                Assert.False(string.IsNullOrEmpty(auth.Token));
+                Assert.Equal(88, new CreditCardService().InsertCreditCardAuth(order.custId, Dispatcher, auth, order.id));
+            }
+            finally
+            {
+                PlugNPayCreditCard.ApproveForTests = false;
+            }
+        }
+
+        [Fact]
+        public void ADeclinedCardIsReportedWithTheOrderTotal()
+        {
+            var order = AzOrder(7101, new OrderItem { itemId = 11, price = 41.50m }, new OrderItem { itemId = 12, price = 20m });
+
+            var declined = Assert.Throws<RemoteTransactionException>(() => PaymentProcessor.PreAuthorize(order, Visa));
+
+            Assert.Contains(61.50m.ToString("C"), declined.Message);
+            var free = AzOrder(7101, new OrderItem { itemId = 11, price = 0m });
+            Assert.Throws<DataValidationException>(() => PaymentProcessor.PreAuthorize(free, Visa));
+        }
+
+        [Fact]
+        public void SettlementOverSeveralOrdersIsTotalledPerDayLessItsDeductions()
+        {
+            SettlementDetailRollup rollup = new SettlementService().GetSettlementDetails(7501, 7401, null, Dispatcher);
+
+            Assert.Equal(new[] { "710101", "710102", "710103" }, rollup.settlementDetails.Select(d => d.displayId));
+            Assert.Equal(new[] { 65.50m, 30.00m }, rollup.dateTotals.Select(t => t.total));
+            Assert.Equal(95.50m, rollup.settlementGross);
+            // 10% of the 03/03 total (6.55) and a flat 15.00
+            Assert.Equal(new[] { -6.55m, -15m }, rollup.deductions.Select(d => d.amount));
+            Assert.Equal(73.95m, rollup.settlementNet);
+            Assert.Equal("Base", rollup.settlementDetails[1].settlementDetailItems.Single().description);
+            Assert.Throws<DataValidationException>(() => new SettlementService().GetSettlementDetails(0, 7401, null, Dispatcher));
+        }
+
+        [Fact]
+        public void APercentDeductionIsRefusedOnADailySchedule()
+        {
+            var service = new SettlementDeductionService();
+            var flat = new DataAccess.Models.SettlementDeduction { workerOrAgentId = 7401, deductionId = 2, amount = 15m, isPercent = false,
+                scheduleId = SettlementDeductionEnums.SCHEDULE.EVERY_DAY_WITHIN_SETTLEMENT };
+            Assert.Equal(31, service.Create(flat, Dispatcher));
+
+            var percent = new DataAccess.Models.SettlementDeduction { workerOrAgentId = 7401, deductionId = 1, amount = 10m, isPercent = true,
+                scheduleId = SettlementDeductionEnums.SCHEDULE.EVERY_DAY_WITHIN_SETTLEMENT };
+            Assert.Throws<DataValidationException>(() => service.Create(percent, Dispatcher));
+        }
+
+        [Fact]
+        public void InvoiceDatesAreGroupedByYearAndTheSummaryTotalsBothParts()
+        {
+            var service = new InvoiceService();
+
+            InvoiceDates dates = service.GetInvoiceDates("7101", Dispatcher);
+            Assert.Equal(new[] { 2025, 2026 }, dates.Select(d => d.year));
+            Assert.Equal(new[] { 1, 2 }, dates[1].months);
+
+            PaginatedInvoiceSummaries found = service.GetInvoiceSummaries(7101, Dispatcher, partialInvoiceNum: "7105");
+            Assert.Equal(455.20m, found.summaries.Single().invoiceTotal);   // on-demand 145.20 + routed 310.00
+
+            Assert.Throws<DataValidationException>(() => service.GetInvoiceSummaries(7101, Dispatcher));
+            Assert.Throws<DataValidationException>(() => service.GetInvoiceSummaries(7101, Dispatcher, year: 2026, month: 13));
+        }
+
+        [Fact]
+        public void InvoicePdfIsRenderedFromTheInvoiceLinesInItsPrintFormat()
+        {
+            var server = Area11StandIns.ActiveReports;
+
+            (byte[] pdf, string fileName) = new InvoiceService().GenerateInvoicePdf(7101, 7105, Dispatcher);
+
+            string text = Encoding.GetEncoding(28591).GetString(pdf);
+            Assert.StartsWith("%PDF-1.4", text);
+            Assert.Contains("Same Day Phoenix-Tempe", text);
+            Assert.Contains("Same Day Mesa-Tempe", text);
+            Assert.Equal("Invoice7105.pdf", fileName);   // format 2 has no file name of its own
+        }
+
+        [Fact]
+        public void BillingCyclesAreListedAndDeletingUnknownOnesIsRefused()
+        {
+            var service = new BillingCycleService();
+
+            Assert.Equal(new[] { "Weekly", "Monthly" }, service.GetAllBillingCycles(Dispatcher).Select(c => c.description));
+            Assert.Throws<EntityDoesNotExistException>(() => service.DeleteBillingCycle(new List<int> { 97, 98 }, Dispatcher));
+        }
+
+        [Fact]
+        public void DriverPayAppliesTheOrderTypeItemCommissionAndDriverSplits()
+        {
+            var order = AzOrder(7101, new OrderItem { id = 1, itemId = 11, price = 40m, quantity = 1 }, new OrderItem { id = 2, itemId = 12, price = 25m, quantity = 1 });
+            var driver = new OnDemandDriver { driverId = 7401, driverPercent = 60 };
+
+            List<OrderDriverPay> pay = new DriverPay().GetDriverPay(order, driver, Dispatcher, false, null);
+
+            // 40 x 80% order type x 50% item x 90% commission x 60% driver; item 12 ignores the commission
+            Assert.Equal(new decimal?[] { 8.64m, 12.00m }, pay.Select(p => p.payAmount.HasValue ? decimal.Round(p.payAmount.Value, 2) : p.payAmount));
+            Assert.EndsWith("(HR Commission Ignored)(Driver Split 60%)", pay[1].comment);
+        }
+    }
+}
