@@ -25,11 +25,11 @@ namespace LordeVan.MiddleTier.Tests
         [Fact]
         public void AutoSequenceOrdersByWindowEndAndPutsPickupsBeforeTheirDeliveries()
         {
-            long mark = Area9Calls.Mark();
+            long mark = CallLog.Mark();
 
             new DispatchService().AutoSequenceDriverOrders(4401, Dispatcher());
 
-            var updates = Area9Calls.Since(mark, "spWS_UpdateActiveOrdersSequencing");
+            var updates = CallLog.Since(mark, "spWS_UpdateActiveOrdersSequencing");
             Assert.Equal(3, updates.Count);
             Assert.Contains("@OrderID=10 @Type='P' @Sequence=1", updates[0]);
             Assert.Contains("@OrderID=10 @Type='D' @Sequence=2", updates[1]);
@@ -51,16 +51,16 @@ namespace LordeVan.MiddleTier.Tests
         [Fact]
         public void SplittingAnOrderWithADriverSharesTheDriverPercentEqually()
         {
-            long mark = Area9Calls.Mark();
+            long mark = CallLog.Mark();
 
             new AssignDriverService().AssignDriver(81001, 903, "903@XMOBILE", Dispatcher(), DriverEnums.ASSIGNMENT_TYPE.SPLIT);
 
-            Assert.Contains("OrderID=81001 DriverID=903 ", Area9Calls.Since(mark, "spWS_InsertOrderDriver").Single());
-            var updates = Area9Calls.Since(mark, "spWS_UpdateOrderDriver");
+            Assert.Contains("OrderID=81001 DriverID=903 ", CallLog.Since(mark, "spWS_InsertOrderDriver").Single());
+            var updates = CallLog.Since(mark, "spWS_UpdateOrderDriver");
             Assert.Equal(new[] { "PKID=8121 OrderID=81001 DriverID=31 ", "PKID=8122 OrderID=81001 DriverID=32 ", "PKID=8124 OrderID=81001 DriverID=903 " },
                 updates.Select(u => u.Substring(u.IndexOf("PKID="), u.IndexOf("DriverPercent=") - u.IndexOf("PKID="))));
             Assert.All(updates, u => Assert.Contains("DriverPercent=33.3333", u));
-            Assert.DoesNotContain("Dispatched=NULL", Area9Calls.Since(mark, "spWS_UpdateOrderStatusStatuses").Single());
+            Assert.DoesNotContain("Dispatched=NULL", CallLog.Since(mark, "spWS_UpdateOrderStatusStatuses").Single());
         }
     
         // J34: driver 904's vehicle insurance ran out in 2020 and is set to WARN: refused with the bypass hint unless the
@@ -88,7 +88,7 @@ namespace LordeVan.MiddleTier.Tests
         {
             string url = ConfigurationManager.AppSettings["RowsPlaceOrderUrl"];
             RowsStandIn courier = Rows.Value;
-            long mark = Area9Calls.Mark();
+            long mark = CallLog.Mark();
 
             new AssignDriverService().AssignDriver(81001, 906, url + AssignDriverService.ROWS_SUFFIX, Dispatcher(), DriverEnums.ASSIGNMENT_TYPE.SPLIT);
 
@@ -97,7 +97,7 @@ namespace LordeVan.MiddleTier.Tests
             Assert.Equal("81001", (string)placed.Element("remoteOrderId"));
             Assert.EndsWith("-D81001", (string)placed.Element("reference1"));
             Assert.Equal(new[] { "BOX-A", "BOX-B" }, placed.Element("parcels").Elements("parcel").Select(p => (string)p.Element("reference")));
-            string recorded = Area9Calls.Since(mark, "spWS_InsertRemoteOrder").Single();
+            string recorded = CallLog.Since(mark, "spWS_InsertRemoteOrder").Single();
             Assert.Contains($"@LocalOrderID=81001 @RemoteOrderID={courier.Orders.Count} ", recorded);
             Assert.Contains($"@RemoteWSUri='{url}'", recorded);
 

@@ -119,7 +119,7 @@ namespace LordeVan.MiddleTier.Tests
         [Fact]
         public void PiecesShippingLabelPdfHasALabelForEachPieceOfTheOrder()
         {
-            var renderer = Area11StandIns.ActiveReports;
+            var renderer = ReportStandIns.ActiveReports;
             var service = new ShippingLabelService();
 
             ShippingLabelInfo label = service.GetShippingLabel(Dispatcher(), 6, "area9disp");

@@ -26,8 +26,8 @@ namespace LordeVan.MiddleTier.Tests
         [Fact]
         public void PrintJobIsSubmittedWithItsTicketAfterTheExpiredTokenIsRefreshed()
         {
-            var printService = Area11StandIns.CloudPrint;
-            var oauth = Area11StandIns.GoogleOAuth;
+            var printService = ReportStandIns.CloudPrint;
+            var oauth = ReportStandIns.GoogleOAuth;
             printService.AddPrinter("p-wh1", "Warehouse label printer");
             printService.AddPrinter("p-wh2", "Warehouse laser");
             printService.AddPrinter("p-off", "Office");
@@ -51,8 +51,8 @@ namespace LordeVan.MiddleTier.Tests
         [Fact]
         public void UnknownPrinterIsReportedByTheService()
         {
-            var printService = Area11StandIns.CloudPrint;
-            Area11StandIns.GoogleOAuth.Requests.Count();
+            var printService = ReportStandIns.CloudPrint;
+            ReportStandIns.GoogleOAuth.Requests.Count();
 
             var ex = Assert.Throws<RemoteTransactionException>(() =>
                 new CloudPrintService().GetPrinter("p-none", User.CreateXdUser("printadmin").ElevatePrivilege()));
@@ -63,7 +63,7 @@ namespace LordeVan.MiddleTier.Tests
         [Fact]
         public void MessageIsSerializedAndAnsweredByTheXmlListener()
         {
-            var listener = Area11StandIns.XmlListener;
+            var listener = ReportStandIns.XmlListener;
             var service = new XmlService();
             var host = new Uri(ConfigurationManager.AppSettings["XmlListenerHost"] + "xinternet/orders.aspx?x=1");
 

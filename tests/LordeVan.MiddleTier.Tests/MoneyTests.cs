@@ -16,7 +16,7 @@ using RatingSalesTaxService = LordeVan.MiddleTier.NextstopServices.RatingService
 
 namespace LordeVan.MiddleTier.Tests
 {
-    /// <summary>Sales tax, invoices and billing cycles, settlements, driver pay and card pre-authorisation (area 10).</summary>
+    /// <summary>Sales tax, invoices and billing cycles, settlements, driver pay and card pre-authorisation.</summary>
     public class MoneyTests
     {
         private static User Dispatcher => User.CreateXdUser("area10", false).ElevatePrivilege();
@@ -153,7 +153,7 @@ namespace LordeVan.MiddleTier.Tests
         [Fact]
         public void InvoicePdfIsRenderedFromTheInvoiceLinesInItsPrintFormat()
         {
-            var server = Area11StandIns.ActiveReports;
+            var server = ReportStandIns.ActiveReports;
 
             (byte[] pdf, string fileName) = new InvoiceService().GenerateInvoicePdf(7101, 7105, Dispatcher);
 

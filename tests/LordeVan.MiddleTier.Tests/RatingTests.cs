@@ -11,7 +11,7 @@ using Xunit;
 
 namespace LordeVan.MiddleTier.Tests
 {
-    /// <summary>Rating an order, surcharges, distance, address validation and time zones (area 10).</summary>
+    /// <summary>Rating an order, surcharges, distance, address validation and time zones.</summary>
     public class RatingTests
     {
         private static User Dispatcher => User.CreateXdUser("area10", false).ElevatePrivilege();

@@ -15,8 +15,8 @@ using static LordeVan.Utilities.General.ClassObjects.Enums.FindEnums;
 
 namespace LordeVan.MiddleTier.Tests
 {
-    /// <summary>Area 11's HTTP stand-ins, on the URLs App.config gives, started on first use.</summary>
-    public static class Area11StandIns
+    /// <summary>The report, print and XML listener stand-ins, on the URLs App.config gives, started on first use.</summary>
+    public static class ReportStandIns
     {
         private static readonly Lazy<ActiveReportsStandIn> activeReports =
             new Lazy<ActiveReportsStandIn>(() => new ActiveReportsStandIn("http://127.0.0.1:18130/"));
@@ -45,7 +45,7 @@ namespace LordeVan.MiddleTier.Tests
         [Fact]
         public void OrderReportIsRenderedFromItsLayoutAndEachOrdersRow()
         {
-            var ar = Area11StandIns.ActiveReports;
+            var ar = ReportStandIns.ActiveReports;
             var reports = new ReportDbLayer();
 
             ReportInfo report = reports.GetReports("clerk", ShipmentEnums.REPORT_TYPE.ORDER_REPORT, true).Single();
@@ -76,7 +76,7 @@ namespace LordeVan.MiddleTier.Tests
         [Fact]
         public void LibraryReportsAreComparedWithTheLocalVersions()
         {
-            var library = Area11StandIns.AdvancedFind;
+            var library = ReportStandIns.AdvancedFind;
             library.PublishReport(new AdvancedFindStandIn.LibraryItem { Version = 3.00m, Description = "Manifest", ProcedureType = 6 });
             library.PublishReport(new AdvancedFindStandIn.LibraryItem { Version = 4.10m, Description = "Waybill", ProcedureType = 5 });
             library.PublishReport(new AdvancedFindStandIn.LibraryItem { Version = 5.00m, Description = "Route sheet", ProcedureType = 6 });

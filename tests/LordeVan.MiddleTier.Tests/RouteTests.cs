@@ -71,12 +71,12 @@ namespace LordeVan.MiddleTier.Tests
         {
             var service = new WorkOrderService();
             var when = new DateTime(2026, 3, 2, 8, 5, 0);
-            long mark = Area9Calls.Mark();
+            long mark = CallLog.Mark();
 
             service.BatchScanParcels("r9001", when, Dispatcher());
             service.BatchScanParcels("d310", when, Dispatcher(), "MB-77");
 
-            var calls = Area9Calls.Since(mark, "spWS_BatchScanParcels");
+            var calls = CallLog.Since(mark, "spWS_BatchScanParcels");
             Assert.Contains("@OrderID=9001 @ODRType=" + (int)TopLevelEnums.TYPE_SELECTOR.ROUTE_STOP + " @AssignmentType=" + (int)ParcelEnums.PARCEL_ASSIGNMENT_TYPE.ROUTE_STOP, calls[0]);
             Assert.Contains("@OrderID=310 @ODRType=" + (int)TopLevelEnums.TYPE_SELECTOR.ON_DEMAND + " @AssignmentType=" + (int)ParcelEnums.PARCEL_ASSIGNMENT_TYPE.DELIVERY, calls[1]);
             Assert.EndsWith("@MasterBarcode='MB-77'", calls[1]);
@@ -99,11 +99,11 @@ namespace LordeVan.MiddleTier.Tests
             stop.pod = "J. Smith";
             stop.completedTime = new DateTime(2026, 1, 5, 10, 15, 0);
             stop.address.name = "Renamed by driver";
-            long mark = Area9Calls.Mark();
+            long mark = CallLog.Mark();
 
             service.UpdateRouteStop(stop, driver);
 
-            string update = Area9Calls.Since(mark, "spWS_UpdateRouteStop").Single();
+            string update = CallLog.Since(mark, "spWS_UpdateRouteStop").Single();
             Assert.Contains("@POD='J. Smith'", update);
             Assert.Contains("@CompletedTime='2026-01-05 10:15:00.000'", update);
             Assert.Contains("@Name='Mill Lane Bakery'", update);

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace LordeVan.MiddleTier.Tests
 {
-    /// <summary>The delivery-date rules, the surcharge calculators and rate rounding (area 10).</summary>
+    /// <summary>The delivery-date rules, the surcharge calculators and rate rounding.</summary>
     public class RulesTests
     {
         /// <summary>An order type served Monday to Friday, 08:00 to 18:00, delivering within three hours.</summary>

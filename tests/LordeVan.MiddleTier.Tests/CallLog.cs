@@ -7,7 +7,7 @@ using System.Text;
 namespace LordeVan.MiddleTier.Tests
 {
     /// <summary>Reads what the code sent to the SQL Server stand-in (Data/calls.log) since a mark.</summary>
-    internal static class Area9Calls
+    internal static class CallLog
     {
         private static string LogPath => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "calls.log");
 
