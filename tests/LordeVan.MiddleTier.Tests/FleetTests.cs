@@ -172,5 +172,63 @@ namespace LordeVan.MiddleTier.Tests
             Assert.Equal(5, service.GetGeofenceById(61).gracePeriod);
             Assert.Throws<EntityDoesNotExistException>(() => service.GetGeofenceById(69));
         }
+
+        [Fact]
+        public void J14_DeprecatedVehiclesMapTheirColumnsAndAClassOutsideTheListIsRefused()
+        {
+            var service = new VehicleServiceDeprecated();
+
+            VehiclesDeprecated vehicles = service.GetAllVehicles();
+
+            Assert.Equal(new[] { 41001, 41002 }, vehicles.Select(x => x.id).ToArray());
+            Assert.Equal((byte?)2, vehicles[0].parking);
+            Assert.Equal(new DateTime(2027, 5, 31), vehicles[0].regExpires);
+            Assert.Equal(1, vehicles[0].vehicleOwner);
+            Assert.Null(vehicles[1].parking);
+            Assert.Null(vehicles[1].regExpires);
+            Assert.Throws<DataValidationException>(() => service.CreateVehicle(new VehicleDeprecated { vehicleClass = "BOAT" }));
+        }
+
+        [Fact]
+        public void J17_BusinessUnitsDepotsAndZoneFleetAssignmentsAreReadThroughTheirIdLists()
+        {
+            BusinessUnits units = new BusinessUnitService().GetAllBusinessUnits(Admin);
+            Depots depots = new DepotService().GetAll(Admin);
+            ZoneFleetAssignments assignments = new ZoneFleetAssignmentService().Get(Admin);
+
+            Assert.Equal(new[] { "N-", "S-" }, units.Select(x => x.glPrefix).ToArray());
+            Assert.Equal("1200", units[0].arAccount);
+            Assert.Equal(new int?[] { 77, null }, depots.Select(x => x.addressId).ToArray());
+            Assert.Equal(new[] { "FY", "FD" }, depots.Select(x => x.displayCode).ToArray());
+            Assert.Equal(new[] { 3, 4 }, assignments.Select(x => x.fleetId).ToArray());
+            Assert.Equal("north-printer", assignments[0].printerLookupText);
+            Assert.Throws<DataValidationException>(() => new BusinessUnitService().UpdateBusinessUnit(Admin, 1, new BusinessUnit { id = 41043, description = "Renamed" }));
+            Assert.Throws<EntityDoesNotExistException>(() => new DepotService().Remove(Admin, 41059));
+            Assert.Throws<PermissionDeniedException>(() => new ZoneFleetAssignmentService().Get(Clerk));
+        }
+
+        [Fact]
+        public void J17_ZonesAndAgentsFoundBySearchCarryTheirOwnLinkedRecords()
+        {
+            PaginatedZones zones = new ZoneService().Get(Admin, searchText: "fleet");
+            PaginatedAgents agents = new AgentService().Get(Admin, searchText: "fleet");
+
+            Assert.Equal(2, zones.totalCount);
+            Assert.Equal(12.5m, zones.zones[0].zoneMin1);
+            Assert.Equal(33.4m, zones.zones[0].advancedFromLat);
+            Assert.Equal(new int?[] { 41051, 41052 }, zones.zones.Select(x => x.depotId).ToArray());
+            Assert.Equal(2, agents.totalCount);
+            Agent ada = agents.agents.Single(x => x.id == 41081);
+            Agent bo = agents.agents.Single(x => x.id == 41082);
+            Assert.Equal(new[] { 903, 904 }, ada.associatedWorkersIds);
+            Assert.Equal(new[] { 905 }, bo.associatedWorkersIds);
+            Assert.Equal(new[] { "FLEET-R1" }, ada.assignedRouteIds);
+            Assert.Empty(bo.assignedRouteIds);
+            Assert.Empty(ada.settlementDeductionsIds);
+            Assert.Equal(new[] { 41091, 41092 }, bo.settlementDeductionsIds);
+            Assert.Equal(AgentEnums.AGENT_STATUS.INACTIVE, ada.status);
+            Assert.Equal("ada@example.com", ada.address.email);
+            Assert.Throws<PermissionDeniedException>(() => new AgentService().Get(Clerk, searchText: "fleet"));
+        }
     }
 }

@@ -143,5 +143,46 @@ namespace LordeVan.MiddleTier.Tests
             Assert.Throws<PermissionDeniedException>(() => service.GetDatesForWorker(801, Clerk));
             Assert.Throws<EntityDoesNotExistException>(() => service.Get(49, Admin));
         }
+
+        [Fact]
+        public void J12_DriverCapabilitiesAreGroupedByDriverAndRoSchedulesMustNotOverlapOrMixDayKinds()
+        {
+            Dictionary<int, DriverCapabilities> capabilities = new DriverCapabilityService().Get(new List<int> { 701, 702 }, Admin);
+            var schedules = new DriverRoScheduleService();
+            DriverRoSchedules all = schedules.Get(Admin);
+
+            Assert.Equal(new[] { 21, 22 }, capabilities[701].Select(x => x.itemId).ToArray());
+            Assert.Equal(new[] { 23 }, capabilities[702].Select(x => x.itemId).ToArray());
+            var refused = Assert.Throws<PermissionDeniedException>(() => new DriverCapabilityService().Create(new List<int> { 24 }, 701, User.CreateDriverUser(701)));
+            Assert.Contains("create accessorials", refused.Message);
+            Assert.Equal(new[] { TopLevelEnums.DAY_VALUE.MONDAY, TopLevelEnums.DAY_VALUE.WEEKDAYS }, all.Select(x => x.startDay).ToArray());
+            Assert.Equal(new System.TimeSpan(8, 30, 0), all[0].fromTime);
+            Assert.Equal(TopLevelEnums.DAY_VALUE.FRIDAY, all[0].stopDay);
+            var monday = new DriverRoSchedule { startDay = TopLevelEnums.DAY_VALUE.MONDAY, stopDay = TopLevelEnums.DAY_VALUE.MONDAY, fromTime = new System.TimeSpan(8, 0, 0), toTime = new System.TimeSpan(12, 0, 0) };
+            var everyDay = new DriverRoSchedule { startDay = TopLevelEnums.DAY_VALUE.EVERY_DAY, stopDay = TopLevelEnums.DAY_VALUE.EVERY_DAY, fromTime = new System.TimeSpan(10, 0, 0), toTime = new System.TimeSpan(11, 0, 0) };
+            var e = Assert.Throws<DataValidationException>(() => schedules.DelUpSert(new DriverRoSchedules { monday, everyDay }, 702, Admin));
+            Assert.Equal(DriverRoScheduleService.OVERLAPPING_DATES_ERR, e.Message);
+            everyDay.stopDay = TopLevelEnums.DAY_VALUE.MONDAY;
+            Assert.Throws<DataValidationException>(() => schedules.Create(everyDay, Admin));
+        }
+
+        [Fact]
+        public void J13_HumanResourcesFoundBySearchCarryTheirOwnLinkedRecordsAndAreRefusedToAClerk()
+        {
+            PaginatedHumanResources page = new HumanResourceService().Get(Admin, searchText: "fleet");
+
+            Assert.Equal(2, page.totalCount);
+            HumanResource ida = page.humanResources.Single(x => x.id == 41031);
+            HumanResource jon = page.humanResources.Single(x => x.id == 41032);
+            Assert.Equal(new List<int> { 41033, 41034 }, ida.customHrDateIds);
+            Assert.Empty(jon.customHrDateIds);
+            Assert.Equal(new List<string> { "FLEET-R2" }, jon.assignedRouteIds);
+            Assert.Equal(TopLevelEnums.CRITICAL_DATE_ENFORCEMENT_LEVEL.WARN, ida.licenseCriticalDateEnforcement);
+            Assert.Equal(TopLevelEnums.CRITICAL_DATE_ENFORCEMENT_LEVEL.IGNORE, jon.licenseCriticalDateEnforcement);
+            Assert.False(ida.canViewItems);
+            Assert.True(jon.canViewItems);
+            Assert.Equal(1, jon.address.nonUsAddress);
+            Assert.Throws<PermissionDeniedException>(() => new HumanResourceService().Get(Clerk, searchText: "fleet"));
+        }
     }
 }
