@@ -12,6 +12,7 @@ using LordeVan.Utilities.PaymentProcessing;
 using LordeVan.Utilities.General.Exceptions;
 using Xunit;
 using DriverPay = LordeVan.MiddleTier.NextstopServices.RatingServices.DriverPayService;
+using StoredCards = LordeVan.MiddleTier.NextstopServices.Payments.Models.CreditCards;
 using RatingSalesTaxService = LordeVan.MiddleTier.NextstopServices.RatingServices.SalesTaxService;
 
 namespace LordeVan.MiddleTier.Tests
@@ -184,6 +185,64 @@ namespace LordeVan.MiddleTier.Tests
             // 40 x 80% order type x 50% item x 90% commission x 60% driver; item 12 ignores the commission
             Assert.Equal(new decimal?[] { 8.64m, 12.00m }, pay.Select(p => p.payAmount.HasValue ? decimal.Round(p.payAmount.Value, 2) : p.payAmount));
             Assert.EndsWith("(HR Commission Ignored)(Driver Split 60%)", pay[1].comment);
+        }
+
+        [Fact]
+        public void ADriverSeesOnlyTheItemPaysOfHisOwnOrderDriverRow()
+        {
+            var service = new OrderDriversItemPayService();
+
+            List<OrderDriversItemPay> all = service.GetOrderDriverPay(43001, false, Dispatcher);
+            Assert.Equal(new decimal?[] { 18.40m, null, 12.25m }, all.Select(p => p.payAmount));
+            Assert.Equal(new int?[] { 43031, null, 43031 }, all.Select(p => p.orderItemId));
+            Assert.Equal(("money-clerk", new DateTime(2026, 3, 5, 9, 30, 0)), (all[1].updatedBy, all[1].updatedWhen.Value));
+
+            // order driver 43022 is driver 43402's
+            Assert.Equal(new[] { 43011, 43012 }, service.GetOrderDriverPay(43001, false, User.CreateDriverUser(4401)).Select(p => p.id));
+            Assert.Throws<EntityDoesNotExistException>(() => service.UpdateOrderDriversItemPay(new OrderDriversItemPay { id = 43019, orderDriversPkid = 43021 }, Dispatcher));
+        }
+
+        [Fact]
+        public void AWorkersDeductionsAreEditedAddedAndRemovedToMatchTheGivenList()
+        {
+            DeductionItems items = new DeductionItemService().GetAllDeductionItems(Dispatcher);
+            Assert.Equal(new[] { "Fuel card", "Radio rental" }, items.Select(i => i.description));
+            Assert.Equal(new int?[] { 43111, null }, items.Select(i => i.glAccountId));
+            var gl = new GlAccountService();
+            GlAccount account = gl.GetGlAccountById(43111, Dispatcher);
+            Assert.Equal(("6100", "Driver deductions", "Income"), (account.code, account.name, account.glClass));
+            Assert.Throws<SyncException>(() => gl.UpdateGlAccount(account, Dispatcher));
+            Assert.Throws<EntityDoesNotExistException>(() => gl.GetGlAccountById(43119, Dispatcher));
+
+            var service = new SettlementDeductionService();
+            PaginatedSettlementDeductions page = service.Get(Dispatcher, 1, 10);
+            Assert.Equal(7, page.totalCount);
+            DataAccess.Models.SettlementDeduction kept = page.settlementDeductions.Single(d => d.id == 43411);
+            var percent = page.settlementDeductions.Single(d => d.id == 43412);
+            Assert.Equal((true, 2m, 40m, SettlementDeductionEnums.SCHEDULE.ONLY_WORKED_DAYS_WITHIN_SETTLEMENT),
+                (percent.isPercent, percent.minimum.Value, percent.maximum.Value, percent.scheduleId));
+
+            // worker 43401 holds 43411 and 43412: 43411 is edited, a new one is added and 43412 removed
+            kept.amount = 30m;
+            var added = new DataAccess.Models.SettlementDeduction { deductionId = 43102, amount = 8m, scheduleId = SettlementDeductionEnums.SCHEDULE.ONCE_PER_SETTLEMENT };
+            long mark = CallLog.Mark();
+            service.DelUpsert(new SettlementDeductions { kept, added }, 43401, false, Dispatcher);
+            Assert.Contains("@Amount=30", CallLog.Since(mark, "spWS_UpdateSettlementDeduction").Single());
+            Assert.Contains("@WorkerID=43401", CallLog.Since(mark, "spWS_InsertSettlementDeduction").Single());
+            Assert.Contains("TABLE(43412)", CallLog.Since(mark, "spWS_DeleteSettlementDeductionsByIds").Single());
+        }
+
+        [Fact]
+        public void CardTypesAndACustomersStoredCardsAreListed()
+        {
+            var types = new CreditCardTypeService();
+            Assert.Equal(new[] { ("Visa", false), ("Diners Club", true) }, types.GetAllCreditCardTypes(Dispatcher).Select(t => (t.description, t.isDisabled)));
+            Assert.Throws<EntityDoesNotExistException>(() => types.GetCreditCardType(43509, Dispatcher));
+
+            StoredCards cards = new CreditCardService().GetCreditCardsByCustId(Dispatcher, 43201);
+            Assert.Equal(new[] { "tok-43211", "tok-43212" }, cards.Select(c => c.tokenId));
+            Assert.Equal(("1111", "VISA ending 1111", 0), (cards[0].lastFour, cards[0].description, cards[0].type.Value));
+            Assert.Equal((null, null, null), (cards[1].lastFour, cards[1].description, cards[1].type));
         }
     }
 }
