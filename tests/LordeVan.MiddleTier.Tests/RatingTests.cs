@@ -189,5 +189,22 @@ namespace LordeVan.MiddleTier.Tests
             Assert.Null(rated.orderItems);
             Assert.Equal(0m, rated.baseRate.rate);
         }
+
+        [Fact]
+        public void WaitTimeAboveTheThresholdIsChargedAsItsItemAndBelowItTheItemIsRemoved()
+        {
+            var rating = new RatingService();
+            long mark = CallLog.Mark();
+
+            // 40 minutes waited against a 15 minute threshold: 40 x 4.50 plus the customer's 10%
+            rating.CalculateWaitTime(43001, OrderEnums.ORDER_LEG_ACTION_TYPE.STOP_DELIVERY, Dispatcher);
+            string inserted = CallLog.Since(mark, "spWS_InsertOrderItems").Single();
+            Assert.Contains("Quantity=40", inserted);
+            Assert.Contains("Price=198.00", inserted);
+
+            // 10 minutes: the wait item already on the order is deleted
+            rating.CalculateWaitTime(43002, OrderEnums.ORDER_LEG_ACTION_TYPE.PICKUP, Dispatcher);
+            Assert.Contains("ItemPKID=43053", CallLog.Since(mark, "spWS_DeleteOrderItem").Single());
+        }
     }
 }
