@@ -2,6 +2,7 @@ using LordeVan.MiddleTier.DataAccess.Models;
 using LordeVan.MiddleTier.Enums;
 using LordeVan.MiddleTier.NextstopServices;
 using LordeVan.Utilities.General.Exceptions;
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Xunit;
@@ -61,6 +62,38 @@ namespace LordeVan.MiddleTier.Tests
             Assert.Equal(new[] { "ZIP_LAT_LON_VALIDATED", "NOT_VALIDATED" }, stops.Select(s => s.address.validated.ToString()));
             Assert.Equal(new[] { "UPON_ARRIVAL", "NONE" }, stops.Select(s => s.forceLocationScan.ToString()));
             Assert.Equal(150, (stops[1].stopTimeMax - stops[1].stopTimeMin).TotalMinutes);
+        }
+    
+
+        [Fact]
+        public void CustomerTypesSourcesCallersAndLabelsAreReadFromTheIdsTheirListsOrSearchesGive()
+        {
+            User desk = User.CreateXdUser("desk-dispatch", false).ElevatePrivilege();
+
+            Assert.Equal(new[] { "42001 Retail", "42002 Wholesale" }, new CustomerTypeService().Get(desk).Select(t => t.id + " " + t.type));
+            Assert.Equal(new[] { "42011 Referral", "42012 Trade show" }, new CustomerSourceService().Get(desk).Select(s => s.id + " " + s.source));
+
+            PaginatedCustomerCallers callers = new CustomerCallerService().Get(desk);
+            Assert.Equal(5, callers.totalCount);
+            Assert.Equal(new[] { "42021 8101 Ann Reed Leith 55.9756", "42022 8101 Bo Lind  " },
+                callers.customerCallers.Select(c => $"{c.id} {c.custId} {c.caller} {c.address.city} {c.address.lat}"));
+            Assert.Equal(new[] { true, false }, callers.customerCallers.Select(c => c.overrideAddress && c.overrideEmail && !c.overrideBillingGroup));
+
+            PaginatedLabels labels = new LabelService().Get(desk);
+            Assert.Equal(new[] { "Fragile", "Keep cold" }, labels.labels.Select(l => l.description));
+            Assert.Equal(new Guid("a4200000-0000-0000-0000-000000000042"), labels.labels[1].id);
+        }
+
+        [Fact]
+        public void StatusFormatTakesAMessageFormatOfItsKindOnly()
+        {
+            // message format 7 is a "customer on demand" format: an order status may use it, a route stop status may not
+            User desk = User.CreateXdUser("desk-dispatch", false).ElevatePrivilege();
+            var service = new CustomerStatusFormatService();
+
+            Assert.Equal(new[] { "QD 7 True", "RSP  False" }, service.GetByCustomerId(42030, desk).Select(f => $"{f.statusCode} {f.messageFormatId} {f.required}"));
+            Assert.Equal(42033, service.Create(new CustomerStatusFormat { custId = 42030, statusCode = CustomerEnums.CUSTOMER_STATUS_CODE.QP, messageFormatId = 7 }, desk));
+            Assert.Throws<DataValidationException>(() => service.Create(new CustomerStatusFormat { custId = 42030, statusCode = CustomerEnums.CUSTOMER_STATUS_CODE.RSP, messageFormatId = 7 }, desk));
         }
     }
 }

@@ -210,5 +210,57 @@ namespace LordeVan.MiddleTier.Tests
             Assert.Equal(39.70M, service.GetItemizedDisplayCharges(order, Dispatcher(), true).Single().price);
             Assert.Empty(service.GetItemizedDisplayCharges(order, User.CreateXdUser("area8-clerk")));
         }
+    
+
+        [Fact]
+        public void DriverSyncSendsNewOrdersAndNewerOnesWithTheirParcelsAndNamesTheOnesNoLongerActive()
+        {
+            // driver 42060 has orders 81001 (changed at 10:00) and 81002; the device holds 81001 as of 9:00 and 42999
+            var onDevice = new OnDemandOrderSyncRequests
+            {
+                new OnDemandOrderSyncRequest { orderId = 81001, lastUpdated = new DateTime(2026, 1, 5, 9, 0, 0) },
+                new OnDemandOrderSyncRequest { orderId = 42999, lastUpdated = new DateTime(2026, 1, 5, 9, 0, 0) }
+            };
+            OnDemandOrderSync sync = new OnDemandService().SyncOrders(onDevice, Dispatcher(), 42060, 60, 2);
+
+            Assert.Equal(new decimal?[] { 81002 }, sync.created.Select(o => o.id));
+            Assert.Equal(new decimal?[] { 81001 }, sync.updated.Select(o => o.id));
+            Assert.Equal(new DateTime(2026, 1, 5, 10, 0, 0), sync.updated[0].lastUpdated);
+            Assert.Equal(new[] { 8191, 8192 }, sync.updated[0].parcels.Select(p => p.id));
+            Assert.Empty(sync.created[0].parcels);
+            Assert.Equal(new[] { "QP" }, sync.updated[0].statusCodes.Select(c => c.statusCode));
+            Assert.Equal(new decimal[] { 42999 }, sync.deletedIds);
+        }
+
+        [Fact]
+        public void OrderTypeSettingsFilterByServiceTypeAddOnlyUnknownTranslationsAndKeepTheBuiltInStopTypes()
+        {
+            // service filters: 42071 "1,2", 42072 "12", 42073 none, 42074 "2"
+            Assert.Equal(new[] { 42071, 42074 }, new OrderTypeService().GetOrderTypesByServiceTypeId(2));
+            Assert.Equal(new[] { 42071, 42072, 42073, 42074 }, new OrderTypeService().GetOrderTypesByServiceTypeId(null));
+
+            // "SD" already belongs to order type 42071: only "EXPRESS" is added to 42075
+            long mark = CallLog.Mark();
+            new OrderTypeTranslationService().DelUpsert(new OrderTypeTranslations { new OrderTypeTranslation { translation = "SD" }, new OrderTypeTranslation { translation = "EXPRESS" } }, 42075, Dispatcher());
+            var inserts = CallLog.Since(mark, "spWS_InsertOrderTypeTranslation");
+            Assert.Single(inserts);
+            Assert.EndsWith("@OrderTypeID=42075 @Translation='EXPRESS'", inserts[0]);
+
+            Assert.Throws<DataValidationException>(() => new StopTypeService().Remove(3, Dispatcher()));
+        }
+
+        [Fact]
+        public void HolidaysTimeWindowAdjustmentsAndActiveOrdersAreMappedFromTheirRows()
+        {
+            Assert.Equal(new[] { "Christmas Day 12-25 1.5 ALWAYS", "New Year's Day 01-01  FOLLOW_ORDER_TYPE" },
+                new HolidayService().GetAllHolidays(Dispatcher()).Select(h => $"{h.name} {h.date:MM-dd} {h.surchargeFactor} {h.openForBusiness}"));
+
+            Assert.Equal(new[] { "Z1+15 Z4+30", "Z2+-10 Z2+0" },
+                new TimeWindowAdjustmentService().GetTimeWindowAdjustmentsByOrderType(42071, Dispatcher()).Select(t => $"{t.originZone}+{t.originAdjustment} {t.destZone}+{t.destAdjustment}"));
+
+            ActiveOrders active = new ActiveOrderService().Get(new List<decimal> { 42051, 42052 }, Dispatcher());
+            Assert.Equal(new DispatchEnums.ORDER_STOP_TYPE?[] { DispatchEnums.ORDER_STOP_TYPE.PICKUP, DispatchEnums.ORDER_STOP_TYPE.DELIVERY }, active.Select(a => a.nextStop));
+            Assert.Equal(new[] { "2/3 False", "1/1 True" }, active.Select(a => $"{a.pickupSequence}/{a.deliverySequence} {a.xtodRetransmit}"));
+        }
     }
 }

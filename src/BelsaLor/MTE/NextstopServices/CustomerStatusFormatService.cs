@@ -246,7 +246,7 @@ namespace LordeVan.MiddleTier.NextstopServices
                 IMessageFormatService messageFormatService = new MessageFormatService();
                 TopLevelEnums.TYPE_SELECTOR statusCompatibleWith = FindUtility.GetAdditionalDataAttribute<CustomerEnums.CUSTOMER_STATUS_CODE>(customerStatusFormat.statusCode).compatibleWith;
                 MessageFormat messageFormat = messageFormatService.Get(customerStatusFormat.messageFormatId.Value, user.ElevatePrivilege());
-                if (!((statusCompatibleWith == TopLevelEnums.TYPE_SELECTOR.ALL && messageFormat.type == MessageFormatEnums.MESSAGE_TYPE.CUSTOMER_ON_DEMAND) || (statusCompatibleWith == TopLevelEnums.TYPE_SELECTOR.ROUTE_STOP && messageFormat.type == MessageFormatEnums.MESSAGE_TYPE.CUSTOMER_ROUTE)))
+                if (!((statusCompatibleWith == TopLevelEnums.TYPE_SELECTOR.ON_DEMAND && messageFormat.type == MessageFormatEnums.MESSAGE_TYPE.CUSTOMER_ON_DEMAND) || (statusCompatibleWith == TopLevelEnums.TYPE_SELECTOR.ROUTE_STOP && messageFormat.type == MessageFormatEnums.MESSAGE_TYPE.CUSTOMER_ROUTE)))
                     throw new DataValidationException(string.Format(MESSAGE_FORMAT_NOT_COMPATIBILE, customerStatusFormat.statusCode.GetDescription(), messageFormat.description));
             }
         }
