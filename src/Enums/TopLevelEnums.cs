@@ -62,8 +62,7 @@ namespace LordeVan.MiddleTier.Enums
         public enum TYPE_SELECTOR
         {
             ON_DEMAND = 0,
-            ROUTE_STOP = 1,
-            ALL = 2
+            ROUTE_STOP = 1
         }
     }
 }
