@@ -98,5 +98,30 @@ namespace LordeVan.MiddleTier.Tests
         {
             Assert.Throws<EntityDoesNotExistException>(() => new MessageService().DeleteEmailFromDispatch(404));
         }
+    
+
+        [Fact]
+        public void DispatchMessageGoesToTheDriversPhoneAndTheRestToTheOutbox()
+        {
+            var service = new MessageService();
+            var user = User.CreateXdUser("ops-dispatch").ElevatePrivilege();
+            int mark = CallsLog.Mark();
+
+            Assert.True(service.SendDispatchMessage(44100m, 44001, "5550001@xmobile;night@example.com"));
+            var failed = service.SendDispatchDriverEmails(user, new DriverEmail
+            {
+                subject = "Shift", body = "Report at 6", replyTo = "desk@example.com", driverIds = new List<int> { 44001, 44002 }
+            });
+
+            var calls = CallsLog.Since(mark);
+            var phone = calls.Where(l => l.Contains("spWS_InsertEmail")).ToList();
+            Assert.Contains("Order 44100 for Rae Hall", phone[0]);
+            Assert.Contains("5550001", phone[0]);
+            var outbox = calls.Single(l => l.Contains("spWS_InsertMailOutbox"));
+            Assert.Contains("night@example.com;", outbox);
+            Assert.DoesNotContain("xmobile", outbox);
+            Assert.Equal(3, phone.Count);
+            Assert.Equal(44002, failed.Single().driverId);
+        }
     }
 }

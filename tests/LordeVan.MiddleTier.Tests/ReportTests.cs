@@ -150,5 +150,22 @@ namespace LordeVan.MiddleTier.Tests
 
             Assert.Equal(AuditTrailService.RATE_CHART_REQUIRES_ORDER_TYPE_ERR, ex.Message);
         }
+
+        [Fact]
+        public void AnalystSeesOnlyHisQueryGroupsAndSubscriptionsMapTheirSchedule()
+        {
+            var analyst = User.CreateXdUser("ops-analyst");
+
+            var groups = new QueryGroupService().Get(analyst);
+            var subscriptions = new RecurringTaskScheduleService().GetQueryDefinitionSubscriptions(new List<int> { 44401, 44402, 44401 }, Admin);
+
+            Assert.Equal(new[] { "44301 Billing", "44303 Late invoices" }, groups.queryGroups.Select(g => $"{g.id} {g.description}"));
+            Assert.Equal(2, groups.totalCount);
+            Assert.Throws<PermissionDeniedException>(() => new QueryGroupService().Get(44302, analyst));
+            Assert.Equal(new[] { "44501 WEEKLY every 2 Mon,Thu", "44502 MONTHLY LAST WEEKDAY" }, subscriptions.Select(s =>
+                s.pattern == RecurringTaskScheduleEnums.RECURRING_TASK_SCHEDULE_PATTERN.WEEKLY
+                    ? $"{s.id} {s.pattern} every {s.weeks} " + string.Join(",", new[] { s.mon ? "Mon" : null, s.thu ? "Thu" : null }.Where(d => d != null))
+                    : $"{s.id} {s.pattern} {s.monthDayNumber} {s.monthDayType}"));
+        }
     }
 }
