@@ -81,5 +81,46 @@ namespace LordeVan.MiddleTier.Tests
 
             Assert.Equal(StatusCodesService.NULL_ID_OR_DESC_EXCEPTION, ex.Message);
         }
+
+        [Fact]
+        public void GridLayoutsAndPushRegistrationsBelongToTheUserOfThatType()
+        {
+            var service = new CustomizationService();
+            var dispatcher = User.CreateXdUser("ops-grid").ElevatePrivilege();
+            var portalUser = User.CreateInetUser("ops-grid").ElevatePrivilege();
+            int mark = CallsLog.Mark();
+
+            Assert.Equal("{\"cols\":[\"id\",\"description\"]}", service.GetCustomGridLayoutById(dispatcher, CustomGridLayoutEnums.PAGE_ID.FLEETS));
+            Assert.Equal("{\"cols\":[\"id\"]}", service.GetCustomGridLayoutById(portalUser, CustomGridLayoutEnums.PAGE_ID.FLEETS));
+            Assert.Equal(1, service.DeleteCustomGridLayout(dispatcher, CustomGridLayoutEnums.PAGE_ID.FLEETS));
+            Assert.Throws<EntityDoesNotExistException>(() => service.DeleteCustomGridLayout(dispatcher, CustomGridLayoutEnums.PAGE_ID.GEOFENCING));
+            Assert.Equal(new[] { "https://push.example.com/a1", "https://push.example.com/a2" }, new PushInfoService().GetPushInfo(dispatcher).Select(p => p.endpoint));
+            new PushInfoService().UpsertPushInfo(User.CreateInetUser("guestuser9999").ElevatePrivilege(), new PushInfo { endpoint = "https://push.example.com/g" });
+
+            Assert.DoesNotContain(CallsLog.Since(mark), l => l.Contains("spWS_UpsertPushInfo"));
+        }
+
+        [Fact]
+        public void OrderSettingsReadTheirOwnRowsAndJson()
+        {
+            var user = User.CreateXdUser("ops-lead").ElevatePrivilege();
+
+            var tasks = new TaskService().Get(44100m, TaskEnums.TASK_TYPE.ORDER, user);
+            var inputs = new RequiredDriverInputService().Get(user, RequiredDriverInputEnums.REQUIRED_DRIVER_INPUT_TYPE.ORDER_TYPE);
+            var extra = new AdditionalDataService().GetAdditionalData(44100m, AdditionalData.Type.OnDemand, user);
+            var flights = new NextFlightService().Get(user);
+
+            Assert.Equal("44911 Confirm pickup ORDER for ops-analyst", string.Join(";", tasks.Select(t => $"{t.id} {t.taskName} {t.taskType} for {t.assignedTo}")));
+            Assert.Equal(2, inputs.totalCount);
+            Assert.Equal(new[] { "Seal no NUMERIC", "Temp TOGGLE" },
+                inputs.requiredDriverInputContainers.Single(c => c.parentId == 44921m).requiredDriverInputs.Select(i => $"{i.label} {i.fieldType}"));
+            Assert.Null(inputs.requiredDriverInputContainers.Single(c => c.parentId == 44922m).requiredDriverInputs);
+            Assert.Equal("A-17/4/B", $"{extra.miscData["PO"]}/{extra.miscData["Dock"]}/{extra.miscDataEditable["Gate"]}");
+            Assert.Throws<EntityDoesNotExistException>(() => new AdditionalDataService().GetAdditionalData(44100m, AdditionalData.Type.RouteStop, user));
+            Assert.Equal(new[] { "DL1402 TUL-ATL FLIGHT 84.5", "AA88 OMA-DFW ON_DEMAND " },
+                flights.nextFlights.Select(f => $"{f.carrier}{f.flightNumber} {f.originAirportCode}-{f.destinationAirportCode} {f.manifestType} {f.carrierCharges}"));
+            Assert.Equal(new[] { "1 Cold chain", "2 Hazmat" }, new UserFieldService().GetAllUserFields(user).Select(f => $"{f.field} {f.value}"));
+            Assert.Equal(new[] { "OPSA Dock note", "OPSB Billing note" }, new NoteTypeService().Get(user).Select(n => $"{n.id} {n.description}"));
+        }
     }
 }

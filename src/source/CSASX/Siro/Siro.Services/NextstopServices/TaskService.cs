@@ -62,7 +62,9 @@ namespace LordeVan.MiddleTier.NextstopServices
             // get all the ids
             List<int> ids = new List<int>();
 
-            DataTable dbResults = db.FetchSP(SP_LIST_BY_TYPE_AND_ID).GetFirstTable();
+            DataTable dbResults = db.FetchSP(SP_LIST_BY_TYPE_AND_ID, new List<SqlParameter> {
+                SqlParameterHelper.createSqlParameter("@TaskType", SqlDbType.TinyInt, type),
+                SqlParameterHelper.createSqlParameter("@ActionID", SqlDbType.Decimal, actionId, nativeDBPrecisionAndScale : 19, nativeDBScale : 2) }).GetFirstTable();
 
             foreach (DataRow row in dbResults.Rows)
             {
