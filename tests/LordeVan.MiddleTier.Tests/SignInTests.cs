@@ -96,6 +96,56 @@ namespace LordeVan.MiddleTier.Tests
         }
 
         [Fact]
+        public void J6_DispatcherSignsInWithTheStoredPasswordAndCarriesTheStoredPermissions()
+        {
+            var auth = new AuthenticationService();
+            Assert.Throws<AuthenticationException>(() => auth.CreateXdUserToken(new XdUserAuthenticationRequest("signin-disp", "desk#46001", "push-9")));
+
+            AuthenticatedEntity entity = null;
+            var inserted = CallsDuring("spWS_InsertToken", () => entity = auth.CreateAndValidateXdUserAuth("signin-disp", "Desk#46001"));
+            string line = Assert.Single(inserted);
+            Assert.Contains($"@TokenHash='{Crypto.createTokenHash(entity.TokenHash)}'", line);
+            Assert.DoesNotContain(entity.TokenHash, line);
+            Assert.Contains("@UserType=2", line);
+
+            // the recursive permissions (those the dispatcher's own checks read), with the recursive on-screen display flag
+            var signedIn = Assert.IsType<XdUserAuthentication>(entity.AuthenticatedUser);
+            Assert.True(signedIn.permissions["Orders"]);
+            Assert.False(signedIn.permissions["EditOrders"]);
+            Assert.True(signedIn.permissions["OSD"]);
+
+            // a live token gives its user back without the password
+            AuthenticatedEntity live = auth.CreateAndValidateXdUserAuth("signin-disp", null, "tok-signin-46001");
+            Assert.Equal(46001, live.PKID);
+            Assert.False(Assert.IsType<XdUserAuthentication>(live.AuthenticatedUser).permissions["EditOrders"]);
+        }
+
+        [Fact]
+        public void J6_DriverSignsInOnlyWhenActiveAndWithTheRightPassword()
+        {
+            var auth = new AuthenticationService();
+            Assert.Throws<AuthenticationException>(() => auth.CreateDriverToken(46001, "road#46001", "android", "9.1", "push-1"));
+            Assert.Contains("not active", Assert.Throws<AuthenticationException>(() => auth.CreateDriverToken(46003, "Road#46003", "android", "9.1", "push-1")).Message);
+
+            string token = null;
+            var inserted = CallsDuring("spWS_InsertToken", () => token = auth.CreateDriverToken(46001, "Road#46001", "android", "9.1", "push-1"));
+            string line = Assert.Single(inserted);
+            Assert.Contains($"@TokenHash='{Crypto.createTokenHash(token)}'", line);
+            Assert.Contains("@UserType=1", line);
+            Assert.Contains("\"DriverID\":46001,\"TestInfo\":null,\"DeviceType\":\"android\",\"AppVersion\":\"9.1\",\"PushToken\":\"push-1\"", line);
+
+            // a password still stored in clear is accepted once and stored hashed
+            AuthenticatedEntity entity = null;
+            var rehash = CallsDuring("spWS_UpdateDriverHashedPassword", () => entity = auth.CreateAndValidateDriverAuth(46002, "road46002", "ios", "9.2", "push-2"));
+            Assert.Contains("@DRIVER_ID=46002", Assert.Single(rehash));
+            Assert.Contains("@HASHED_PW='$s2$", rehash[0]);
+            Assert.Equal(46002, Assert.IsType<DriverAuthentication>(entity.AuthenticatedUser).DriverID);
+
+            AuthenticatedEntity live = auth.CreateAndValidateDriverAuth(46001, null, null, null, null, "tok-signin-46002");
+            Assert.Equal(46002, live.PKID);
+        }
+
+        [Fact]
         public void J7_RecaptchaPassesOnlyATokenMadeForTheClient()
         {
             string secret = ConfigurationManager.AppSettings["RECAPTCHA_SECRET_KEY_KEY"];
