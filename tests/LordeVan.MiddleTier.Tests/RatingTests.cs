@@ -206,5 +206,29 @@ namespace LordeVan.MiddleTier.Tests
             rating.CalculateWaitTime(43002, OrderEnums.ORDER_LEG_ACTION_TYPE.PICKUP, Dispatcher);
             Assert.Contains("ItemPKID=43053", CallLog.Since(mark, "spWS_DeleteOrderItem").Single());
         }
+    
+        [Fact]
+        public void BulkReRateSavesEachOrdersNewPricesAndLeavesLockedAndCanceledOrdersAlone()
+        {
+            var licensing = StandIns.Licensing;
+            long mark = CallLog.Mark();
+            OrderReRateResponses responses = new RatingService().BulkOrderReRate(new OrderReRateRequest { orderIds = new List<decimal> { 45001, 45002, 45003, 45001 },
+                rateOrderFlags = new RateOrderFlags { updateTimeWindows = false, rateDriverPay = false } }, Dispatcher);
+
+            // 45001 (10 lb, zone LTH to MIL): 15.00 + 1.00 add-on + 3.00 weight = 19.00, +10% = 20.90, raised to the chart minimum 22.00;
+            // the surcharge chart adds fuel and residential
+            Assert.Equal(new decimal[] { 45001, 45002, 45003 }, responses.Select(r => r.orderId).OrderBy(id => id));
+            Assert.Contains("OrderItemID=45051 UpdatedBy='area10' OrderID=45001 ItemID=0 Quantity=1 Price=22.0 ", CallLog.Since(mark, "spWS_UpdateOrderItems").Single(c => c.Contains("OrderID=45001")));
+            var inserted = CallLog.Since(mark, "spWS_InsertOrderItems");
+            Assert.Contains(inserted, c => c.Contains("OrderID=45001 ItemID=31 Quantity=1 Price=5 "));
+            Assert.Contains(inserted, c => c.Contains("OrderID=45001 ItemID=33 Quantity=1 Price=7.5 "));
+            // 45002 is invoiced and rate-locked: its base item is written back at its old price, nothing is added
+            Assert.Contains("OrderID=45002 ItemID=0 Quantity=1 Price=29.15 ", CallLog.Since(mark, "spWS_UpdateOrderItems").Single(c => c.Contains("OrderID=45002")));
+            Assert.DoesNotContain(inserted, c => c.Contains("OrderID=45002"));
+            // 45003 is canceled: skipped, never saved
+            Assert.Equal("Order 45003 is canceled. Re-rate skipped.", responses.Single(r => r.orderId == 45003).message);
+            Assert.Equal(2, CallLog.Since(mark, "spWS_UpdateOnDemandOrder").Count);
+            Assert.All(responses.Where(r => r.orderId != 45003), r => Assert.Null(r.message));
+        }
     }
 }
