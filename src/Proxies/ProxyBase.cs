@@ -162,8 +162,8 @@ namespace LordeVan.MiddleTier.NextstopServices.Proxies
             httpWebRequest.ContentType = ProxyEnums.CONTENT_TYPES.APPLICATION_JSON.GetDescription();
             httpWebRequest.Timeout = TIMEOUT;
 
-            using (var response = httpWebRequest.GetResponse())
-            {
+            var response = httpWebRequest.GetResponse();
+
             var responseStream = response.GetResponseStream();
 
             var streamReader = new StreamReader(responseStream);
@@ -174,7 +174,6 @@ namespace LordeVan.MiddleTier.NextstopServices.Proxies
             Log.Debug($"GET url: {path}");
 
             return json;
-            }
         }
 
         public string PostJsonString(string path, string request, string postingLogObjString = null)
@@ -191,8 +190,8 @@ namespace LordeVan.MiddleTier.NextstopServices.Proxies
                 postStream.Write(bytes, 0, bytes.Length);
             }
 
-            using (var response = httpWebRequest.GetResponse())
-            {
+            var response = httpWebRequest.GetResponse();
+
             var responseStream = response.GetResponseStream();
 
             var streamReader = new StreamReader(responseStream);
@@ -205,7 +204,6 @@ namespace LordeVan.MiddleTier.NextstopServices.Proxies
             LAST_REQUEST_SIZE = new ASCIIEncoding().GetByteCount(request);
 
             return json;
-            }
         }
     }
 }
