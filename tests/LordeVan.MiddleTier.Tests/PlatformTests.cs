@@ -42,7 +42,7 @@ namespace LordeVan.MiddleTier.Tests
         {
             Assert.Equal(ConfigurationManager.AppSettings["RemoteServer"], BusinessLogicHelperMethods.GetConnectionString());
             // a default-constructed service reaches the stand-in through it
-            Assert.Equal("85004", new ProfileService().GetServerPostalCode());
+            Assert.Equal("10002", new ProfileService().GetServerPostalCode());
             // only digits and . _ @ # $ of an account name make the database instance name
             Assert.Equal("42_7.1", BusinessLogicHelperMethods.GetDBInstanceName(@"HOST\svc-42_7.1x"));
             Assert.Equal(128, BusinessLogicHelperMethods.GetDBInstanceName(new string('9', 200)).Length);

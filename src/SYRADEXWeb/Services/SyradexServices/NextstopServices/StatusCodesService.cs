@@ -180,7 +180,7 @@ namespace LordeVan.MiddleTier.NextstopServices
             ValidationUtility.ValidateArgumentNonNull(user, "user");
 
             ICacheManager cacheManager = ConfiguredCacheManager.instance;
-            CacheRequest<StatusCodes> request = new CacheRequest<StatusCodes>("StatusCode"+CUST_CACHE_KEY, custId.ToString());
+            CacheRequest<StatusCodes> request = new CacheRequest<StatusCodes>("StatusCode"+CUST_CACHE_KEY, custId.ToString(), user.userType.ToString());
             request.cacheExpirationOffset = CacheUtility.GetCacheLifespan(CacheUtility.LIFESPAN_CONFIG_KEYS.STATUS_CODE_CACHE_LIFESPAN);
             request.cacheRefreshCallbackParams = new object[] { custId, user };
             request.cacheRefreshCallback = (parms) =>
