@@ -55,7 +55,10 @@ namespace HttpStandIns
             {
                 string xml = (string)token;
                 var dataSet = new DataSet();
-                dataSet.ReadXml(new StringReader("<Root>" + xml + "</Root>"), XmlReadMode.ReadSchema);
+                XElement root = XElement.Parse("<Root>" + xml + "</Root>");
+                // the current rows only: a changed row's before-copy is not a row of the table
+                root.Descendants(XName.Get("before", "urn:schemas-microsoft-com:xml-diffgram-v1")).Remove();
+                dataSet.ReadXml(root.CreateReader(), XmlReadMode.ReadSchema);
                 return dataSet.Tables.Count > 0 ? dataSet.Tables[0] : table;
             }
             return token.ToObject<DataTable>();

@@ -127,7 +127,7 @@ namespace LordeVan.MiddleTier.Tests
 
             Assert.StartsWith("%PDF", pdf);
             Assert.Contains("(81001 Mill Lane Bakery 10002 1 of 3) Tj T*\n(81001 Mill Lane Bakery 10002 2 of 3) Tj T*\n(81001 Mill Lane Bakery 10002 3 of 3) Tj", pdf);
-            Assert.DoesNotContain("4 of 3", pdf);
+            Assert.Equal(3, pdf.Split(new[] { ") Tj T*" }, StringSplitOptions.None).Length - 1);   // one line a piece, none more
             Assert.DoesNotContain("(101 ", pdf);
         }
 

@@ -63,11 +63,13 @@ namespace LordeVan.MiddleTier.Tests
         }
 
         [Fact]
-        public void DriverSeesOnlyActiveMobileStatusCodesOfTheCustomer()
+        public void DriverAndThenAPortalUserSeeTheActiveStatusCodesOfTheCustomerShownToThem()
         {
             var codes = new StatusCodesService().GetAllowedStatusCodes(20, User.CreateDriverUser(9).ElevatePrivilege());
+            var portalCodes = new StatusCodesService().GetAllowedStatusCodes(20, User.CreateInetUser("webshop", false).ElevatePrivilege());
 
             Assert.Equal(new[] { "DMG", "OutsideGeo" }, codes.Select(c => c.id));
+            Assert.Equal(new[] { "DMG", "REF" }, portalCodes.Select(c => c.id));   // not the driver's, cached for the customer
         }
 
         [Fact]
