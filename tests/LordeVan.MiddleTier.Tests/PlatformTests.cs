@@ -43,6 +43,8 @@ namespace LordeVan.MiddleTier.Tests
             Assert.Equal(ConfigurationManager.AppSettings["RemoteServer"], BusinessLogicHelperMethods.GetConnectionString());
             // a default-constructed service reaches the stand-in through it
             Assert.Equal("10002", new ProfileService().GetServerPostalCode());
+            // a self-hosted install's instance is the server its registry key names
+            Assert.Equal("Data", BusinessLogicHelperMethods.GetInstanceName());
             // only digits and . _ @ # $ of an account name make the database instance name
             Assert.Equal("42_7.1", BusinessLogicHelperMethods.GetDBInstanceName(@"HOST\svc-42_7.1x"));
             Assert.Equal(128, BusinessLogicHelperMethods.GetDBInstanceName(new string('9', 200)).Length);

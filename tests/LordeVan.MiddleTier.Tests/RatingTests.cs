@@ -136,8 +136,6 @@ namespace LordeVan.MiddleTier.Tests
         [Fact]
         public void TimeWindowsFollowTheOrderTypesPickupAndDeliveryWithin()
         {
-            // (FetchTimeWindows first checks the ready time against the server clock, read through LINQ to SQL, which the
-            // SQL Server stand-in cannot answer; the windows themselves come from GetReadyToDueToTime)
             OrderType sameDay = new OrderTypeService().Get(7201, Dispatcher);
             var service = new TimeWindowService();
             var wednesday = new DateTime(2026, 3, 4, 10, 0, 0);
@@ -148,6 +146,27 @@ namespace LordeVan.MiddleTier.Tests
             // a customer's override of 45 minutes to deliver
             var override45 = new OrderTypeOverridesTimeParameter { isOverride = true, pickupWithin = 30, deliverWithin = 45 };
             Assert.Equal(wednesday.AddMinutes(45), service.GetReadyToDueToTime(sameDay, override45, new Holidays(), wednesday, 8, 0, isReadyTo: false));
+        }
+
+        // J43: an order between two New York postal codes (daylight saving observed) ready at 19:30 UTC, checked against the
+        // server's clock (New York too). In January that is 14:30 local: picked up within the hour, delivered by 17:30. In July
+        // it is 15:30 local, and delivery by 18:30 falls after the 18:00 close. The stand-in's procedures localize and
+        // delocalize as the SQL Server does.
+        [Fact]
+        public void J43_TimeWindowsOfAnOrderFollowItsLocalTimeInWinterAndInSummer()
+        {
+            var service = new TimeWindowService();
+            var origin = new Address { zip = "10001" };
+            var destination = new Address { zip = "10002" };
+            DateTime winter = new DateTime(2036, 1, 8, 19, 30, 0), summer = new DateTime(2036, 7, 8, 19, 30, 0);
+
+            TimeWindow window = service.FetchTimeWindows(7201, 0, 0, winter, winter, 7101, DateTime.Today, origin, destination, Dispatcher);
+
+            Assert.Equal(new DateTime?[] { winter, winter.AddHours(1), winter, winter.AddHours(3) },
+                new DateTime?[] { window.pickupTimeFrom, window.pickupTimeTo, window.deliveryTimeFrom, window.deliveryTimeTo });
+            var refused = Assert.Throws<IllegalStateException>(() =>
+                service.FetchTimeWindows(7201, 0, 0, summer, summer, 7101, DateTime.Today, origin, destination, Dispatcher));
+            Assert.Equal(string.Format(LordeVan.MiddleTier.Rules.ReadyToDueToRule.NO_SERV_AT_TIME_ERR_FMT, new DateTime(2036, 7, 8, 18, 30, 0)), refused.Message);
         }
 
         private static OnDemandOrder PhoenixToTempe()
