@@ -2,6 +2,7 @@ using System.Linq;
 using LordeVan.MiddleTier.DataAccess.Models;
 using LordeVan.MiddleTier.Enums;
 using LordeVan.MiddleTier.NextstopServices;
+using LordeVan.MiddleTier.NextstopServices.Web;
 using LordeVan.Utilities.General.Exceptions;
 using Xunit;
 
@@ -45,6 +46,19 @@ namespace LordeVan.MiddleTier.Tests
         public void ParcelTypeForCustomerCannotBeDisallowedByADriver()
         {
             Assert.Throws<PermissionDeniedException>(() => new ParcelTypeService().DisallowParcelTypeForCustomer(33, 2, User.CreateDriverUser(4401)));
+        }
+
+        // A driver who may not change pieces/weight by scans still saves a parcel of an order whose pieces and weight
+        // are as stored (2 pieces, 10 lb): nothing changes, so the update goes through with them.
+        [Fact]
+        public void DriverWithoutPiecesWeightPermissionSavesAnUnchangedParcel()
+        {
+            var parcel = new Parcel { id = 35101, parentId = 35100, pieces = 2, weight = 10 };
+            long mark = CallLog.Mark();
+
+            new WorkOrderParcelService().UpdateParcel(parcel, "d35100", User.CreateDriverUser(35001));
+
+            Assert.Contains("@Weight=10 @Pieces=2 ", CallLog.Since(mark, "spWS_UpsertParcel").Single());
         }
     }
 }

@@ -383,7 +383,7 @@ namespace LordeVan.MiddleTier.Utilities
                 }
             }
 
-            return new Tuple<int?, int?>(weight, pieces);
+            return new Tuple<int?, int?>(pieces, weight);
         }
 
         private static bool DriverCanCreateMasterBarcodes(int driverId)
