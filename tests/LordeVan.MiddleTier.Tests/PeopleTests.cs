@@ -1,9 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using LordeVan.MiddleTier.DataAccess.Models;
 using LordeVan.MiddleTier.Enums;
 using LordeVan.MiddleTier.NextstopServices;
 using LordeVan.MiddleTier.NextstopServices.Driver;
+using LordeVan.MiddleTier.Utilities;
 using LordeVan.Utilities.General.Exceptions;
 using Xunit;
 
@@ -52,6 +54,63 @@ namespace LordeVan.MiddleTier.Tests
 
             Assert.Equal("<layout>clerk</layout>", service.GetXdUserData(Clerk));
             Assert.Throws<EntityDoesNotExistException>(() => service.GetXdUserData(User.CreateXdUser("a7ghost", true)));
+        }
+
+        [Fact]
+        public void J10_AnXdUserIsCreatedWithItsEncryptedPermissionsAndPreferenceThenEdited()
+        {
+            // A value for every permission (ValidatePermissionsStructure demands them all), granted only under a granted parent.
+            Dictionary<string, bool> permissions = typeof(XdUserPermissions).GetFields(BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy)
+                .Where(f => f.IsLiteral && !f.IsInitOnly && f.FieldType == typeof(string))
+                .ToDictionary(f => (string)f.GetRawConstantValue(), f => false);
+            foreach (string granted in new[] { "Dispatch", "AllowedFleets", "BusinessUnits", "AllowedBusinessUnits", "Drivers", "EditDrivers", "OSD" })
+                permissions[granted] = true;
+            var disp = new XdUser { id = "a7disp", parentId = "a7boss", showTipOfDay = true, lastRunVersion = "7.3", permissions = permissions,
+                allowedFleets = new List<int> { 3, 4, 3 }, allowedBusinessUnits = new List<int> { 41041, 41042, 41099 }, filteredBusinessUnits = new List<int> { 41042, 41043 } };
+            var service = new XdUserService();
+
+            long mark = CallLog.Mark();
+            Assert.Equal("a7disp", service.Create(disp, Admin));
+            string created = CallLog.Since(mark, "spWS_CreatePermission").Single();
+            Assert.Contains("@UserID='a7disp' @Permissions='", created);
+            Assert.EndsWith("@OsdOnOff=1 @TipOfDay=1 @Password=NULL @ParentUserId='a7boss' @Requestor='a7admin'", created);
+            AssertPermissionsWritten(created, permissions, "<AllowedFleets>3,4</AllowedFleets>", "<AllowedBusinessUnits>41041,41042</AllowedBusinessUnits>");
+            Assert.Contains("@AppValue='41042' @AppUser='a7disp' @ID=OUT", CallLog.Since(mark, "spWS_InsertApplicationSetting").Single());
+
+            // The edit (a new request) revokes EditDrivers and OSD, keeps fleet 4 and business unit 41041 and names no filtered
+            // business units: the stored preference (7001) then takes the allowed ones.
+            permissions["EditDrivers"] = permissions["OSD"] = false;
+            var edited = new XdUser { id = "a7disp", parentId = "a7boss", showTipOfDay = true, lastRunVersion = "7.3", permissions = permissions,
+                allowedFleets = new List<int> { 4 }, allowedBusinessUnits = new List<int> { 41041 }, rowVersion = new byte[] { 0, 0, 0, 0, 0, 0, 0x1B, 0x59 } };
+            mark = CallLog.Mark();
+            service.Edit(edited, Admin);
+            string updated = CallLog.Since(mark, "spWS_UpdatePermission").Single();
+            Assert.Contains("@OsdOnOff=0 @TipOfDay=1 @Password=NULL @ParentUserId='a7boss' @Requestor='a7admin' @RowVersion=0x0000000000001B59 @SkipRowVersionCheck=0 RecordExists=OUT RecordInSync=OUT", updated);
+            AssertPermissionsWritten(updated, permissions, "<AllowedFleets>4</AllowedFleets>", "<AllowedBusinessUnits>41041</AllowedBusinessUnits>");
+            Assert.Contains("@AppValue='41041' @AppUser='a7disp' @ID=7001 ", CallLog.Since(mark, "spWS_UpdateApplicationSetting").Single());
+            Assert.Empty(CallLog.Since(mark, "spWS_InsertApplicationSetting"));
+        }
+
+        /// <summary>
+        /// Checks the encrypted @Permissions of a logged call: each permission but OSD and the allowed-lists with its value, and the lists.
+        /// calls.log writes the RC4 text's tabs and line breaks as spaces, so a logged space may stand for any of them; each position is
+        /// compared with the plain characters it may stand for (the key stream is the one of the empty passphrase).
+        /// </summary>
+        private static void AssertPermissionsWritten(string line, Dictionary<string, bool> permissions, params string[] lists)
+        {
+            string start = " @Permissions='";
+            var cipher = new System.Text.StringBuilder();
+            for (int i = line.IndexOf(start) + start.Length; line[i] != '\'' || (i + 1 < line.Length && line[++i] == '\''); i++)
+                cipher.Append(line[i]);
+            string keyStream = WinAPICryptUtility.Encrypt(new string('\0', cipher.Length), null, EncryptionEnums.ENCRYPTION_TYPE.ASCII);
+            List<char>[] plain = cipher.ToString().Select((c, i) => (c == ' ' ? " \t\n\r" : c.ToString()).Select(x => (char)(x ^ keyStream[i])).ToList()).ToArray();
+            bool Holds(string text) => Enumerable.Range(0, plain.Length - text.Length + 1).Any(i => text.Select((c, j) => plain[i + j].Contains(c)).All(x => x));
+
+            Assert.True(Holds("<Permissions><Addresses>"));
+            foreach (var permission in permissions.Where(p => p.Key != "OSD" && !p.Key.StartsWith("Allowed")))
+                Assert.True(Holds($"<{permission.Key}>{(permission.Value ? 1 : 0)}</{permission.Key}>"), permission.Key);
+            foreach (string list in lists.Concat(new[] { "<AllowedQueryGroups>1</AllowedQueryGroups><LastRunVersion>7.3</LastRunVersion></Permissions>" }))
+                Assert.True(Holds(list), list);
         }
 
         [Fact]
