@@ -223,6 +223,7 @@ namespace LordeVan.MiddleTier.NextstopServices.Web.Route
             {
                 // If it doesn't exist it will throw the exception for us
                 existing = this.Select(statusCode.id, user);
+                UserAccessChecks.UserCanUpdateRouteStop(existing.orsid.Value, user);
             }
             catch (PermissionDeniedException e)
             {
