@@ -42,7 +42,8 @@ namespace LordeVan.MiddleTier.NextstopServices
             }
             catch (Exception ex)
             {
-                _log.Debug(ex.Message, ex);
+                _log.Error(ex.Message, ex);
+                throw;
             }
             return isValid;
         }
