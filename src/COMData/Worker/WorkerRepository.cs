@@ -162,7 +162,7 @@ namespace LordeVan.MiddleTier.DataAccess
         {
             using (var context = new SyradexDataDataContext(LordeVan.MiddleTier.BusinessLogic.BusinessLogicHelperMethods.GetConnectionString()))
             {
-                var updateWorker = new Worker();
+                var updateWorker = context.Workers.Single(w => w.WorkerID == worker.WorkerID);
 
                 try
                 {
@@ -266,7 +266,6 @@ namespace LordeVan.MiddleTier.DataAccess
                     if (worker.Lon.HasValue) updateWorker.Lon = worker.Lon;
                     if (!String.IsNullOrEmpty(worker.Notes)) updateWorker.Notes = worker.Notes;
 
-                    context.Workers.InsertOnSubmit(updateWorker);
                     context.SubmitChanges();
                     return true;
                 }
