@@ -52,7 +52,7 @@ namespace LordeVan.MiddleTier.Utilities
                 }
                 else if (workOrderId.ToLower().StartsWith(ROUTE_PREFIX))
                 {
-                    routeStopIds.Add(Convert.ToInt32(workOrderId.Substring(1)));
+                    routeStopIds.Add(Convert.ToInt32(workOrderId.Substring(1).Split('.')[0]));
                 }
             }
 
