@@ -281,6 +281,7 @@ namespace LordeVan.MiddleTier.DataAccess.Models
         public virtual UserAccessPermissions OnDemandOrderIsAllowed(decimal? orderId)
         {
             if (!orderId.HasValue) return UserAccessPermissions.GetAllAllowed();
+            if (isElevated) return UserAccessPermissions.GetAllAllowed();
             var orderIdVal = orderId.Value;
             return _OnDemandOrderPermissions.Memoize(orderIdVal, k =>
             {
@@ -291,11 +292,13 @@ namespace LordeVan.MiddleTier.DataAccess.Models
             });
         }
 
+        private ConcurrentDictionary<decimal, UserAccessPermissions> _RecurringOrderPermissions = new ConcurrentDictionary<decimal, UserAccessPermissions>();
+
         public virtual UserAccessPermissions RecurringOrderIsAllowed(decimal? orderId)
         {
             if (!orderId.HasValue) return UserAccessPermissions.GetAllAllowed();
             var orderIdVal = orderId.Value;
-            return _OnDemandOrderPermissions.Memoize(orderIdVal, k =>
+            return _RecurringOrderPermissions.Memoize(orderIdVal, k =>
             {
                 var ro = new LordeVan.MiddleTier.NextstopServices.Order.RecurringOrderService();
                 var order = ro.Get(orderIdVal, ElevatePrivilege());
@@ -313,9 +316,9 @@ namespace LordeVan.MiddleTier.DataAccess.Models
 
         public virtual UserAccessPermissions GetRouteStopPermissions(int pkid)
         {
+            if (isElevated) return UserAccessPermissions.GetAllAllowed();
             return _RouteStopPermissions.Memoize(pkid, k =>
             {
-                if (isElevated) return UserAccessPermissions.GetAllAllowed();
                 var rt = new LordeVan.MiddleTier.NextstopServices.Web.Route.RouteStopService();
                 try
                 {
