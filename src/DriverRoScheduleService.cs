@@ -14,6 +14,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
+using System.Transactions;
 using static LordeVan.MiddleTier.Enums.TopLevelEnums;
 
 namespace LordeVan.MiddleTier.NextstopServices {
@@ -206,11 +207,14 @@ namespace LordeVan.MiddleTier.NextstopServices {
             List<int> deleteIds = existingIds.Except(newIds).ToList();
             List<DriverRoSchedule> createList = driverRoSchedules?.Where(x => x.id == 0).ToList();
 
-            if (deleteIds.Count > 0) {
-                Remove(deleteIds, user);
+            using (var scope = new TransactionScope()) {
+                if (deleteIds.Count > 0) {
+                    Remove(deleteIds, user);
+                }
+                updateList?.ForEach(schedule => { schedule.driverId = driverId; Edit(schedule, user, skipRowVersionCheck: false); });
+                createList?.ForEach(schedule => { schedule.driverId = driverId; Create(schedule, user); });
+                scope.Complete();
             }
-            updateList?.ForEach(schedule => { schedule.driverId = driverId; Edit(schedule, user, skipRowVersionCheck: false); });
-            createList?.ForEach(schedule => { schedule.driverId = driverId; Create(schedule, user); });
 
             DriverService.ClearCache(driverId);
         }
