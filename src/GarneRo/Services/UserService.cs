@@ -105,13 +105,13 @@ namespace LordeVan.MiddleTier.NextstopServices
 					var workers = getHumanResources.humanResources.FindAll(x => x.address.email.Equals(emailAddress, StringComparison.InvariantCultureIgnoreCase));
 					var secondaryWorkers = humanResourceService.Get(user, searchColumn: LordeVan.MiddleTier.Enums.HumanResourceEnums.HUMAN_RESOURCE_SEARCH_COLUMN.EMAIL2, searchText: emailAddress);
 
-					var unionWorkers = workers.Union(secondaryWorkers.humanResources.FindAll(x => x.email2.Equals(emailAddress, StringComparison.InvariantCultureIgnoreCase)));
-					if (workers.Count > 1)
+					var unionWorkers = workers.Union(secondaryWorkers.humanResources.FindAll(x => x.email2.Equals(emailAddress, StringComparison.InvariantCultureIgnoreCase))).GroupBy(x => x.id).Select(g => g.First()).ToList();
+					if (unionWorkers.Count > 1)
 						throw new DataValidationException(MUTLIPLE_USERS_FOUND);
 
-					if (workers.Count == 1)
+					if (unionWorkers.Count == 1)
 					{
-						var worker = workers[0];
+						var worker = unionWorkers[0];
 						var workeruser = LordeVan.MiddleTier.DataAccess.Models.User.CreateWorkerUser(worker.id);
 						UserAccessChecks.UserCanChangePassword(workeruser, PASSWORD_CHANGE_NOT_ALLOWED);
 						userId = worker.id.ToString();
