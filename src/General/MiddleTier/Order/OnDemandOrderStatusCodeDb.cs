@@ -335,8 +335,19 @@ namespace LordeVan.MiddleTier.NextstopServices.Order
             
             if (requestStatusCodes.IsNullOrEmpty())
             {
-                //Delete ALL STATUSCODES for the OrderId
-                this.Delete_all_onOrder(orderId, user);
+                if (user != null && (user.IsDriver || user.IsInetUser))
+                {
+                    //Delete only the STATUSCODES this user can see for the OrderId
+                    foreach (int deleteObjectId in existingStatusCodes.Where(x => x != null).Select(x => x.id).ToList())
+                    {
+                        this.Delete(orderId, deleteObjectId, user);
+                    }
+                }
+                else
+                {
+                    //Delete ALL STATUSCODES for the OrderId
+                    this.Delete_all_onOrder(orderId, user);
+                }
             }
             else
             {
