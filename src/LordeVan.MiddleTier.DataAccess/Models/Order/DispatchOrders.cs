@@ -133,7 +133,7 @@ namespace LordeVan.MiddleTier.DataAccess.Models
         {
           return ORDER_STATUS.LATE;
         }
-        else if (localTimeWithClientTimezone > this.readyTimeTo.Value.AddSeconds(-1 * (this.pickupWarning - oaDate).TotalSeconds))
+        else if (localTimeWithClientTimezone > this.readyTimeTo?.AddSeconds(-1 * (this.pickupWarning - oaDate).TotalSeconds))
         {
           return ORDER_STATUS.ALMOST_LATE;
         }
@@ -182,7 +182,7 @@ namespace LordeVan.MiddleTier.DataAccess.Models
         {
           return ORDER_STATUS.LATE;
         }
-        else if (localTimeWithClientTimezone > this.dueTimeTo.Value.AddSeconds(-1 * (this.deliveryWarning - oaDate).TotalSeconds))
+        else if (localTimeWithClientTimezone > this.dueTimeTo?.AddSeconds(-1 * (this.deliveryWarning - oaDate).TotalSeconds))
         {
           return ORDER_STATUS.ALMOST_LATE;
         }
