@@ -94,7 +94,7 @@ namespace LordeVan.MiddleTier.NextstopServices.Order
             UserAccessChecks.UserCanCreateRecurringOrders(user);
 
             List<SqlParameter> parameters = GetSqlParameters(orderRecurring, user);
-            SqlParameter outID = SqlParameterHelper.createSqlParameter("@ID", SqlDbType.Real, ParameterDirection.Output);
+            SqlParameter outID = SqlParameterHelper.CreateSqlParameter("@ID", SqlDbType.Decimal, 19, 2, ParameterDirection.Output);
             parameters.Add(outID);
 
             db.FetchSP(SP_INSERT, parameters);
