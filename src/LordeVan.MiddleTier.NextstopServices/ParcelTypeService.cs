@@ -466,6 +466,7 @@ namespace LordeVan.MiddleTier.NextstopServices
 
         public void ToggleAllParcelTypesForCustomer(int custId, Boolean allowAll, User user)
         {
+            UserAccessChecks.UserCanUpdateCustomer(custId, user);
             var parameters = new List<SqlParameter>();
 
             parameters.Add(SqlParameterHelper.createSqlParameter("@CustID", SqlDbType.Int, custId));
@@ -719,7 +720,8 @@ namespace LordeVan.MiddleTier.NextstopServices
 
                 if (itemId != null)
                 {
-                    cacheMgr.DeleteCacheData<ParcelTypes>(new CacheRequest<ParcelTypes>(BASE_CACHE_KEY, itemId.ToString(), null, null));
+                    cacheMgr.DeleteCacheData<ParcelTypes>(new CacheRequest<ParcelTypes>(BASE_CACHE_KEY, new List<string> { itemId.ToString() }, true.ToString(), null));
+                    cacheMgr.DeleteCacheData<ParcelTypes>(new CacheRequest<ParcelTypes>(BASE_CACHE_KEY, new List<string> { itemId.ToString() }, false.ToString(), null));
                 }
                 #endregion
             }
