@@ -99,6 +99,10 @@ namespace LordeVan.MiddleTier.NextstopServices.RatingServices {
                     fallback.rateRounding = chart.rateRounding.GetValueOrDefault();
 
                     chart = db.GetRateChartHeader(rateChartId, orderTypeId);
+
+                    if (chart == null) {
+                        throw ExceptionUtility.GetExceptionForLogging(new LordeVan.Utilities.General.Exceptions.EntityDoesNotExistException(String.Format(RATE_CHART_NOT_FOUND_ERROR, rateChartId, orderTypeId)));
+                    }
                 }
                 else {
                     lastChart = chart;
