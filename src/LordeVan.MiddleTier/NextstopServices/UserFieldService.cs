@@ -140,7 +140,7 @@ namespace LordeVan.MiddleTier.NextstopServices
                                                           INVALID_FIELD_ERR);
 
             // Check that our value does not exceed the specified maximum length.
-            if (userField.value.Length > 65)
+            if (userField.value != null && userField.value.Length > 65)
                 throw new DataValidationException(INVALID_VALUE_ERR);
 
             var parameters = GetUserFieldParameters(userField, true, user);
@@ -176,7 +176,7 @@ namespace LordeVan.MiddleTier.NextstopServices
                                                           INVALID_FIELD_ERR);
 
             // Check that our value does not exceed the specified maximum length.
-            if (userField.value.Length > 65)
+            if (userField.value != null && userField.value.Length > 65)
                 throw new DataValidationException(INVALID_VALUE_ERR);
 
             // First, confirm our row's existance.  If it does exist, are our details in-synch?
