@@ -1127,7 +1127,7 @@ namespace LordeVan.MiddleTier.DataAccess.Models
                     }
                 }
 
-                return new UserAccessPermissions(addPermission, viewPermission, canEditOrDelete, deletePermission, null, null);
+                return new UserAccessPermissions(addPermission, viewPermission, canEditOrDelete, deletePermission && canEditOrDelete, null, null);
             }
         }
 
