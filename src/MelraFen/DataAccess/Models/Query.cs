@@ -32,7 +32,7 @@ namespace LordeVan.MiddleTier.DataAccess.Models
             }
             else
             {
-                QueryDefinition queryDefinition = new();
+                table = tableName;
             }
         }
 
