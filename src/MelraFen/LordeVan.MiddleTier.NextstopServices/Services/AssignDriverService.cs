@@ -97,7 +97,7 @@ namespace LordeVan.MiddleTier.NextstopServices
         }
         private static void AppendXmlNode(String format, String node, String value, ref RowsRequestContext request)
         {
-            String fmn = string.Format(format, node, value);
+            String fmn = string.Format(format, node, EscapeXml(value ?? String.Empty));
             request.xmlRequest.AppendLine(EscapeXml(fmn));
         }
 
@@ -364,7 +364,7 @@ namespace LordeVan.MiddleTier.NextstopServices
             AssignDriverAndRecalculateDriverPay(driverId, user, dispatcher, existingPercent, drivers, order);
 
             // send a dispatch message only when there is an email address specified            
-            if (!String.IsNullOrEmpty(driverEmail) && !driverEmail.ToUpper().Contains("XTRACKING") && !driverEmail.ToUpper().Contains("XMOBILE"))
+            if (!String.IsNullOrEmpty(driverEmail) && !driverEmail.ToUpper().Contains("XTRACKING") && !driverEmail.ToUpper().Contains("XMOBILE") && !driverEmail.ToUpper().Contains(ROWS_SUFFIX))
             {
                 var mss = new MessageService();
                 mss.SendDispatchMessage(orderId, driverId, driverEmail);
