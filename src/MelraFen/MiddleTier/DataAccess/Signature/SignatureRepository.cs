@@ -123,6 +123,9 @@ namespace LordeVan.MiddleTier.DataAccess
             {
                 var dbSignature = ctx.tblSignatures.SingleOrDefault(rs => rs.PKID == signature.PKID);
 
+                if (dbSignature == null)
+                    return false;
+
                 try
                 {
                     dbSignature.PKID = signature.PKID;
