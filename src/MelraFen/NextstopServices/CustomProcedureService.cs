@@ -228,6 +228,8 @@ namespace LordeVan.MiddleTier.NextstopServices
                 currentUser.allowedCustomProcedures.Add(newCpId);
             xdUserService.Edit(currentUser, user, false);
 
+            ClearCache(newCpId);
+
             return newCpId;
         }
 
