@@ -361,7 +361,8 @@ namespace LordeVan.MiddleTier.NextstopServices
             ValidationUtility.ValidateArgumentNonNull(user, nameof(user));
             ValidationUtility.ValidateArgumentNonNull(inetUser, nameof(inetUser));
             UserAccessChecks.UserCanUpdateInetUser(inetUser.id, user);
-            ValidationUtility.ValidateArgumentNonNull(inetUser.contractAlertMessage, nameof(inetUser.contractAlertMessage));
+            if (inetUser.contractAlertEnforcement == ContractStopEnums.CONTRACT_ALERT_ENFORCEMENT.INET_USER)
+                ValidationUtility.ValidateIsPopulated(inetUser.contractAlertMessage, nameof(inetUser.contractAlertMessage), CONTRACT_ALERT_MSG_REQUIRED);
             ValidationUtility.ValidateObject(inetUser);
             ValidateCustomerIsNotDefault(inetUser);
             ValidateExpectedPermissionsForGuestUser(inetUser, user);
@@ -1028,6 +1029,9 @@ namespace LordeVan.MiddleTier.NextstopServices
                 Log.Debug(e.Message, e);
                 throw new AuthenticationException(USER_NOT_FOUND_BY_USERNAME);
             }
+
+            if (!inetUser.allowPasswordChange)
+                throw new AuthenticationException(PASSWORD_CHANGE_NOT_ALLOWED);
 
             IAuthenticationService authService = new AuthenticationService();
             bool passwordVerified = authService.IsPasswordValidWithOptionalUpdate(User.CreateInetUser(userId), oldPassword, inetUser.hashedPassword, false);
