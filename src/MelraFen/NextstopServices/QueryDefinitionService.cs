@@ -420,7 +420,7 @@ namespace LordeVan.MiddleTier.NextstopServices
             sql = string.Format("-- User: {0}; Caller: {1}; Caller Saved Query: \"{2}\" ({3}){4}",
                 user.GetIdAsString(),
                 caller.GetDescription(),
-                string.IsNullOrEmpty(queryDefinition.definition) ? DEFAULT_DEFINITION : queryDefinition.definition,
+                (string.IsNullOrEmpty(queryDefinition.definition) ? DEFAULT_DEFINITION : queryDefinition.definition).Replace("\r", " ").Replace("\n", " "),
                 queryDefinition.queryType.GetDescription(),
                 runForPdf ? " (PDF)" : string.Empty) + Environment.NewLine + sql;
 
