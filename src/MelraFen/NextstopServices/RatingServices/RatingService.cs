@@ -193,7 +193,7 @@ namespace LordeVan.MiddleTier.NextstopServices.RatingServices
 
         private string GetDateKey(DateTime date)
         {
-            return date.ToString("yyyyMMddhhmmss");
+            return date.ToString("yyyyMMddHHmmss");
         }
 
         private string GetBoolKey(bool timeBool)
@@ -242,6 +242,8 @@ namespace LordeVan.MiddleTier.NextstopServices.RatingServices
             builder.Append("-");
             builder.Append(string.Format("{0}-", parameters.weight));
             builder.Append(string.Format("{0}-", parameters.zoneSet));
+            if (parameters.user?.userType == User.UserType.Inet)
+                builder.Append(string.Format("{0}-", parameters.user.GetInetUserID()));
             return builder.ToString();
         }
 
@@ -335,12 +337,13 @@ namespace LordeVan.MiddleTier.NextstopServices.RatingServices
                         var orderTypeTimeRate = new OrderTypeTimeAndRate();
                         orderTypeTimeRate.orderTypeSummary = GetOrderTypeSummary(orderType);
 
+                        var orderTypeTimeOffset = timeOffset;
                         if (!orderType.usesTimeWindowsContinuation)
-                            timeOffset = parentOrderOffset;
+                            orderTypeTimeOffset = parentOrderOffset;
 
                         try
                         {
-                            orderTypeTimeRate.timeWindow = timeWindowService.FetchTimeWindows(orderTypeId, itemizedOrder.distance.GetValueOrDefault(), timeOffset, interval.readyTimeFrom,
+                            orderTypeTimeRate.timeWindow = timeWindowService.FetchTimeWindows(orderTypeId, itemizedOrder.distance.GetValueOrDefault(), orderTypeTimeOffset, interval.readyTimeFrom,
                                 DateTimeUtility.GetSqlServerMinIfNull(itemizedOrder.dueTimeFrom), interval.custId, interval?.datePlaced ?? DateTime.Now,
                                 interval.originAddress, interval.destinationAddress, user, isInet, timeOffsetOverride, interval.chartId, orderType);
 
@@ -385,7 +388,7 @@ namespace LordeVan.MiddleTier.NextstopServices.RatingServices
                                 orderTypeTimeRate.initialDisplayRate = null;
                             }
 
-                            if (!user.CanViewDeliverBy())
+                            if (!user.CanViewDeliverBy() && orderTypeTimeRate.timeWindow != null)
                                 orderTypeTimeRate.timeWindow.deliveryTimeTo = null;
 
                             lock (syncObject)
@@ -1525,13 +1528,13 @@ namespace LordeVan.MiddleTier.NextstopServices.RatingServices
                 if (routeStop.miscItem1.HasValue)
                 {
                     ItemRateRequest miscItem1Request = BuildItemRequest(ratechartId, rateAdjustment, routeStop.miscItem1.Value,
-                        (int?)Math.Round(routeStop.miscQty1.Value) ?? default(int), -1, stop: routeStop);
+                        (int)Math.Round(routeStop.miscQty1 ?? 0), -1, stop: routeStop);
                     miscCharge1 = this.CalculateItemRate(miscItem1Request, user).rate;
                 }
                 if (routeStop.miscItem2.HasValue)
                 {
                     ItemRateRequest miscItem2Request = BuildItemRequest(ratechartId, rateAdjustment, routeStop.miscItem2.Value,
-                        (int?)Math.Round(routeStop.miscQty2.Value) ?? default(int), -1, stop: routeStop);
+                        (int)Math.Round(routeStop.miscQty2 ?? 0), -1, stop: routeStop);
                     miscCharge2 = this.CalculateItemRate(miscItem2Request, user).rate;
                 }
             }
@@ -1810,7 +1813,10 @@ namespace LordeVan.MiddleTier.NextstopServices.RatingServices
                             _log.Info(string.Format(ORDER_RERATE_COMPLETE_FMT, orderId));
                         }
 
-                        order = onDemandSvc.RetrieveOnDemandOrder(orderId, user, false);
+                        if (flags.isRecurringOrder)
+                            order = recurringSvc.Get(orderId, user);
+                        else
+                            order = onDemandSvc.RetrieveOnDemandOrder(orderId, user, false);
                         if (orderReRate)
                         {
                             response.newPrice = order.charges;
