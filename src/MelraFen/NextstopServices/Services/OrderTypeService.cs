@@ -91,9 +91,22 @@ namespace LordeVan.MiddleTier.NextstopServices
 
                 var result = db.FetchSP(SP_SELECT_BY_IDS, parameters).GetFirstTable();
 
+                var loaded = new Dictionary<int, OrderType>();
+
                 foreach (DataRow row in result.Rows)
                 {
-                    orderTypes.Add(FromDbRow(row));
+                    var loadedOrderType = FromDbRow(row);
+                    loaded[loadedOrderType.id] = loadedOrderType;
+                }
+
+                foreach (int id in ids)
+                {
+                    OrderType ordered;
+                    if (loaded.TryGetValue(id, out ordered))
+                    {
+                        orderTypes.Add(ordered);
+                        loaded.Remove(id);
+                    }
                 }
             }
 
