@@ -122,7 +122,8 @@ namespace LordeVan.MiddleTier.NextstopServices
             dueTimeFrom = DateTimeUtility.IsSqlServerMinOrNull(dueTimeFrom) ? readyTimeFrom : dueTimeFrom;
 
             var cacheRequest = new CacheRequest<TimeWindow>(
-                CreateTimeWindowsKey(orderTypeId, distance, timeOffset, readyTimeFrom, dueTimeFrom, custID, datePlaced, isInet, timeOffsetOverride))
+                CreateTimeWindowsKey(orderTypeId, distance, timeOffset, readyTimeFrom, dueTimeFrom, custID, datePlaced, isInet, timeOffsetOverride)
+                + "-" + origin.zip + "-" + destination.zip + "-" + rateChartId.ToString())
             {
                 cacheExpirationOffset = CacheUtility.GetCacheLifespan(CacheUtility.LIFESPAN_CONFIG_KEYS.TIME_WINDOW_CACHE_LIFESPAN),
                 cacheRefreshCallbackParams = new object[] { orderTypeId, distance, timeOffset, readyTimeFrom, dueTimeFrom, custID, datePlaced, origin, destination, isInet, timeOffsetOverride, rateChartId, orderType },
