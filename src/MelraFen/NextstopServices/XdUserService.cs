@@ -116,7 +116,7 @@ namespace LordeVan.MiddleTier.NextstopServices {
 
             int totalCount = (totalCountParameter.Value is DBNull) ? 0 : (int)totalCountParameter.Value;
 
-            var xdUsers = Get(ids, user, sortColumn, sortDirection, false);
+            var xdUsers = Get(ids, user, sortColumn, sortDirection, skipRecursive);
 
             return new PaginatedXdUsers {
                 xdUsers = xdUsers,
@@ -393,7 +393,7 @@ namespace LordeVan.MiddleTier.NextstopServices {
             //GET filtered business unit from user's preference
             IApplicationSettingService appSettingService = new ApplicationSettingService(db);
             ApplicationSettings appSettings = appSettingService.Get("XDispatch", "Preferences", "FilteredBusinessUnits", new xdUser(xdUser.id).ElevatePrivilege());
-            if (appSettings.Count > 0) xdUser.filteredBusinessUnits = appSettings[0].value.Split(',').Select(int.Parse).ToList();
+            if (appSettings.Count > 0) xdUser.filteredBusinessUnits = appSettings[0].value.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToList();
 
             return xdUser;
         }
