@@ -55,8 +55,9 @@ namespace LordeVan.MiddleTier.DataAccess.Models
                     lock (syncRoot)
                         if (instance == null)
                         {
-                            instance = new PostalCodeInfoTable();
-                            instance.Populate();
+                            var newInstance = new PostalCodeInfoTable();
+                            newInstance.Populate();
+                            instance = newInstance;
                         }
 
                 return instance;
