@@ -433,8 +433,10 @@ namespace LordeVan.MiddleTier.Utilities
                         var colName = row.GetFromDB("name");
                         var sqlTypeName = row.GetFromDB("system_type_name");
 
-                        if (sqlTypeName.Contains("decimal"))
+                        if (sqlTypeName.Contains("decimal") || sqlTypeName.Contains("numeric"))
                             sqlTypeName = "decimal";
+                        else if (sqlTypeName.Contains("("))
+                            sqlTypeName = sqlTypeName.Substring(0, sqlTypeName.IndexOf('('));
 
                         var dataType = dbTypeToFindEnum.GetValueIfExists(sqlTypeName, DATA_TYPE.stringExp);
 
