@@ -187,8 +187,8 @@ namespace LordeVan.MiddleTier.Utilities
             Func<DateTime, DateTime?> setNullableDateTime = time => time == DateTime.MinValue ? new DateTime?() : new DateTime?(time);
             order.readyTimeFrom = setNullableDateTime.Invoke(timeWindow.pickupTimeFrom);
             order.readyTimeTo = setNullableDateTime.Invoke(timeWindow.pickupTimeTo);
-            order.dueTimeFrom = setNullableDateTime.Invoke(timeWindow.deliveryTimeFrom.Value);
-            order.dueTimeTo = setNullableDateTime.Invoke(timeWindow.deliveryTimeTo.Value);
+            order.dueTimeFrom = setNullableDateTime.Invoke(timeWindow.deliveryTimeFrom ?? DateTime.MinValue);
+            order.dueTimeTo = setNullableDateTime.Invoke(timeWindow.deliveryTimeTo ?? DateTime.MinValue);
         }
 	}
 }
