@@ -244,7 +244,7 @@ namespace LordeVan.MiddleTier.NextstopServices
                         utcOffset = utcOffset
                     };
 
-                    dict.Add(postalCodeWith.ToString(), timezoneOffset);
+                    dict[postalCodeWith.ToString()] = timezoneOffset;
                 }
             }
 
