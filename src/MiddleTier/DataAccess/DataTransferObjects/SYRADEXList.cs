@@ -128,7 +128,12 @@ namespace LordeVan.MiddleTier.DataAccess.DataTransferObjects
             {
                 _state[i] = ListItemState.Unchanged;
             }
+            foreach (var item in this._items)
+                (item as INotifyPropertyChanged).PropertyChanged -= new PropertyChangedEventHandler(SyradexList_PropertyChanged);
             this._items = new List<T>(this._itemsOriginal);
+            this._state = Enumerable.Repeat(ListItemState.Unchanged, this._items.Count).ToList();
+            foreach (var item in this._items)
+                (item as INotifyPropertyChanged).PropertyChanged += new PropertyChangedEventHandler(SyradexList_PropertyChanged);
         }
 
         public void ResetItemsState()
@@ -151,11 +156,11 @@ namespace LordeVan.MiddleTier.DataAccess.DataTransferObjects
                 this._deleted.Remove(item);
             }
 
-            // add item and set it's state to created
+            // add item and set it's state to created, or updated if it is an original item
             try
             {
                 this._items.Add(item);
-                this._state.Add(ListItemState.Created);
+                this._state.Add(this._itemsOriginal.Contains(item) ? ListItemState.Updated : ListItemState.Created);
             }
             catch (ArgumentException ex)
             {
@@ -190,6 +195,7 @@ namespace LordeVan.MiddleTier.DataAccess.DataTransferObjects
             if (this._items.Remove(item))
             {
                 this._state.RemoveAt(i);
+                (item as INotifyPropertyChanged).PropertyChanged -= new PropertyChangedEventHandler(SyradexList_PropertyChanged);
                 this._deleted.Add(item);
                 return true;
             }
@@ -204,7 +210,16 @@ namespace LordeVan.MiddleTier.DataAccess.DataTransferObjects
         public T this[int i]
         {
             get { return this._items[i]; }
-            set { this._items[i] = value; }
+            set
+            {
+                (this._items[i] as INotifyPropertyChanged).PropertyChanged -= new PropertyChangedEventHandler(SyradexList_PropertyChanged);
+                this._items[i] = value;
+                (value as INotifyPropertyChanged).PropertyChanged += new PropertyChangedEventHandler(SyradexList_PropertyChanged);
+                if (this._state[i] == ListItemState.Unchanged)
+                {
+                    this._state[i] = ListItemState.Updated;
+                }
+            }
         }
 
         public IEnumerator<T> GetEnumerator()
