@@ -229,7 +229,7 @@ namespace LordeVan.MiddleTier.DataAccess
             using (DataSet ds = db.FetchSP(SP_GET_PRINTER_LOOKUP, parameters))
             {
                 DataRow dr = ds != null ? ds.GetFirstRow() : null;
-                return dr[0].ToString();
+                return dr != null ? dr[0].ToString() : null;
             }
         }
     }
