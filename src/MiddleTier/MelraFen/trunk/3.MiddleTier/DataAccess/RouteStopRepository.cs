@@ -400,7 +400,7 @@ namespace LordeVan.MiddleTier.DataAccess
 
             using (var dataContext = new SyradexDataDataContext(BusinessLogicHelperMethods.GetConnectionString()))
             {
-                dataContext.OrderRouteStops.Attach(theRouteStop, true);
+                theRouteStop = dataContext.OrderRouteStops.Where(rs => rs.PKID == routeStop.PKID).SingleOrDefault();
 
                 theRouteStop.UpdatedBy = SyradexDataAccessUtils.GetCurrentUserName();
 
