@@ -301,7 +301,7 @@ namespace LordeVan.MiddleTier.NextstopServices
             if(distInfo.geo == null)
             {
                 UnvalidatedAddress unvalAddr = getAddressFromString(inputStr);               
-                ValidatedAddressResult valAddrResp = validationService.ValidateAddress(unvalAddr,syradexId);
+                ValidatedAddressResult valAddrResp = unvalAddr == null ? null : validationService.ValidateAddress(unvalAddr,syradexId);
 
                 if(valAddrResp != null && valAddrResp.validationResults != null && valAddrResp.validationResults.Count > 0 && valAddrResp.validationResults[0].geocode != null)
                 {
@@ -309,7 +309,7 @@ namespace LordeVan.MiddleTier.NextstopServices
                 }
                 else
                 {
-                    distInfo.geo = GetGeopointFromZip(unvalAddr.postalCode,syradexId: syradexId);
+                    distInfo.geo = GetGeopointFromZip(unvalAddr?.postalCode,syradexId: syradexId);
                 }
                 
 
