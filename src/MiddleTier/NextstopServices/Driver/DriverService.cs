@@ -956,7 +956,7 @@ namespace LordeVan.MiddleTier.NextstopServices.Driver
         {
             ValidateArgumentNonNull(allowedFleets, nameof(allowedFleets));
 
-            if (allowedFleets.IsNullOrEmpty())
+            if (allowedFleets == null)
                 return new PaginatedMobileUsers(new MobileUsers(), 0);
 
             var allowedFleetsRepresentation = string.Empty;
