@@ -418,7 +418,7 @@ namespace LordeVan.MiddleTier.NextstopServices
             foreach (DataRow tblRow in itemTbl.Rows)
             {
                 if (!tblRow[ColumnNames.ParentID].ToString().Equals(detail.displayId)) continue;
-                else if (!detail.isRoute || ((DateTime?)tblRow[ColumnNames.DueTimeTo]).Equals(detail.dueTimeTo))
+                else if (!detail.isRoute || ((DateTime)tblRow[ColumnNames.DueTimeTo]).Date.Equals(detail.dueTimeTo))
                     detail.settlementDetailItems.Add(GetEstimatedSettlementDetailItemFromDbRow(tblRow, profile));
             }
 
@@ -475,7 +475,7 @@ namespace LordeVan.MiddleTier.NextstopServices
                 foreach (DataRow tblRow in itemTbl.Rows)
                 {
                     if (tblRow[ColumnNames.ParentID].ToString().Equals(d.displayId) 
-                        && (!d.isRoute || ((DateTime?)tblRow[ColumnNames.DueTimeTo]).Equals(d.dueTimeTo)))
+                        && (!d.isRoute || ((DateTime)tblRow[ColumnNames.DueTimeTo]).Date.Equals(d.dueTimeTo)))
                         d.settlementDetailItems.Add(GetSettlementDetailItemFromDbRow(tblRow, profile));
                 }
             }
