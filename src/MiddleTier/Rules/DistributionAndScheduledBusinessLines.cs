@@ -34,6 +34,7 @@ namespace LordeVan.MiddleTier.Rules
         public DistributionAndScheduledBusinessLines(ITimeWindowService twSvc)
         {
             this.twSvc = twSvc;
+            ratingDb = new RatingDbLayer();
         }
 
         public override ReadyToDueToResponse Calculate(ReadyToDueTo obj, DateTime readyTo)
