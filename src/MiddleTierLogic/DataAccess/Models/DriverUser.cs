@@ -82,7 +82,7 @@ namespace LordeVan.MiddleTier.DataAccess.Models
 
         public override bool CanViewDriverPay(int driverId)
         {
-            return _CanViewPay.Memoize(driverId, k =>
+            return driverId == intID && _CanViewPay.Memoize(driverId, k =>
             {
                 IMobileOptionSetService mosSvc = new MobileOptionSetService();
                 bool value = false;
