@@ -62,7 +62,7 @@ namespace LordeVan.MiddleTier.NextstopServices.RatingServices
             }
             resultBaseRate.rate = resultBaseRate.rate + combinedNonPercentAdjustment;
             resultBaseRate.rate = resultBaseRate.rate + (resultBaseRate.rateDefault * (maxPercentAdjustment / 100));
-            if (geoMinimum > resultBaseRate.rateDefault)
+            if (geoMinimum > resultBaseRate.rate)
             {
                 resultBaseRate.rate = geoMinimum;
                 resultBaseRate.baseRateComment += string.Format("(Geo minimum {0:C})",geoMinimum);
