@@ -20,7 +20,7 @@ namespace LordeVan.MiddleTier.Rules
 
             if (!headerInfo.IsNullOrEmpty())
             {
-                lastIndexOfDetail = headerInfo.FindIndex(x => x.hasDetails);
+                lastIndexOfDetail = headerInfo.FindLastIndex(x => x.hasDetails);
                 if (lastIndexOfDetail != -1)
                 {
                     startRemoveFrom = lastIndexOfDetail + 1;
