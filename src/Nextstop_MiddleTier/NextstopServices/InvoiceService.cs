@@ -189,6 +189,8 @@ namespace LordeVan.MiddleTier.NextstopServices
 
         public PaginatedInvoiceSummaries GetInvoiceSummaries(int custId, User user, string partialInvoiceNum = null, int numLookbackMonths = 0, int year = 0, int month = 0, int pageNum = 0, int pageSize = 0)
         {
+            // Checks: permission
+            UserAccessChecks.UserCanReadCustomer(custId, user);
             if (partialInvoiceNum == null)
             {
                 if (year == 0)
@@ -249,6 +251,8 @@ namespace LordeVan.MiddleTier.NextstopServices
 
         public InvoiceDates GetInvoiceDates(string custId, User user)
         {
+            // Checks: permission
+            UserAccessChecks.UserCanReadCustomer(int.Parse(custId), user);
             InvoiceDates invoiceDates = new InvoiceDates();
 
             List<Parameter> spParams = new List<Parameter> { new Parameter("@CustID", SqlDbType.Int, custId) };
