@@ -80,8 +80,7 @@ namespace LordeVan.MiddleTier.NextstopServices
 
             if (user.IsDriver)
                 UserAccessChecks.UserCanAddAccessorials(user);
-            else
-                UserAccessChecks.UserCanUpdateDriver(driverId, user);
+            UserAccessChecks.UserCanUpdateDriver(driverId, user);
 
             List<SqlParameter> parms = new List<SqlParameter>();
             parms.Add(SqlParameterHelper.createSqlParameter("@DriverID", SqlDbType.Int, driverId));
