@@ -56,9 +56,11 @@ namespace LordeVan.MiddleTier.NextstopServices.RatingServices
 
                 if (order.items != null && order.items.Count > 0)
                 {
+                    var taxItemIds = GetSalesTaxByState(order.origin.state, order.destination.state)?.Where(s => s.itemId != null).Select(s => s.itemId).ToList();
                     foreach (var i in order.items)
                     {
-                        salesTax += (i.price ?? 0.00m);
+                        if (taxItemIds != null && taxItemIds.Contains(i.itemId))
+                            salesTax += (i.price ?? 0.00m);
                     }
                 }
             }
@@ -147,6 +149,8 @@ namespace LordeVan.MiddleTier.NextstopServices.RatingServices
 
                             SetOrderItemTax(newOrderItem, salesTax, taxableRate, globalProfile.isItemCommentClassicModeEnabled, items, user);
 
+                            if (orderItems == null)
+                                orderItems = new OrderItems();
                             orderItems.Add(newOrderItem);
                         }
                     }
