@@ -131,7 +131,7 @@ namespace LordeVan.MiddleTier.GoogleCloudPrint
                 var defaultOrient = GetDefaultOption(capabilities.page_orientation?.option);
                 if (defaultOrient != null)
                     ticket.page_orientation = new PageOrientationTicketItem(defaultOrient.type);
-                ticket.copies = new CopiesTicketItem(capabilities.copies?.max ?? 0);
+                ticket.copies = new CopiesTicketItem(1);
                 ticket.media_size = new MediaSizeTicketItem();
                 var defaultMediaSize = GetDefaultOption(capabilities.media_size?.option);
                 if (defaultMediaSize != null)
