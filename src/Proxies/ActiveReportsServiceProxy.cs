@@ -119,7 +119,7 @@ namespace LordeVan.MiddleTier.NextstopServices.Proxies
             using (var memoryStream = new MemoryStream())
             {
                 serializer.WriteObject(memoryStream, this);
-                return Encoding.Default.GetString(memoryStream.ToArray());
+                return Encoding.UTF8.GetString(memoryStream.ToArray());
             }
         }
     }
@@ -162,7 +162,7 @@ namespace LordeVan.MiddleTier.NextstopServices.Proxies
             using (var memoryStream = new MemoryStream())
             {
                 serializer.WriteObject(memoryStream, this);
-                return Encoding.Default.GetString(memoryStream.ToArray());
+                return Encoding.UTF8.GetString(memoryStream.ToArray());
             }
         }
     }
@@ -188,7 +188,7 @@ namespace LordeVan.MiddleTier.NextstopServices.Proxies
             using (var memoryStream = new MemoryStream())
             {
                 serializer.WriteObject(memoryStream, this);
-                return Encoding.Default.GetString(memoryStream.ToArray());
+                return Encoding.UTF8.GetString(memoryStream.ToArray());
             }
         }
     }
