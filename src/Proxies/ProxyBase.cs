@@ -57,6 +57,7 @@ namespace LordeVan.MiddleTier.NextstopServices.Proxies
             int totalTries = 3, int delayInMs = 3, string errMsg = null)
         {
             int numChunks = 1;
+            int posted = 0;
             for (int attempt = 1; attempt <= totalTries; attempt++)
                 try
                 {
@@ -70,8 +71,9 @@ namespace LordeVan.MiddleTier.NextstopServices.Proxies
                     }
                     else
                     {
-                        int normalChunkSize = request.Count / numChunks;
-                        int adjustFirstBatchChunkSizeBy = request.Count % numChunks;
+                        var remaining = request.Skip(posted).ToList();
+                        int normalChunkSize = remaining.Count / numChunks;
+                        int adjustFirstBatchChunkSizeBy = remaining.Count % numChunks;
                         int skip = 0;
                         for (int i = 1; i <= numChunks; i++)
                         {
@@ -80,12 +82,13 @@ namespace LordeVan.MiddleTier.NextstopServices.Proxies
                                 chunkSize += adjustFirstBatchChunkSizeBy;
 
                             var jsonstr = JsonConvert.SerializeObject(i == 1
-                                ? request.Take(chunkSize)
-                                : request.Skip(skip).Take(chunkSize));
+                                ? remaining.Take(chunkSize)
+                                : remaining.Skip(skip).Take(chunkSize));
 
                             skip += chunkSize;
 
                             PostJsonString(path, jsonstr, postingLogObjString);
+                            posted += chunkSize;
                         }
                     }
 
