@@ -42,7 +42,7 @@ namespace LordeVan.MiddleTier.NextstopServices
 
                 using (System.Net.WebResponse response = httpRequest.GetResponse())
                 {
-                    using (StreamReader reader = new StreamReader(response.GetResponseStream()))
+                    using (StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.GetEncoding("ISO-8859-1")))
                     {
                         postResponse = reader.ReadToEnd();
                     }
