@@ -21,6 +21,8 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
+using System.Net;
+using System.Text.RegularExpressions;
 using static LordeVan.MiddleTier.Enums.DriverEnums;
 using static LordeVan.MiddleTier.Enums.FileEnums;
 using static LordeVan.MiddleTier.Enums.MessageFormatEnums;
@@ -443,7 +445,7 @@ namespace LordeVan.MiddleTier.NextstopServices
                     string attsStr = NEW_LINE;
                     listAtts.ForEach(y =>
                     {
-                        attsStr += ($"{y.fileName}, {y.description}, {y.fileCategory}" + NEW_LINE);
+                        attsStr += ($"{WebUtility.HtmlEncode(y.fileName)}, {WebUtility.HtmlEncode(y.description)}, {y.fileCategory}" + NEW_LINE);
                     });                                      
                     msgFmt.format = msgFmt.format.Replace(attachments, attsStr);
                 }
@@ -611,7 +613,7 @@ namespace LordeVan.MiddleTier.NextstopServices
             List<string> errors = new List<string>();
             foreach (string keyword in enumNames)
             {
-                if (sqlText.ToUpper().Contains(keyword.ToUpper() + " "))
+                if (Regex.IsMatch(sqlText, Regex.Escape(keyword) + @"[\s(]", RegexOptions.IgnoreCase))
                 {
                     DISALLOWED_SQL_KEYWORDS err = (DISALLOWED_SQL_KEYWORDS)Enum.Parse(typeof(DISALLOWED_SQL_KEYWORDS), keyword);
                     errors.Add(err.GetDescription());
