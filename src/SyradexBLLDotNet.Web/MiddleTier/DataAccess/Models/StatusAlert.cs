@@ -32,7 +32,7 @@ namespace LordeVan.MiddleTier.DataAccess.Models
             using (MemoryStream stream = new MemoryStream())
             {
                 ser.WriteObject(stream, this);
-                return Encoding.Default.GetString(stream.ToArray());
+                return Encoding.UTF8.GetString(stream.ToArray());
             }
         }
 
