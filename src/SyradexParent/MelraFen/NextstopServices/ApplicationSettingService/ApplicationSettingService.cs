@@ -187,6 +187,7 @@ namespace LordeVan.MiddleTier.NextstopServices
             // Validate
             ValidationUtility.ValidateArgumentNonNull(user, "user");
             ValidationUtility.ValidateArgumentNonNull(applicationSetting, "applicationSetting");
+            UserAccessChecks.UserCanAccessApplicationSettings(user);
             ValidateApplicationSetting(applicationSetting, user);
             ValidationUtility.ValidateObject(applicationSetting);
 
