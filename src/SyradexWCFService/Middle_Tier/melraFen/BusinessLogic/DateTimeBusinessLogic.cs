@@ -102,6 +102,7 @@ namespace LordeVan.MiddleTier.BusinessLogic
                 else
                 {
                     Int32.TryParse(timeZone.Replace("(GMT ", string.Empty).Replace(")", string.Empty), out offset);
+                    offset = offset * 60;
                 }
 
                 return offset;
