@@ -30,7 +30,10 @@ namespace LordeVan.MiddleTier.DataAccess.Cache
             {
                 var refreshedValue = request.cacheRefreshCallback.Invoke(request.cacheRefreshCallbackParams);
                 if (refreshedValue != null)
+                {
+                    request.cacheValue = (T)refreshedValue;
                     return this.AddCacheData<T>(request);
+                }
             }
 
             return false;
