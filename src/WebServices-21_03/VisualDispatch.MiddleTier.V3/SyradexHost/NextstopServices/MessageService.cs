@@ -229,7 +229,7 @@ namespace LordeVan.MiddleTier.NextstopServices
                         result = SendMessage(orderIdValue, driverId, driverEmail, subject, body, mf.tcpProtocol, mf.tcpPort, mf.tcpServer, null, null, returnEmailName, mf.returnEmailAddress, mf.executeSp, executeSqlText, mf.ccAddress);
                 }
             }
-            return true;
+            return result;
         }
 
         /// <summary>Deletes the email with given ID from the dispatch.XTOutbox and dispatch.XTInbox tables</summary> 
