@@ -38,7 +38,12 @@ namespace LordeVan.MiddleTier.Utilities
         {
             if (ConfigurationManager.AppSettings.AllKeys.Contains(key, StringComparer.OrdinalIgnoreCase))
             {
-                return int.Parse(ConfigurationManager.AppSettings[key]);
+                int value = int.Parse(ConfigurationManager.AppSettings[key]);
+                if (range != null && (value < range.Item1 || value > range.Item2))
+                {
+                    return defaultValue;
+                }
+                return value;
             }
             else
             {
