@@ -300,6 +300,7 @@ namespace LordeVan.MiddleTier.NextstopServices
                     _log.Debug(ex.Message, ex);
                     if (ex.Message.Equals(AWS_FILE_NOT_FOUND_MSG))
                         throw new EntityDoesNotExistException(String.Format(S3_FILE_NOT_FOUND_FMT, id));
+                    throw;
                 }
             }
 
