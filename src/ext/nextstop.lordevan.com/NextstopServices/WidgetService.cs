@@ -260,6 +260,9 @@ namespace LordeVan.MiddleTier.NextstopServices
             // Delete these widgets
             List<int> widgetIdsToDelete = widgetIdsFromDashboard.Except(widgetIdsToEdit).ToList();
 
+            // Make sure that the widgets contain valid layout information
+            ValidateDashboardLayout(requestWidgets);
+
             // Perform Deletes
             Remove(widgetIdsToDelete, user);
 
@@ -329,7 +332,7 @@ namespace LordeVan.MiddleTier.NextstopServices
             foreach (int columnKey in widgetColumnDict.Keys)
             {
                 // Widget IDs within a column must be unique
-                List<int> columnNums = widgetColumnDict[columnKey].Select(x => x.id).ToList();
+                List<int> columnNums = widgetColumnDict[columnKey].Where(x => x.id != 0).Select(x => x.id).ToList();
                 var setDifference = columnNums.Distinct().ToList();
                 foreach (int columnNum in setDifference) columnNums.Remove(columnNum);
                 if (columnNums.Count > 0)
