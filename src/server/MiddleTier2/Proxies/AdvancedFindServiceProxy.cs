@@ -78,6 +78,8 @@ namespace LordeVan.MiddleTier.NextstopServices.Proxies
             }
             catch (Exception exception)
             {
+                (exception as WebException)?.Response?.Dispose();
+
                 if (repeatNumber < 3)
                 {
                     Log.Warn(string.Format(ADVANCED_FIND_SVC_UNREACHABLE_ATTEMPT, repeatNumber + 1, exception.Message));
