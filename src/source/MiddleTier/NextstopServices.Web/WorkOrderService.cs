@@ -75,7 +75,7 @@ namespace LordeVan.MiddleTier.NextstopServices.Web
 
         public WorkOrders GetWorkOrdersForDriver(int driverId, int completedLookBackMinutes, int maxDaysOverdue, User user, int lookForwardMinutes = 0)
         {
-            return GetWorkOrdersWithAdditionalDateForDriver(driverId, completedLookBackMinutes, maxDaysOverdue, null, null, user, false);
+            return GetWorkOrdersWithAdditionalDateForDriver(driverId, completedLookBackMinutes, maxDaysOverdue, null, null, user, false, lookForwardMinutes == 0 ? (int?)null : lookForwardMinutes);
         }
 
         public WorkOrders GetWorkOrdersWithAdditionalDateForDriver(int driverId, int completedLookBackMinutes, int maxDaysOverdue, DateTime? additionalDate, DateTime? currentDate, User user, bool excludeAvailableCodes = false, int? lookForwardMinutes = null)
@@ -720,8 +720,8 @@ namespace LordeVan.MiddleTier.NextstopServices.Web
                 ord.orderStatus.atOrigin = wo.status.arrivalTime;
                 ord.orderStatus.pickedUp = wo.status.completedTime;
                 ord.orderStatus.scannedAtPickup = wo.immediateScanEvent ?? false;
-                ord.orderStatus.pod = null;
-                ord.orderStatus.podComments = null;
+                ord.orderStatus.pod = ord.orderStatus.delivered.HasValue ? ord.orderStatus.pod : null;
+                ord.orderStatus.podComments = ord.orderStatus.delivered.HasValue ? ord.orderStatus.podComments : null;
             }
             else
             {
