@@ -301,6 +301,9 @@ namespace LordeVan.MiddleTier.NextstopServices
             {
                 var orderId = GetParentIdsFromOrderDriverId(orderDriversItemPay.orderDriversPkid)?.orderId;
                 PermissionChecks.UserAccessChecks.UserCanUpdateOrder(orderId, user);
+                var existing = GetOrderDriversItemPayById(orderDriversItemPay.id, user.ElevatePrivilege());
+                if (existing != null)
+                    PermissionChecks.UserAccessChecks.UserCanUpdateOrder(GetParentIdsFromOrderDriverId(existing.orderDriversPkid)?.orderId, user);
             }
 
             var spRowsParameter = SqlParameterHelper.createSqlParameter("@Rows", SqlDbType.Int, ParameterDirection.Output);
@@ -361,6 +364,16 @@ namespace LordeVan.MiddleTier.NextstopServices
 
         public int DeleteOrderDriversItemPayByItem(int itemId, User user)
         {
+            if (!user.HasElevatedPrivileges)
+            {
+                var driverPays = GetOrderDriversItemPaysByItem(itemId, user.ElevatePrivilege());
+                if (driverPays != null)
+                {
+                    var parentIds = GetParentIdsFromOrderDriverIds(driverPays.Select(odip => odip.orderDriversPkid).ToList());
+                    foreach (var parents in parentIds)
+                        PermissionChecks.UserAccessChecks.UserCanUpdateOrder(parents.orderId, user);
+                }
+            }
 
             var spRowsParameter = SqlParameterHelper.createSqlParameter("@Rows", SqlDbType.Int, ParameterDirection.Output);
             var spParameters = new List<SqlParameter> { spRowsParameter, SqlParameterHelper.createSqlParameter("@ItemID", SqlDbType.Int, itemId) };
