@@ -47,6 +47,8 @@ namespace LordeVan.MiddleTier.NextstopServices.Proxies
                 }
                 catch (Exception ex)
                 {
+                    (ex as WebException)?.Response?.Dispose();
+
                     LogRetries(ex, action.Method.Name, attempt, totalTries, errMsg);
                 }
 
@@ -96,6 +98,8 @@ namespace LordeVan.MiddleTier.NextstopServices.Proxies
                 }
                 catch (Exception ex)
                 {
+                    (ex as WebException)?.Response?.Dispose();
+
                     if (ex is WebException && ((WebException)ex).Status == WebExceptionStatus.ProtocolError &&
                         ex.Message.Contains("Request Entity Too Large"))
                     {

@@ -626,6 +626,8 @@ namespace LordeVan.MiddleTier.NextstopServices
                 }
                 catch (Exception e)
                 {
+                    (e as WebException)?.Response?.Dispose();
+
                     if (tryAttempt < 2)
                     {
                         _log.Warn(string.Format(ROWS_UNREACHABLE_ATTEMPT, tryAttempt + 1, remoteRowsUri, e.Message));
