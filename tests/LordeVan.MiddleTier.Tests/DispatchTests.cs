@@ -80,7 +80,8 @@ namespace LordeVan.MiddleTier.Tests
         }
     
         // J34 with the ROWS remote dispatch: a driver whose address ends in @ROWS gets the order placed with the remote
-        // courier (with the worker's ROWS login and a reference made of the profile's customer code and the order id),
+        // courier (with the worker's ROWS login and a reference made of the profile's customer code and the order id, its
+        // fields as written, an ampersand included), no dispatch message is mailed to that address,
         // and the remote order id the courier answers is recorded against the local order; an order placed remotely
         // before is not sent again.
         [Fact]
@@ -96,6 +97,8 @@ namespace LordeVan.MiddleTier.Tests
             Assert.Equal("lordevan-out", (string)placed.Element("userId"));
             Assert.Equal("81001", (string)placed.Element("remoteOrderId"));
             Assert.EndsWith("-D81001", (string)placed.Element("reference1"));
+            Assert.Equal("Harbour Florists & Gifts", (string)placed.Element("originName"));
+            Assert.Empty(CallLog.Since(mark, "spWS_GetOrderForDispatch"));   // no dispatch message to the @ROWS address
             Assert.Equal(new[] { "BOX-A", "BOX-B" }, placed.Element("parcels").Elements("parcel").Select(p => (string)p.Element("reference")));
             string recorded = CallLog.Since(mark, "spWS_InsertRemoteOrder").Single();
             Assert.Contains($"@LocalOrderID=81001 @RemoteOrderID={courier.Orders.Count} ", recorded);

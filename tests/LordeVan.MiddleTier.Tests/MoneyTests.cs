@@ -44,6 +44,11 @@ namespace LordeVan.MiddleTier.Tests
             Assert.Equal(2.50m, items.Single(i => i.itemId == 901).price);   // 50.10 * 5% = 2.505
             Assert.Equal(1.25m, items.Single(i => i.itemId == 902).price);   // 50.10 * 2.5% = 1.2525
             Assert.Equal("Phoenix city tax", items.Single(i => i.itemId == 902).itemDescription);
+
+            // the order's sales tax is the sum of its tax lines only
+            var again = AzOrder(7101, new OrderItem { id = 1, itemId = 11, price = 40.10m }, new OrderItem { id = 2, itemId = 12, price = 10.00m },
+                new OrderItem { id = 3, itemId = 13, price = 99m });
+            Assert.Equal(3.75m, new RatingSalesTaxService().UpdateSalesTax(again, Dispatcher, false, false));
         }
 
         [Fact]
@@ -149,6 +154,11 @@ namespace LordeVan.MiddleTier.Tests
 
             Assert.Throws<DataValidationException>(() => service.GetInvoiceSummaries(7101, Dispatcher));
             Assert.Throws<DataValidationException>(() => service.GetInvoiceSummaries(7101, Dispatcher, year: 2026, month: 13));
+
+            // a portal user of other customers sees neither
+            User portal = User.CreateInetUser("webshop", false);
+            Assert.Throws<PermissionDeniedException>(() => service.GetInvoiceDates("7101", portal));
+            Assert.Throws<PermissionDeniedException>(() => service.GetInvoiceSummaries(7101, portal, partialInvoiceNum: "7105"));
         }
 
         [Fact]

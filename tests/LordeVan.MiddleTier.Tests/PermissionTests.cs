@@ -32,6 +32,8 @@ namespace LordeVan.MiddleTier.Tests
             var service = new ApplicationSettingService();
             Assert.Throws<PermissionDeniedException>(() => service.Get(new List<int> { 1 }, User.CreateInetUser("webshop", false)));
             Assert.Throws<PermissionDeniedException>(() => service.Get(new List<int> { 1 }, User.CreateAnonymousUser()));
+            var setting = new ApplicationSetting { application = "XDispatch", section = "Preferences", key = "Theme", value = "dark" };
+            Assert.Throws<PermissionDeniedException>(() => service.Create(setting, User.CreateInetUser("webshop", false)));
         }
 
         [Fact]

@@ -111,12 +111,13 @@ namespace LordeVan.MiddleTier.Tests
         }
     
         // area9web may view the route stops of customer 8101 only and modify none: stop 9302 (customer 8102) may not be
-        // touched at all, stop 9301 may be read but not updated.
+        // touched at all, stop 9301 may be read but not updated, also after an elevated copy of the user has looked at it.
         [Fact]
         public void PortalUserMayNotUpdateAStopItOnlyViewsNorOneOfAnotherCustomer()
         {
             var service = new RouteStopService();
             User portal = User.CreateInetUser("area9web");
+            portal.ElevatePrivilege().GetRouteStopPermissions(9301);   // an elevated copy, as the services make, looks first
             RouteStop other = service.GetRouteStop(9302, Dispatcher());
             RouteStop own = service.GetRouteStop(9301, portal);
             own.pod = other.pod = "Seen";
@@ -125,6 +126,7 @@ namespace LordeVan.MiddleTier.Tests
             var readOnly = Assert.Throws<PermissionDeniedException>(() => service.UpdateRouteStop(own, portal));
             Assert.EndsWith("read route stop 9302", notHis.Message, StringComparison.OrdinalIgnoreCase);
             Assert.EndsWith("update route stop 9301", readOnly.Message, StringComparison.OrdinalIgnoreCase);
+            Assert.Throws<PermissionDeniedException>(() => service.CreateRouteStopParcelsFromParcelTypes(own.id, portal, new RequiredParcelTypeCounts()));
         }
     }
 }
