@@ -9,7 +9,7 @@ using Xunit;
 
 namespace LordeVan.MiddleTier.Tests
 {
-    /// <summary>Customers (J19), their credit limit (J20) and contract stops (J21), on the data of customers 8101-8103.</summary>
+    /// <summary>Customers, their credit limit and contract stops, on the data of customers 8101-8103.</summary>
     public class CustomerTests
     {
         private static User Dispatcher() => User.CreateXdUser("area8-dispatch", false).ElevatePrivilege();

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace LordeVan.MiddleTier.Tests
 {
-    /// <summary>Jobs J33 (dispatch board sequencing) and J34 (assigning a driver).</summary>
+    /// <summary>Dispatch board sequencing and assigning a driver.</summary>
     public class DispatchTests
     {
         private static User Dispatcher() => User.CreateXdUser("area9disp", false).ElevatePrivilege();
@@ -20,7 +20,7 @@ namespace LordeVan.MiddleTier.Tests
         private static readonly Lazy<RowsStandIn> Rows =
             new Lazy<RowsStandIn>(() => new RowsStandIn("http://127.0.0.1:18110/", new Uri(ConfigurationManager.AppSettings["RowsPlaceOrderUrl"]).AbsolutePath));
 
-        // J33: stops are ordered by the end of their window, a pickup found after its delivery is moved ahead of it,
+        // Stops are ordered by the end of their window, a pickup found after its delivery is moved ahead of it,
         // and the new sequence numbers are written back.
         [Fact]
         public void AutoSequenceOrdersByWindowEndAndPutsPickupsBeforeTheirDeliveries()
@@ -46,7 +46,7 @@ namespace LordeVan.MiddleTier.Tests
             Assert.Throws<PermissionDeniedException>(() => service.GetDriverOrderSequence(4401, User.CreateDriverUser(4401)));
         }
     
-        // J34: a driver split onto order 81001 (drivers 31 and 32 at 60/40) shares the order's 100 percent
+        // A driver split onto order 81001 (drivers 31 and 32 at 60/40) shares the order's 100 percent
         // equally with them, and the order is stamped dispatched.
         [Fact]
         public void SplittingAnOrderWithADriverSharesTheDriverPercentEqually()
@@ -63,7 +63,7 @@ namespace LordeVan.MiddleTier.Tests
             Assert.DoesNotContain("Dispatched=NULL", CallLog.Since(mark, "spWS_UpdateOrderStatusStatuses").Single());
         }
     
-        // J34: driver 904's vehicle insurance ran out in 2020 and is set to WARN: refused with the bypass hint unless the
+        // Driver 904's vehicle insurance ran out in 2020 and is set to WARN: refused with the bypass hint unless the
         // warning is bypassed; driver 905 (same vehicle) also has an expired licence set to ENFORCE: refused even with the
         // bypass, naming only the enforced date.
         [Fact]
@@ -79,7 +79,7 @@ namespace LordeVan.MiddleTier.Tests
             Assert.Equal(string.Format(AssignDriverService.DRIVER_HAS_AN_EXPIRED_DOCUMENT_ERR_FMT, AssignDriverService.WORKER_DRIVERS_LICENSE), blocked.Message);
         }
     
-        // J34 with the ROWS remote dispatch: a driver whose address ends in @ROWS gets the order placed with the remote
+        // Assigning a driver with the ROWS remote dispatch: a driver whose address ends in @ROWS gets the order placed with the remote
         // courier (with the worker's ROWS login and a reference made of the profile's customer code and the order id, its
         // fields as written, an ampersand included), no dispatch message is mailed to that address,
         // and the remote order id the courier answers is recorded against the local order; an order placed remotely

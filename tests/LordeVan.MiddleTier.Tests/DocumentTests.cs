@@ -13,12 +13,12 @@ using ZXing;
 
 namespace LordeVan.MiddleTier.Tests
 {
-    /// <summary>Jobs J37 (signatures), J38 (attachments and S3), J39 (address barcodes) and J40 (public tracking).</summary>
+    /// <summary>Signatures, attachments and S3, address barcodes and public tracking.</summary>
     public class DocumentTests
     {
         private static User Dispatcher() => User.CreateXdUser("area9disp", false).ElevatePrivilege();
 
-        // J40: scan events get the origin or destination by event type; street lines and POD only for a known user.
+        // Scan events get the origin or destination by event type; street lines and POD only for a known user.
         [Fact]
         public void TrackingByItemShowsEventsWithTheirAddressesAndHidesStreetsFromAnonymous()
         {
@@ -40,7 +40,7 @@ namespace LordeVan.MiddleTier.Tests
             Assert.Equal("43215", anonymous.ScanEvents[1].Location.PostalCode);
         }
 
-        // J37: signatures of several route stops, returned base64 of their SVG text.
+        // Signatures of several route stops, returned base64 of their SVG text.
         [Fact]
         public void SignaturesOfRouteStopsAreReturnedAsBase64Svg()
         {
@@ -59,7 +59,7 @@ namespace LordeVan.MiddleTier.Tests
             Assert.Throws<DataValidationException>(() => new SignatureService().UpsertSignature(signature, Dispatcher()));
         }
 
-        // J38: an attachment goes to S3 (the profile has keys) under its parent's path and comes back from there.
+        // An attachment goes to S3 (the profile has keys) under its parent's path and comes back from there.
         [Fact]
         public void AttachmentIsStoredInS3AndReadBack()
         {
@@ -93,7 +93,7 @@ namespace LordeVan.MiddleTier.Tests
             Assert.Contains("1 MB", ex.Message);
         }
 
-        // J39: the barcode of an XD address point decodes back to the point's code.
+        // The barcode of an XD address point decodes back to the point's code.
         [Fact]
         public void AddressBarcodeDecodesToTheAddressPointCode()
         {
@@ -114,7 +114,7 @@ namespace LordeVan.MiddleTier.Tests
             Assert.Throws<PermissionDeniedException>(() => new BarcodeService().GetAddressBarcode(7, User.CreateDriverUser(4401)));
         }
     
-        // J39: a 'pieces' label of order 81001 (3 pieces, no parcels) is one label a piece, numbered "n of 3",
+        // A 'pieces' label of order 81001 (3 pieces, no parcels) is one label a piece, numbered "n of 3",
         // rendered by the ActiveReports service from the Rapidship label layout.
         [Fact]
         public void PiecesShippingLabelPdfHasALabelForEachPieceOfTheOrder()
@@ -141,7 +141,7 @@ namespace LordeVan.MiddleTier.Tests
             Assert.Equal(ShippingLabelService.PIECES_SHIPPING_LABEL_PARCELS_ON_ORDER_ERR, e.Message);
         }
     
-        // J38: an image search returns the found ids' images with their pictures (not the other images) and the
+        // An image search returns the found ids' images with their pictures (not the other images) and the
         // total count of matches the search reports.
         [Fact]
         public void ImageSearchReturnsTheFoundImagesWithTheirPictures()

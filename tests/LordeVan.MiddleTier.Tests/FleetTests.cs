@@ -11,7 +11,7 @@ using Xunit;
 
 namespace LordeVan.MiddleTier.Tests
 {
-    /// <summary>Fleet: vehicles, mobile option sets, active drivers, the organisation, geofences (jobs J14 to J18).</summary>
+    /// <summary>Fleet: vehicles, mobile option sets, active drivers, the organisation, geofences.</summary>
     public class FleetTests
     {
         private static User Admin => User.CreateXdUser("a7admin", true);
@@ -27,7 +27,7 @@ namespace LordeVan.MiddleTier.Tests
         }
 
         [Fact]
-        public void J14_VehiclesFoundBySearchMapTheirClassOwnerAndDateEnforcement()
+        public void VehiclesFoundBySearchMapTheirClassOwnerAndDateEnforcement()
         {
             PaginatedVehicles page = new VehicleService().Get(Admin, searchText: "a7");
 
@@ -42,7 +42,7 @@ namespace LordeVan.MiddleTier.Tests
         }
 
         [Fact]
-        public void J14_VehiclesAreRefusedWithoutPermissionMissingOnesDoNotExistAndOverlongFieldsAreReported()
+        public void VehiclesAreRefusedWithoutPermissionMissingOnesDoNotExistAndOverlongFieldsAreReported()
         {
             var service = new VehicleService();
 
@@ -52,7 +52,7 @@ namespace LordeVan.MiddleTier.Tests
         }
 
         [Fact]
-        public void J15_ADriversMobileOptionSetCarriesItsOwnOverridesAndTheGlobalOptions()
+        public void ADriversMobileOptionSetCarriesItsOwnOverridesAndTheGlobalOptions()
         {
             var service = new MobileOptionSetService();
 
@@ -71,7 +71,7 @@ namespace LordeVan.MiddleTier.Tests
         }
 
         [Fact]
-        public void J15_StopLevelStatusCodesAreRefusedToADriverWhoseOptionIsOffAndAnUnknownSetDoesNotExist()
+        public void StopLevelStatusCodesAreRefusedToADriverWhoseOptionIsOffAndAnUnknownSetDoesNotExist()
         {
             Assert.True(MobileOptionStatusCodeHelper.AllowStopLevelStatusCodes(User.CreateDriverUser(701)));
             Assert.True(MobileOptionStatusCodeHelper.AllowStopLevelStatusCodes(Clerk));
@@ -80,7 +80,7 @@ namespace LordeVan.MiddleTier.Tests
         }
 
         [Fact]
-        public void J16_PositioningADriverByPostalCodeMovesItsCurrentReportToTheZoneAndKeepsTheLastOne()
+        public void PositioningADriverByPostalCodeMovesItsCurrentReportToTheZoneAndKeepsTheLastOne()
         {
             new ActiveDriverService().PositionDriver(701, "M5V 2T6", Admin);
 
@@ -94,7 +94,7 @@ namespace LordeVan.MiddleTier.Tests
         }
 
         [Fact]
-        public void J16_APostalCodeOutsideTheZonesIsPositionedByAddressValidation()
+        public void APostalCodeOutsideTheZonesIsPositionedByAddressValidation()
         {
             new ActiveDriverService().PositionDriver(702, "60601", Admin);
 
@@ -103,7 +103,7 @@ namespace LordeVan.MiddleTier.Tests
         }
 
         [Fact]
-        public void J16_PositioningIsRefusedToADriverAndAnInactiveDriverDoesNotExist()
+        public void PositioningIsRefusedToADriverAndAnInactiveDriverDoesNotExist()
         {
             var service = new ActiveDriverService();
 
@@ -114,7 +114,7 @@ namespace LordeVan.MiddleTier.Tests
         }
 
         [Fact]
-        public void J16_ADriversGpsHistoryHoldsOnlyItsOwnFixesAndIsRefusedToAnotherDriver()
+        public void ADriversGpsHistoryHoldsOnlyItsOwnFixesAndIsRefusedToAnotherDriver()
         {
             var service = new LocationService();
 
@@ -128,7 +128,7 @@ namespace LordeVan.MiddleTier.Tests
         }
 
         [Fact]
-        public void J17_AllFleetsAreReadFromTheTopList()
+        public void AllFleetsAreReadFromTheTopList()
         {
             Fleets fleets = new FleetService().GetAllFleets(Admin);
 
@@ -137,7 +137,7 @@ namespace LordeVan.MiddleTier.Tests
         }
 
         [Fact]
-        public void J17_FleetEditsAreRefusedToAReaderAndReportMissingOrChangedFleets()
+        public void FleetEditsAreRefusedToAReaderAndReportMissingOrChangedFleets()
         {
             var service = new FleetService();
 
@@ -148,7 +148,7 @@ namespace LordeVan.MiddleTier.Tests
         }
 
         [Fact]
-        public void J18_GeofencesFoundBySearchMapTheirTypeAndTarget()
+        public void GeofencesFoundBySearchMapTheirTypeAndTarget()
         {
             Tuple<GeofenceDetails, int> found = new GeofencingService().GetGeofencesBySearch(searchText: "a7");
 
@@ -163,7 +163,7 @@ namespace LordeVan.MiddleTier.Tests
         }
 
         [Fact]
-        public void J18_AGeofenceForAMissingDriverIsRefusedAndAMissingGeofenceDoesNotExist()
+        public void AGeofenceForAMissingDriverIsRefusedAndAMissingGeofenceDoesNotExist()
         {
             var service = new GeofencingService();
             var fence = new GeofenceDetail { type = GeofenceEnums.GEOFENCING_TYPE.DRIVER, typeId = 799, priority = 1, radius = 1m };
@@ -174,7 +174,7 @@ namespace LordeVan.MiddleTier.Tests
         }
 
         [Fact]
-        public void J14_DeprecatedVehiclesMapTheirColumnsAndAClassOutsideTheListIsRefused()
+        public void DeprecatedVehiclesMapTheirColumnsAndAClassOutsideTheListIsRefused()
         {
             var service = new VehicleServiceDeprecated();
 
@@ -190,7 +190,7 @@ namespace LordeVan.MiddleTier.Tests
         }
 
         [Fact]
-        public void J17_BusinessUnitsDepotsAndZoneFleetAssignmentsAreReadThroughTheirIdLists()
+        public void BusinessUnitsDepotsAndZoneFleetAssignmentsAreReadThroughTheirIdLists()
         {
             BusinessUnits units = new BusinessUnitService().GetAllBusinessUnits(Admin);
             Depots depots = new DepotService().GetAll(Admin);
@@ -208,7 +208,7 @@ namespace LordeVan.MiddleTier.Tests
         }
 
         [Fact]
-        public void J17_ZonesAndAgentsFoundBySearchCarryTheirOwnLinkedRecords()
+        public void ZonesAndAgentsFoundBySearchCarryTheirOwnLinkedRecords()
         {
             PaginatedZones zones = new ZoneService().Get(Admin, searchText: "fleet");
             PaginatedAgents agents = new AgentService().Get(Admin, searchText: "fleet");

@@ -20,7 +20,7 @@ namespace LordeVan.MiddleTier.Tests
         [XmlElement("OrderID")] public List<decimal> OrderIds { get; set; }
     }
 
-    // J56 Google Cloud Print, J57 the legacy XML listener bridge
+    // Google Cloud Print, the legacy XML listener bridge
     public class IntegrationTests
     {
         [Fact]

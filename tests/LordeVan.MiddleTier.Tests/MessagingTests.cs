@@ -20,7 +20,7 @@ namespace LordeVan.MiddleTier.Tests
         public static List<string> Since(int mark) => File.Exists(Path) ? File.ReadAllLines(Path).Skip(mark).ToList() : new List<string>();
     }
 
-    // J52: dispatch messages, the mail outbox and message formats
+    // dispatch messages, the mail outbox and message formats
     public class MessagingTests
     {
         private static MessageFormat NewFormat(MESSAGE_TYPE type, string format) => new MessageFormat

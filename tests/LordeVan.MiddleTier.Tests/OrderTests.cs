@@ -10,7 +10,7 @@ using Xunit;
 
 namespace LordeVan.MiddleTier.Tests
 {
-    /// <summary>On-demand orders (J22-J24) through OnDemandService, recurring orders, templates, order settings and the import audit (J25-J28).</summary>
+    /// <summary>On-demand orders through OnDemandService, recurring orders, templates, order settings and the import audit.</summary>
     public class OrderTests
     {
         private static User Dispatcher() => User.CreateXdUser("area8-dispatch", false).ElevatePrivilege();

@@ -8,12 +8,12 @@ using Xunit;
 
 namespace LordeVan.MiddleTier.Tests
 {
-    /// <summary>Jobs J35 (parcel lookup by barcode) and J36 (parcel types per customer).</summary>
+    /// <summary>Parcel lookup by barcode and parcel types per customer.</summary>
     public class ParcelTests
     {
         private static User Dispatcher() => User.CreateXdUser("area9disp", false).ElevatePrivilege();
 
-        // J35: a driver gets the parcels of the barcode whose parent it may read, each with its assignments,
+        // A driver gets the parcels of the barcode whose parent it may read, each with its assignments,
         // and sees an exception only where the exception is shown on mobile.
         [Fact]
         public void BarcodeLookupForADriverKeepsReadableParcelsAndMobileExceptions()
@@ -32,7 +32,7 @@ namespace LordeVan.MiddleTier.Tests
             Assert.Equal("Damaged", all[0].assignments[0].exceptionDesc);
         }
 
-        // J36: the parcel types a customer may not use are the available ones less those set for the customer
+        // The parcel types a customer may not use are the available ones less those set for the customer
         // (a customer type without a description does not count).
         [Fact]
         public void DisallowedParcelTypesAreTheAvailableOnesNotSetForTheCustomer()

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace LordeVan.MiddleTier.Tests
 {
-    /// <summary>People: dispatcher (XD) users, customer-portal users, drivers, human resources (jobs J10 to J13).</summary>
+    /// <summary>People: dispatcher (XD) users, customer-portal users, drivers, human resources.</summary>
     public class PeopleTests
     {
         private static User Admin => User.CreateXdUser("a7admin", true);
@@ -20,7 +20,7 @@ namespace LordeVan.MiddleTier.Tests
         private static User Clerk => User.CreateXdUser("a7clerk");
 
         [Fact]
-        public void J10_XdUsersAreReadWithTheirDecryptedPermissions()
+        public void XdUsersAreReadWithTheirDecryptedPermissions()
         {
             PaginatedXdUsers page = new XdUserService().Get(Admin, searchText: "a7");
 
@@ -38,7 +38,7 @@ namespace LordeVan.MiddleTier.Tests
         }
 
         [Fact]
-        public void J10_AClerkWithoutEditPermissionsIsRefused()
+        public void AClerkWithoutEditPermissionsIsRefused()
         {
             var service = new XdUserService();
 
@@ -48,7 +48,7 @@ namespace LordeVan.MiddleTier.Tests
         }
 
         [Fact]
-        public void J10_MiscDataOfAnUnknownXdUserDoesNotExist()
+        public void MiscDataOfAnUnknownXdUserDoesNotExist()
         {
             var service = new XdUserService();
 
@@ -57,7 +57,7 @@ namespace LordeVan.MiddleTier.Tests
         }
 
         [Fact]
-        public void J10_AnXdUserIsCreatedWithItsEncryptedPermissionsAndPreferenceThenEdited()
+        public void AnXdUserIsCreatedWithItsEncryptedPermissionsAndPreferenceThenEdited()
         {
             // A value for every permission (ValidatePermissionsStructure demands them all), granted only under a granted parent.
             Dictionary<string, bool> permissions = typeof(XdUserPermissions).GetFields(BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy)
@@ -114,7 +114,7 @@ namespace LordeVan.MiddleTier.Tests
         }
 
         [Fact]
-        public void J11_InetUsersFoundBySearchCarryTheirOwnLinkedCustomersAndDrivers()
+        public void InetUsersFoundBySearchCarryTheirOwnLinkedCustomersAndDrivers()
         {
             PaginatedInetUsers page = new InetUserService().SearchInetUsers(Admin, searchText: "a7web");
 
@@ -133,7 +133,7 @@ namespace LordeVan.MiddleTier.Tests
         }
 
         [Fact]
-        public void J11_APortalUserReadsOnlyItselfAndAnUnknownUserDoesNotExist()
+        public void APortalUserReadsOnlyItselfAndAnUnknownUserDoesNotExist()
         {
             var service = new InetUserService();
 
@@ -143,7 +143,7 @@ namespace LordeVan.MiddleTier.Tests
         }
 
         [Fact]
-        public void J12_DriversFoundBySearchCarryTheirOwnCapabilitiesSchedulesAndAccessorialRights()
+        public void DriversFoundBySearchCarryTheirOwnCapabilitiesSchedulesAndAccessorialRights()
         {
             PaginatedDrivers page = new DriverService().Get(User.CreateXdUser("a7admin", true), searchCriteria: "a7");
 
@@ -164,7 +164,7 @@ namespace LordeVan.MiddleTier.Tests
         }
 
         [Fact]
-        public void J12_ADriverReadsOnlyItselfAndAnUnknownDriverDoesNotExist()
+        public void ADriverReadsOnlyItselfAndAnUnknownDriverDoesNotExist()
         {
             var service = new DriverService();
 
@@ -174,13 +174,13 @@ namespace LordeVan.MiddleTier.Tests
         }
 
         [Fact]
-        public void J12_ASearchByNameNeedsSearchText()
+        public void ASearchByNameNeedsSearchText()
         {
             Assert.Throws<DataValidationException>(() => new DriverService().Get(Admin, searchColumn: DriverEnums.DRIVER_SEARCH_SORT_COLUMNS.FIRST_NAME));
         }
 
         [Fact]
-        public void J13_AWorkersExpiryDatesAreReadWithTheirEnforcementLevels()
+        public void AWorkersExpiryDatesAreReadWithTheirEnforcementLevels()
         {
             HumanResourcesDates dates = new HumanResourcesDateService().GetDatesForWorker(801, Admin);
 
@@ -192,7 +192,7 @@ namespace LordeVan.MiddleTier.Tests
         }
 
         [Fact]
-        public void J13_ASecondDateOfTheSameKindForAWorkerIsRefusedByName()
+        public void ASecondDateOfTheSameKindForAWorkerIsRefusedByName()
         {
             var service = new HumanResourcesDateService();
             var licence = new HumanResourcesDate { workerId = 801, customHrDateId = 1, expiration = new System.DateTime(2028, 1, 1) };
@@ -204,7 +204,7 @@ namespace LordeVan.MiddleTier.Tests
         }
 
         [Fact]
-        public void J12_DriverCapabilitiesAreGroupedByDriverAndRoSchedulesMustNotOverlapOrMixDayKinds()
+        public void DriverCapabilitiesAreGroupedByDriverAndRoSchedulesMustNotOverlapOrMixDayKinds()
         {
             Dictionary<int, DriverCapabilities> capabilities = new DriverCapabilityService().Get(new List<int> { 701, 702 }, Admin);
             var schedules = new DriverRoScheduleService();
@@ -226,7 +226,7 @@ namespace LordeVan.MiddleTier.Tests
         }
 
         [Fact]
-        public void J13_HumanResourcesFoundBySearchCarryTheirOwnLinkedRecordsAndAreRefusedToAClerk()
+        public void HumanResourcesFoundBySearchCarryTheirOwnLinkedRecordsAndAreRefusedToAClerk()
         {
             PaginatedHumanResources page = new HumanResourceService().Get(Admin, searchText: "fleet");
 

@@ -10,11 +10,11 @@ using Xunit;
 
 namespace LordeVan.MiddleTier.Tests
 {
-    /// <summary>Jobs J8 (user access checks) and J9 (order and route-stop input permissions).</summary>
+    /// <summary>User access checks and order and route-stop input permissions.</summary>
     public class PermissionTests
     {
         [Fact]
-        public void J8_ADispatcherSeesSharedSettingsAndHisOwnOnly()
+        public void ADispatcherSeesSharedSettingsAndHisOwnOnly()
         {
             var service = new ApplicationSettingService();
             var ids = new List<int> { 1, 2, 3 };
@@ -27,7 +27,7 @@ namespace LordeVan.MiddleTier.Tests
         }
 
         [Fact]
-        public void J8_UsersWithoutTheRightAreRefused()
+        public void UsersWithoutTheRightAreRefused()
         {
             var service = new ApplicationSettingService();
             Assert.Throws<PermissionDeniedException>(() => service.Get(new List<int> { 1 }, User.CreateInetUser("webshop", false)));
@@ -37,7 +37,7 @@ namespace LordeVan.MiddleTier.Tests
         }
 
         [Fact]
-        public void J9_AnInternetUserMayOrderOnlyForHisCustomers()
+        public void AnInternetUserMayOrderOnlyForHisCustomers()
         {
             User inetUser = User.CreateInetUser("webshop", false);
             OnDemandPermissions.ValidateCustIdIsAllowedAccount(new OnDemandOrder { custId = 12 }, inetUser);
@@ -51,7 +51,7 @@ namespace LordeVan.MiddleTier.Tests
         }
 
         [Fact]
-        public void J9_OrderAndRouteStopInputRules()
+        public void OrderAndRouteStopInputRules()
         {
             Assert.Throws<DataValidationException>(() => OnDemandPermissions.ValidateCustId(new OnDemandOrder { custId = 0 }, User.CreateXdUser("dispatch1", false)));
 

@@ -19,7 +19,7 @@ using Xunit;
 
 namespace LordeVan.MiddleTier.Tests
 {
-    /// <summary>Jobs J1 to J5: connection string, caches, API-usage audit, global profile and licence, helpers.</summary>
+    /// <summary>Connection string, caches, API-usage audit, global profile and licence, helpers.</summary>
     public class PlatformTests
     {
         internal static string CallsLog => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "calls.log");
@@ -38,7 +38,7 @@ namespace LordeVan.MiddleTier.Tests
         }
 
         [Fact]
-        public void J1_ConnectionStringComesFromTheRemoteServerSettingAndInstanceNamesAreFiltered()
+        public void ConnectionStringComesFromTheRemoteServerSettingAndInstanceNamesAreFiltered()
         {
             Assert.Equal(ConfigurationManager.AppSettings["RemoteServer"], BusinessLogicHelperMethods.GetConnectionString());
             // a default-constructed service reaches the stand-in through it
@@ -51,7 +51,7 @@ namespace LordeVan.MiddleTier.Tests
         }
 
         [Fact]
-        public void J2_RedisCacheServesTheSecondReadOfAnApplicationSetting()
+        public void RedisCacheServesTheSecondReadOfAnApplicationSetting()
         {
             var cache = ConfiguredCacheManager.instance;
             cache.Reset(SeRedisCacheManager.instance);
@@ -79,7 +79,7 @@ namespace LordeVan.MiddleTier.Tests
         }
 
         [Fact]
-        public void J2_MemoizeLooksUpOnlyTheKeysNotYetHeld()
+        public void MemoizeLooksUpOnlyTheKeysNotYetHeld()
         {
             var memo = new ConcurrentDictionary<int, string>();
             memo.Memoize(new List<int> { 2 }, keys => keys.Select(k => "v" + k).ToList(), v => int.Parse(v.Substring(1)));
@@ -93,7 +93,7 @@ namespace LordeVan.MiddleTier.Tests
         }
 
         [Fact]
-        public void J3_ApiUsageAuditEntriesArePostedAsOneBatchToTheLicensingServer()
+        public void ApiUsageAuditEntriesArePostedAsOneBatchToTheLicensingServer()
         {
             var licensing = StandIns.Licensing;
             int before = licensing.Requests.Count;
@@ -116,7 +116,7 @@ namespace LordeVan.MiddleTier.Tests
         }
 
         [Fact]
-        public void J4_ProfileEditIsStoredAndTheCachedProfileIsDropped()
+        public void ProfileEditIsStoredAndTheCachedProfileIsDropped()
         {
             var service = new ProfileService();
             GlobalProfile profile = service.GetGlobalProfile(true);
@@ -130,7 +130,7 @@ namespace LordeVan.MiddleTier.Tests
         }
 
         [Fact]
-        public void J4_WithoutALicenceKeyNoFeatureIsLicensedAndXRouteMessagesAreRefused()
+        public void WithoutALicenceKeyNoFeatureIsLicensedAndXRouteMessagesAreRefused()
         {
             LicenseKeyPermissions licence = new ProfileService().GetLicenseKeyPermissions();
             Assert.False(licence.xDispatchEnabled || licence.xInternetEnabled || licence.xRouteEnabled || licence.xStreamEnabled || licence.xMobileAndXTrackingEnabled);
@@ -148,7 +148,7 @@ namespace LordeVan.MiddleTier.Tests
         }
 
         [Fact]
-        public void J5_PagingAndParsingHelpers()
+        public void PagingAndParsingHelpers()
         {
             var table = new DataTable();
             table.Columns.Add("TotalCount", typeof(int));
@@ -162,7 +162,7 @@ namespace LordeVan.MiddleTier.Tests
         }
 
         [Fact]
-        public void J5_BadInputIsRefusedAsDataValidation()
+        public void BadInputIsRefusedAsDataValidation()
         {
             Assert.Throws<DataValidationException>(() => ParseUtility.GetParamAsInt("pageNum", "seven"));
             Assert.Throws<DataValidationException>(() => ValidationUtility.ValidateDateRangeDaysWithinLimit(new DateTime(2026, 3, 2), new DateTime(2026, 3, 1), 31));

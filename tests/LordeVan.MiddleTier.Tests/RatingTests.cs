@@ -148,12 +148,12 @@ namespace LordeVan.MiddleTier.Tests
             Assert.Equal(wednesday.AddMinutes(45), service.GetReadyToDueToTime(sameDay, override45, new Holidays(), wednesday, 8, 0, isReadyTo: false));
         }
 
-        // J43: an order between two New York postal codes (daylight saving observed) ready at 19:30 UTC, checked against the
+        // An order between two New York postal codes (daylight saving observed) ready at 19:30 UTC, checked against the
         // server's clock (New York too). In January that is 14:30 local: picked up within the hour, delivered by 17:30. In July
         // it is 15:30 local, and delivery by 18:30 falls after the 18:00 close. The stand-in's procedures localize and
         // delocalize as the SQL Server does.
         [Fact]
-        public void J43_TimeWindowsOfAnOrderFollowItsLocalTimeInWinterAndInSummer()
+        public void TimeWindowsOfAnOrderFollowItsLocalTimeInWinterAndInSummer()
         {
             var service = new TimeWindowService();
             var origin = new Address { zip = "10001" };

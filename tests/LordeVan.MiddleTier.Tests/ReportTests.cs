@@ -37,7 +37,7 @@ namespace LordeVan.MiddleTier.Tests
         public static AdvancedFindStandIn AdvancedFind => advancedFind.Value;
     }
 
-    // J53 reports and custom report formats, J54 advanced find, J55 the audit trail
+    // reports and custom report formats, advanced find, the audit trail
     public class ReportTests
     {
         private static User Admin => User.CreateXdUser("reportadmin").ElevatePrivilege();

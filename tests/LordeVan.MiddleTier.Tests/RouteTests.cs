@@ -10,14 +10,14 @@ using Xunit;
 
 namespace LordeVan.MiddleTier.Tests
 {
-    /// <summary>Jobs J29 (route summaries), J30 (route stops) and J31 (work order scans).</summary>
+    /// <summary>Route summaries, route stops and work order scans.</summary>
     public class RouteTests
     {
         private static readonly DateTime PostDate = new DateTime(2026, 3, 2);
 
         private static User Dispatcher() => User.CreateXdUser("area9disp", false).ElevatePrivilege();
 
-        // J29: the summary of the user's routes puts the scheduled times on the post date and counts missing totals as 0.
+        // The summary of the user's routes puts the scheduled times on the post date and counts missing totals as 0.
         [Fact]
         public void RouteSummaryPlacesScheduleOnThePostDate()
         {
@@ -42,7 +42,7 @@ namespace LordeVan.MiddleTier.Tests
                 sortCol: RouteStopEnums.ROUTE_STOPS_SUMMARY_COLUMNS.ETA));
         }
 
-        // J30: route stop overviews map status and address; an internet user does not see the ETA the profile hides.
+        // Route stop overviews map status and address; an internet user does not see the ETA the profile hides.
         [Fact]
         public void RouteStopOverviewsHideEtaFromInternetUsers()
         {
@@ -65,7 +65,7 @@ namespace LordeVan.MiddleTier.Tests
             Assert.Throws<DataValidationException>(() => new RouteStopService().GetRouteStopOverviews("area9disp", "ROUTE-TOO-LONG", PostDate, Dispatcher()));
         }
 
-        // J31: a batch scan of a work order is sent with the parent and assignment types its ID prefix stands for.
+        // A batch scan of a work order is sent with the parent and assignment types its ID prefix stands for.
         [Fact]
         public void BatchScanSendsTheTypesOfTheWorkOrderPrefix()
         {
@@ -88,7 +88,7 @@ namespace LordeVan.MiddleTier.Tests
             Assert.Throws<DataValidationException>(() => new WorkOrderService().BatchScanParcels("x9001", DateTime.Now, Dispatcher()));
         }
     
-        // J30: a driver completing stop 9301 through the route stop service saves its POD and completion time, while
+        // A driver completing stop 9301 through the route stop service saves its POD and completion time, while
         // its change of the stop's name is dropped: a driver only changes the completion fields of a stop.
         [Fact]
         public void DriverUpdatingAStopSavesOnlyTheCompletionFields()

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace LordeVan.MiddleTier.Tests
 {
-    // J58 dashboards and widgets, J59 UI customisation, J60 status codes and the other settings
+    // dashboards and widgets, UI customisation, status codes and the other settings
     public class SettingsTests
     {
         [Fact]

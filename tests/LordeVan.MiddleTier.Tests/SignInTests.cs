@@ -17,7 +17,7 @@ using static LordeVan.MiddleTier.Tests.PlatformTests;
 
 namespace LordeVan.MiddleTier.Tests
 {
-    /// <summary>Jobs J6 (sign-in, tokens, passwords) and J7 (reCAPTCHA).</summary>
+    /// <summary>Sign-in, tokens, passwords and reCAPTCHA.</summary>
     public class SignInTests
     {
         private static readonly Lazy<RecaptchaStandIn> recaptcha = new Lazy<RecaptchaStandIn>(() =>
@@ -25,7 +25,7 @@ namespace LordeVan.MiddleTier.Tests
                 ConfigurationManager.AppSettings["RECAPTCHA_SECRET_KEY_KEY"]));
 
         [Fact]
-        public void J6_TokenLookupGivesTheSignedInUserOfEachKind()
+        public void TokenLookupGivesTheSignedInUserOfEachKind()
         {
             AuthenticatedEntity inet = UserUtilities.GetAuthenticatedEntityByToken("tok-inet-A1");
             AuthenticatedEntity worker = UserUtilities.GetAuthenticatedEntityByToken("tok-worker-B2");
@@ -41,7 +41,7 @@ namespace LordeVan.MiddleTier.Tests
         }
 
         [Fact]
-        public void J6_InternetUserSignsInWithTheHashedPasswordOnly()
+        public void InternetUserSignsInWithTheHashedPasswordOnly()
         {
             InternetUserDTO signedIn = null;
             var rehash = CallsDuring("spWS_UpdateInetUserHashedPassword", () => signedIn = InetUserBusinessLogic.GetInternetUserWithAuthentication("webshop", "Secret#1"));
@@ -55,7 +55,7 @@ namespace LordeVan.MiddleTier.Tests
         }
 
         [Fact]
-        public void J6_AClearTextAdditionalPasswordIsAcceptedAndStoredHashed()
+        public void AClearTextAdditionalPasswordIsAcceptedAndStoredHashed()
         {
             var stored = CallsDuring("spWS_UpdateInetUserHashedAdditionalPassword",
                 () => Assert.NotNull(InetUserBusinessLogic.GetInternetUserWithAuthentication("webshop", "survey-2019")));
@@ -66,7 +66,7 @@ namespace LordeVan.MiddleTier.Tests
         }
 
         [Fact]
-        public void J6_TokenIsIssuedForTheRightPasswordAndOnlyItsHashIsStored()
+        public void TokenIsIssuedForTheRightPasswordAndOnlyItsHashIsStored()
         {
             var auth = new AuthenticationService();
             string token = null;
@@ -83,7 +83,7 @@ namespace LordeVan.MiddleTier.Tests
         }
 
         [Fact]
-        public void J6_PasswordResetByTokenStoresTheNewHashAndDispatchersAreRefused()
+        public void PasswordResetByTokenStoresTheNewHashAndDispatchersAreRefused()
         {
             var service = new UserService();
             var stored = CallsDuring("spWS_UpdateInetUserHashedPassword", () => service.ForgotPasswordReset("reset-inet-1", "Brand#New1"));
@@ -96,7 +96,7 @@ namespace LordeVan.MiddleTier.Tests
         }
 
         [Fact]
-        public void J6_DispatcherSignsInWithTheStoredPasswordAndCarriesTheStoredPermissions()
+        public void DispatcherSignsInWithTheStoredPasswordAndCarriesTheStoredPermissions()
         {
             var auth = new AuthenticationService();
             Assert.Throws<AuthenticationException>(() => auth.CreateXdUserToken(new XdUserAuthenticationRequest("signin-disp", "desk#46001", "push-9")));
@@ -121,7 +121,7 @@ namespace LordeVan.MiddleTier.Tests
         }
 
         [Fact]
-        public void J6_DriverSignsInOnlyWhenActiveAndWithTheRightPassword()
+        public void DriverSignsInOnlyWhenActiveAndWithTheRightPassword()
         {
             var auth = new AuthenticationService();
             Assert.Throws<AuthenticationException>(() => auth.CreateDriverToken(46001, "road#46001", "android", "9.1", "push-1"));
@@ -146,7 +146,7 @@ namespace LordeVan.MiddleTier.Tests
         }
 
         [Fact]
-        public void J7_RecaptchaPassesOnlyATokenMadeForTheClient()
+        public void RecaptchaPassesOnlyATokenMadeForTheClient()
         {
             string secret = ConfigurationManager.AppSettings["RECAPTCHA_SECRET_KEY_KEY"];
             var stand = recaptcha.Value;
