@@ -236,7 +236,6 @@ namespace LordeVan.MiddleTier.DataAccess.Models
         }
 
         /// <summary>
-        /// LOCKLOOT-11737
         /// This clears the private ubiquitous DBML contexts. Originally added to resolve issues with the
         /// PayDataMigrationUtility but can be used elsewhere.
         /// Consider a similar method if other SPECIFIC internal db objects are required in the User class
@@ -327,7 +326,7 @@ namespace LordeVan.MiddleTier.DataAccess.Models
                 }
                 catch (EntityDoesNotExistException e)
                 {
-                    // SYRADEX-3092 Special circumstance for DELETE in order to delete errored CRM Rail imports.
+                    // Special circumstance for DELETE in order to delete errored CRM Rail imports.
                     // As a last operation, the caller (DELETE OrderResources) will perform a CRM Rail
                     // sync record cleanup in our DB after this process completes
                     if (pkid > 0)

@@ -224,7 +224,7 @@ namespace LordeVan.MiddleTier.NextstopServices.RatingServices
                     var filteredSurchargeItemInclusionList = surchargeItemInclusionList?.FindAll(
                         x => x.surchargePkId == surcharge.pkId);
 
-                    // AED-3178: When surcharge is chosen because it includes a specific item, 
+                    // When surcharge is chosen because it includes a specific item, 
                     // the value should be based on all the items in the order that are in 
                     // the item group being surcharged
                     // (sum of prices for all items that are in item group being surcharged)
