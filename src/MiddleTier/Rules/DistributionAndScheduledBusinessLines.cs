@@ -22,7 +22,6 @@ namespace LordeVan.MiddleTier.Rules
         public DistributionAndScheduledBusinessLines()
             : this(new TimeWindowService())
         {
-            ratingDb = new RatingDbLayer();
         }
 
         public DistributionAndScheduledBusinessLines(IRatingDbLayer ratingDb)

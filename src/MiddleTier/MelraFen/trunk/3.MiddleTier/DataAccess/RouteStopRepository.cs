@@ -396,11 +396,9 @@ namespace LordeVan.MiddleTier.DataAccess
 
         public static bool CompleteRouteStop(RouteStopDTO routeStop)
         {
-            OrderRouteStop theRouteStop = RouteStopFromDTO(routeStop);
-
             using (var dataContext = new SyradexDataDataContext(BusinessLogicHelperMethods.GetConnectionString()))
             {
-                theRouteStop = dataContext.OrderRouteStops.Where(rs => rs.PKID == routeStop.PKID).SingleOrDefault();
+                OrderRouteStop theRouteStop = dataContext.OrderRouteStops.Where(rs => rs.PKID == routeStop.PKID).SingleOrDefault();
 
                 theRouteStop.UpdatedBy = SyradexDataAccessUtils.GetCurrentUserName();
 
