@@ -1,5 +1,5 @@
-using LordeVan.MiddleTier.DataAccess.Models;
-using LordeVan.MiddleTier.Utilities;
+using LordeVan.MiddleTier.Enums;
+using LordeVan.MiddleTier.NextstopServices;
 using LordeVan.MiddleTier.Utilities.Attributes;
 using System;
 using System.Collections.Generic;
@@ -7,34 +7,92 @@ using System.ComponentModel.DataAnnotations;
 
 namespace LordeVan.MiddleTier.DataAccess.Models
 {
-    public class OrderTemplateItems: List<OrderTemplateItem>
+    public class OrderTemplates : List<OrderTemplate>
     {
-        public OrderTemplateItems() : base() { }
-        public OrderTemplateItems(IEnumerable<OrderTemplateItem> orderTemplateItems) : base(orderTemplateItems) { }
+        public OrderTemplates() : base() { }
+
+        public OrderTemplates(IEnumerable<OrderTemplate> orderTemplates) : base(orderTemplates) { }
+
+        public OrderTemplates(params OrderTemplate[] orderTemplates)
+        {
+            foreach (OrderTemplate orderTemplate in orderTemplates)
+            {
+                Add(orderTemplate);
+            }
+        }
+
     }
-    public class OrderTemplateItem : SyradexBase
+
+    public class OrderTemplatesPaged : SyradexBase
     {
-        public OrderTemplateItem() : base() { }
-        [Metadata(columnName: "PKID", tableName: "tblOrderTemplateItems")]
+        public OrderTemplatesPaged() : base()
+        {
+
+        }
+
+        public OrderTemplates orderTemplates { get; set; }
+        public int totalResultCount { get; set; }
+    }
+
+    public class OrderTemplate : SyradexBase
+    {
+        public OrderTemplate() : base() { }
+
         public int id { get; set; }
+        public int custId { get; set; }
+        public string inetUserName { get; set; }
+        public string templateName { get; set; }
+        public Address origin { get; set; }
+        public Address destination { get; set; }
+        public DateTime? readyTime { get; set; }
 
-        [Metadata(fkTableName: "tblOrderTemplates", fkColumnName: "PKID")]
-        public int templateId { get; set; }
+        /// <summary>Provides readyTime as a TimeSpan  object</summary>
+        public TimeSpan? readyTimeFrom
+        {
+            get => readyTime?.TimeOfDay;
+            set
+            {
+                readyTime = value.HasValue ? TimezoneService.GetSyradexNow().Date.Add(value.Value) : (DateTime?) null;
+            }
+        }
 
-        [Metadata(fkTableName: "tblItems", fkColumnName:"ID")]
-        public int itemId { get; set; }
+        public DateTime? dueTime { get; set; }
 
-        public int quantity { get; set; }
 
-        [StringLength(maximumLength: 50)]
-        public string createdBy { get; set; }
-        public DateTime? createdWhen { get; set; }
+        /// <summary>Provides dueTime as a TimeSpan  object</summary>
+        public TimeSpan? dueTimeFrom
+        {
+            get => dueTime?.TimeOfDay;
+            set => dueTime = value.HasValue ? TimezoneService.GetSyradexNow().Date.Add(value.Value) : (DateTime?) null;
+        }
+        public string reference1 { get; set; }
+        public string reference2 { get; set; }
+        public string customerBillingGroup { get; set; }
+        public int? serviceType { get; set; }
+        public int? pieces { get; set; }
+        public int? weight { get; set; }
+        public DateTime? lastUsed { get; set; }
+        public string contact { get; set; }
+        public string attentionTo { get; set; }
+        public int? orderTypeId { get; set; }
 
-        [StringLength(maximumLength: 50)]
-        public string updatedBy { get; set; }
-        public DateTime? updatedWhen { get; set; }
+        /// <summary>Semicolon delimited list of email addresses and/or phone numbers to be notified of pod</summary>
+        [StringLength(1200)]
+        [MultiEmailOrPhone]
+        public string emailPod { get; set; }
 
+        /// <summary>Flag indicating whether or not notification of order confirmation is enabled</summary>
+        public bool confirmedNotif { get; set; }
+
+        /// <summary>Flag indicating whether or not notification of order pickup is enabled</summary>
+        public bool pickedUpNotif { get; set; }
+
+        /// <summary>Flag indicating whether or not notification of order delivery is enabled</summary>
+        public bool deliveredNotif { get; set; }
+
+        public bool? originIdIsValid { get; set; }
+        public bool? destIdIsValid { get; set; }
+        public bool? serviceTypeIdIsValid { get; set; }
         public byte[] rowVersion { get; set; }
-
     }
 }
