@@ -429,18 +429,5 @@ namespace LordeVan.MiddleTier.DataAccess
                 }
             }
         }
-
-        private static OrderRouteStop RouteStopFromDTO(RouteStopDTO routeStop)
-        {
-            using (var dataContext = new SyradexDataDataContext(BusinessLogicHelperMethods.GetConnectionString()))
-            {
-
-
-                var routeStop1 = dataContext.OrderRouteStops
-                            .Where(rs => rs.PKID == routeStop.PKID).SingleOrDefault();
-
-                return routeStop1;
-            }
-        }
     }
 }

@@ -302,7 +302,7 @@ namespace LordeVan.MiddleTier.NextstopServices
                 var orderId = GetParentIdsFromOrderDriverId(orderDriversItemPay.orderDriversPkid)?.orderId;
                 PermissionChecks.UserAccessChecks.UserCanUpdateOrder(orderId, user);
                 var existing = GetOrderDriversItemPayById(orderDriversItemPay.id, user.ElevatePrivilege());
-                if (existing != null)
+                if (existing != null && existing.orderDriversPkid != orderDriversItemPay.orderDriversPkid)
                     PermissionChecks.UserAccessChecks.UserCanUpdateOrder(GetParentIdsFromOrderDriverId(existing.orderDriversPkid)?.orderId, user);
             }
 

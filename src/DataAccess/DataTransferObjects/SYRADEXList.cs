@@ -124,10 +124,6 @@ namespace LordeVan.MiddleTier.DataAccess.DataTransferObjects
         public void CancelChanges()
         {
             this._deleted.Clear();
-            for (int i = 0; i < _state.Count; i++)
-            {
-                _state[i] = ListItemState.Unchanged;
-            }
             foreach (var item in this._items)
                 (item as INotifyPropertyChanged).PropertyChanged -= new PropertyChangedEventHandler(SyradexList_PropertyChanged);
             this._items = new List<T>(this._itemsOriginal);

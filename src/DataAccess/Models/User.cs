@@ -279,8 +279,7 @@ namespace LordeVan.MiddleTier.DataAccess.Models
 
         public virtual UserAccessPermissions OnDemandOrderIsAllowed(decimal? orderId)
         {
-            if (!orderId.HasValue) return UserAccessPermissions.GetAllAllowed();
-            if (isElevated) return UserAccessPermissions.GetAllAllowed();
+            if (!orderId.HasValue || isElevated) return UserAccessPermissions.GetAllAllowed();
             var orderIdVal = orderId.Value;
             return _OnDemandOrderPermissions.Memoize(orderIdVal, k =>
             {

@@ -956,9 +956,6 @@ namespace LordeVan.MiddleTier.NextstopServices.Driver
         {
             ValidateArgumentNonNull(allowedFleets, nameof(allowedFleets));
 
-            if (allowedFleets == null)
-                return new PaginatedMobileUsers(new MobileUsers(), 0);
-
             var allowedFleetsRepresentation = string.Empty;
             if (!allowedFleets.IsNullOrEmpty())
                 allowedFleetsRepresentation = string.Join("-", allowedFleets);
