@@ -564,7 +564,7 @@ namespace LordeVan.MiddleTier.NextstopServices
             var profile = ps.GetGlobalProfile();
 
             // if the driver isnt setup to receive rows orders then throw an exception
-            if (!driverEmail.Contains(ROWS_SUFFIX))
+            if (driver.email == null || !driver.email.Contains(ROWS_SUFFIX))
                 throw new DataValidationException(string.Format(DRIVER_NOT_CONFIGURED_ERR_FMT, driver.id));
 
             string remoteUserId = worker.userData1;
@@ -573,7 +573,7 @@ namespace LordeVan.MiddleTier.NextstopServices
             string remoteOrderType = worker.userData4;
             string localRowsUri = worker.userData5;
 
-            string remoteRowsUri = driverEmail.Replace(ROWS_SUFFIX, string.Empty);
+            string remoteRowsUri = driver.email.Replace(ROWS_SUFFIX, string.Empty);
 
             string localDriverCode = profile.custId;
             string serverPostalCode = ps.GetServerPostalCode();

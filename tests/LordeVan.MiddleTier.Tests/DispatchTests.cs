@@ -79,8 +79,8 @@ namespace LordeVan.MiddleTier.Tests
             Assert.Equal(string.Format(AssignDriverService.DRIVER_HAS_AN_EXPIRED_DOCUMENT_ERR_FMT, AssignDriverService.WORKER_DRIVERS_LICENSE), blocked.Message);
         }
     
-        // Assigning a driver with the ROWS remote dispatch: a driver whose address ends in @ROWS gets the order placed with the remote
-        // courier (with the worker's ROWS login and a reference made of the profile's customer code and the order id, its
+        // Assigning a driver with the ROWS remote dispatch: a driver whose stored address ends in @ROWS gets the order placed with the remote
+        // courier at that address, not at one the caller names (with the worker's ROWS login and a reference made of the profile's customer code and the order id, its
         // fields as written, an ampersand included), no dispatch message is mailed to that address,
         // and the remote order id the courier answers is recorded against the local order; an order placed remotely
         // before is not sent again.
@@ -91,7 +91,7 @@ namespace LordeVan.MiddleTier.Tests
             RowsStandIn courier = Rows.Value;
             long mark = CallLog.Mark();
 
-            new AssignDriverService().AssignDriver(81001, 906, url + AssignDriverService.ROWS_SUFFIX, Dispatcher(), DriverEnums.ASSIGNMENT_TYPE.SPLIT);
+            new AssignDriverService().AssignDriver(81001, 906, "http://127.0.0.1:18111/rows/PlaceOrder" + AssignDriverService.ROWS_SUFFIX, Dispatcher(), DriverEnums.ASSIGNMENT_TYPE.SPLIT);
 
             XElement placed = courier.Orders.Last();
             Assert.Equal("lordevan-out", (string)placed.Element("userId"));
