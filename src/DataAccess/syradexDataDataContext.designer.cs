@@ -196,9 +196,9 @@ namespace LordeVan.MiddleTier.DataAccess
 		}
 		
 		[global::System.Data.Linq.Mapping.FunctionAttribute(Name="dbo.spXI_GetPostedRouteStops")]
-		public ISingleResult<OrderRouteStop> XInternetGetPostedRouteStops([global::System.Data.Linq.Mapping.ParameterAttribute(Name="RouteID", DbType="VarChar(10)")] string routeID, [global::System.Data.Linq.Mapping.ParameterAttribute(Name="Postdate", DbType="DateTime")] System.Nullable<System.DateTime> postdate, [global::System.Data.Linq.Mapping.ParameterAttribute(Name="CustIDs", DbType="VarChar(8000)")] string custIDs)
+		public ISingleResult<OrderRouteStop> XInternetGetPostedRouteStops([global::System.Data.Linq.Mapping.ParameterAttribute(Name="RouteID", DbType="VarChar(10)")] string routeID, [global::System.Data.Linq.Mapping.ParameterAttribute(Name="Postdate", DbType="DateTime")] System.Nullable<System.DateTime> postdate, [global::System.Data.Linq.Mapping.ParameterAttribute(Name="UserID", DbType="VarChar(50)")] string userID, [global::System.Data.Linq.Mapping.ParameterAttribute(Name="CustIDs", DbType="VarChar(8000)")] string custIDs)
 		{
-			IExecuteResult result = this.ExecuteMethodCall(this, ((MethodInfo)(MethodInfo.GetCurrentMethod())), routeID, postdate, custIDs);
+			IExecuteResult result = this.ExecuteMethodCall(this, ((MethodInfo)(MethodInfo.GetCurrentMethod())), routeID, postdate, userID, custIDs);
 			return ((ISingleResult<OrderRouteStop>)(result.ReturnValue));
 		}
 		
