@@ -288,6 +288,10 @@ namespace LordeVan.MiddleTier.NextstopServices
             // Get all of the SAF API dates that have not yet been created in Syradex.
             List<HumanResourcesDate> hrDatesToCreate = humanResourcesDates.Where(x => x.id == 0).ToList();
 
+            // Remove any dates that are in Syradex but no longer in the SAF API dates.
+            if (hrDateIdsToRemove.Count > 0)
+                Remove(hrDateIdsToRemove, user);
+
             // Update SAF API dates that are already in Syradex.
             foreach (HumanResourcesDate hr in hrDatesToEdit)
                 Edit(hr, user, false);
@@ -298,10 +302,6 @@ namespace LordeVan.MiddleTier.NextstopServices
                 hr.workerId = workerId;
                 Create(hr, user);
             }
-
-            // Remove any dates that are in Syradex but no longer in the SAF API dates.
-            if (hrDateIdsToRemove.Count > 0)
-                Remove(hrDateIdsToRemove, user);
         }
 
         /// <summary>
