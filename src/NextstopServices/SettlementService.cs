@@ -276,7 +276,8 @@ namespace LordeVan.MiddleTier.NextstopServices
                 {
                     var detail = GetEstimatedSettlementDetailFromDbRow(row, itemTbl, profile);
 
-                    detail.settlementNet = CalculateSettlementNet(deductions, new SettlementDetailRollup { settlementGross = detail.settlementGross });
+                    detail.settlementNet = CalculateSettlementNet(deductions, new SettlementDetailRollup { settlementGross = detail.settlementGross,
+                        dateTotals = new DateTotals(new DateTotal(detail.dueTimeTo.GetValueOrDefault(), detail.settlementGross.GetValueOrDefault())) });
 
                     rollup.settlementDetails.Add(detail);
                 }

@@ -125,6 +125,12 @@ namespace LordeVan.MiddleTier.Tests
             Assert.Equal(73.95m, rollup.settlementNet);
             Assert.Equal("Base", rollup.settlementDetails[1].settlementDetailItems.Single().description);
             Assert.Throws<DataValidationException>(() => new SettlementService().GetSettlementDetails(0, 7401, null, Dispatcher));
+
+            // an estimate takes the 10% of 03/03 off the driver's own line as well as off the total
+            SettlementDetailRollup estimate = new SettlementService().GetEstimatedSettlementDetails(7401, new DateTime(2026, 3, 2), new DateTime(2026, 3, 8),
+                null, SettlementEnums.SETTLEMENT_DATE_BASIS.DUE_BY, Dispatcher);
+            Assert.Equal(36.00m, estimate.settlementDetails.Single().settlementNet);
+            Assert.Equal(36.00m, estimate.settlementNet);
         }
 
         [Fact]
