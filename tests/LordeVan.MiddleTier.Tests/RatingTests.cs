@@ -5,6 +5,7 @@ using LordeVan.MiddleTier.DataAccess.Models;
 using LordeVan.MiddleTier.Enums;
 using static LordeVan.MiddleTier.Enums.AddressEnums;
 using LordeVan.MiddleTier.NextstopServices;
+using LordeVan.MiddleTier.NextstopServices.Proxies;
 using LordeVan.MiddleTier.NextstopServices.RatingServices;
 using LordeVan.Utilities.General.Exceptions;
 using Xunit;
@@ -38,6 +39,11 @@ namespace LordeVan.MiddleTier.Tests
             DistanceResult fromAddress = service.getDistance("1 N Central Ave, Phoenix, 85004", "33.4255,-111.9400");
             Assert.Equal(GreatCircleMiles(33.4500, -112.0730, 33.4255, -111.9400), fromAddress.distance);
             Assert.Equal(12.5m, service.getDistance("33.5000,-112.0000", "33.4000,-111.9000").distance);
+
+            // a server out of reach on every try gives the caller's fallback (the distance's -1); with no fallback the error is thrown
+            var proxy = new LicensingServiceProxy();
+            Assert.Equal("-1", proxy.InvokeWithRetry(() => proxy.GetJsonString("http://127.0.0.1:18139/", "Distance"), returnValueOnError: "-1"));
+            Assert.Throws<System.Net.WebException>(() => proxy.InvokeWithRetry(() => proxy.GetJsonString("http://127.0.0.1:18139/", "Distance")));
         }
 
         [Fact]

@@ -31,7 +31,7 @@ namespace LordeVan.MiddleTier.NextstopServices.Proxies
             var queryStr = ConstructCaptchaQueryString(RECAPTCHA_SECRET_KEY, token, clientIP);
             var response = InvokeWithRetry(() => GetJsonString(RECAPTCHA_VERIFICATION_ADDRESS, queryStr),
                 errMsg: RECAPTCHA_VERIFICATION_ERROR,
-                returnValueOnError: "-1");
+                returnValueOnError: "{\"success\":false}");
 
             Log.Debug($"Request: {ConstructCaptchaQueryString("*****", token, clientIP)}, Response: {response}");
 

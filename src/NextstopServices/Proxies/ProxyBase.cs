@@ -9,6 +9,7 @@ using log4net;
 using Newtonsoft.Json;
 using System.Security.Cryptography;
 using System.IO;
+using System.Runtime.ExceptionServices;
 using LordeVan.Utilities.General.Extensions;
 
 namespace LordeVan.MiddleTier.NextstopServices.Proxies
@@ -49,7 +50,7 @@ namespace LordeVan.MiddleTier.NextstopServices.Proxies
                 {
                     (ex as WebException)?.Response?.Dispose();
 
-                    LogRetries(ex, action.Method.Name, attempt, totalTries, errMsg);
+                    LogRetries(ex, action.Method.Name, attempt, totalTries, errMsg, rethrow: returnValueOnError == null);
                 }
 
             return returnValueOnError;
@@ -124,12 +125,14 @@ namespace LordeVan.MiddleTier.NextstopServices.Proxies
             return delayInMs;
         }
 
-        private void LogRetries(Exception ex, string action, int attempt, int totalTries, string errMsg)
+        private void LogRetries(Exception ex, string action, int attempt, int totalTries, string errMsg, bool rethrow = true)
         {
             if (attempt == totalTries)
             {
                 Log.Error($"Last of {totalTries} tries:" + (string.IsNullOrEmpty(errMsg) ? action + " failed" : errMsg), ex);
-                throw ex;
+                if (rethrow)
+                    ExceptionDispatchInfo.Capture(ex).Throw();
+                return;
             }
 
             Log.Warn($"Try # {attempt} of {totalTries}: " + (string.IsNullOrEmpty(errMsg) ? action + " failed" : errMsg), ex);
