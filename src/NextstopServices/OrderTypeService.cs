@@ -337,7 +337,8 @@ namespace LordeVan.MiddleTier.NextstopServices
 
             if (baseRateChartId == null)
             {
-                set = db.FetchSP(SP_GET_ORDER_TYPES_BY_SERVICE_TYPE);
+                set = db.FetchSP(SP_GET_ORDER_TYPES_BY_SERVICE_TYPE, new List<LordeVan.Utilities.General.Parameter> {
+                new LordeVan.Utilities.General.Parameter("@isInet", SqlDbType.Bit, isInet)});
             }
             else
             {

@@ -235,8 +235,10 @@ namespace LordeVan.MiddleTier.Tests
         [Fact]
         public void OrderTypeSettingsFilterByServiceTypeAddOnlyUnknownTranslationsAndKeepTheBuiltInStopTypes()
         {
-            // service filters: 42071 "1,2", 42072 "12", 42073 none, 42074 "2"
-            Assert.Equal(new[] { 42071, 42074 }, new OrderTypeService().GetOrderTypesByServiceTypeId(2));
+            // service filters: 42071 "1,2", 42072 "12", 42073 none, 42074 "2"; an internet user's list is asked for as such
+            long asked = CallLog.Mark();
+            Assert.Equal(new[] { 42071, 42074 }, new OrderTypeService().GetOrderTypesByServiceTypeId(2, isInet: true));
+            Assert.Contains("@isInet=1", CallLog.Since(asked, "spWS_GetOrderTypeIdsWithServiceFilter").Single());
             Assert.Equal(new[] { 42071, 42072, 42073, 42074 }, new OrderTypeService().GetOrderTypesByServiceTypeId(null));
 
             // "SD" already belongs to order type 42071: only "EXPRESS" is added to 42075
