@@ -14,6 +14,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
+using System.Transactions;
 using System.Web;
 
 namespace LordeVan.MiddleTier.NextstopServices
@@ -97,8 +98,12 @@ namespace LordeVan.MiddleTier.NextstopServices
             ValidationUtility.ValidateArgumentNonNull(user, "user");
 
             UserAccessChecks.UserCanUpdateDriver(driverId, user);
-            Remove(driverId, user);
-            Create(itemIds,driverId,user);
+            using (var scope = new TransactionScope())
+            {
+                Remove(driverId, user);
+                Create(itemIds,driverId,user);
+                scope.Complete();
+            }
         }
 
         public void Remove(int driverId, User user)
